@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class AppearEffect : Context {
+	public void AnimeEnd(){
+		gameObject.SetActive(false);
+	}
+}

@@ -1,0 +1,46 @@
+using UnityEngine;
+using TORLATIA.Lang;
+public class EffectSmallSmall : Context
+{
+	private SpotManager spotMgr;
+	private int blockLoc;
+	private int standardLocX;
+	private int standardLocY;
+	private XObjectPool pool;
+	private int maxY;
+
+	public void Set(SpotManager mgr, int loc, int yCnt, XObjectPool op)
+	{
+		spotMgr = mgr;
+		blockLoc = loc;
+		maxY = yCnt;
+		pool = op;
+		standardLocX = blockLoc % 10;
+        standardLocY = blockLoc / 10;
+		for(int i = -2; i < 3; i++)
+		{
+			for(int j = -2; j < 3; j++)
+			{
+				if(Abs(i) + Abs(j) < 3)
+				{
+					CheckBlock(i, j);
+				}
+			}
+		}
+	}
+
+	private void CheckBlock(int x, int y)
+	{
+		if(standardLocX + x > 0 && standardLocX + x < 9 &&
+			standardLocY + y > 0 && standardLocY + y <= maxY)
+		{
+			spotMgr.CheckBlock(blockLoc + y * 10 + x);
+		}
+	}
+
+	public void EdgeEffectEnd()
+	{
+		spotMgr.EdgeEffectEnd();
+		pool.Deactivate(gameObject);
+	}
+}

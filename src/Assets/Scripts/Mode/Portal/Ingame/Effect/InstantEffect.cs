@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class InstantEffect : MonoBehaviour 
+{
+	public void EffectEnd()
+	{
+		Destroy(gameObject);
+	}
+}

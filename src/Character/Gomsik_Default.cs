@@ -1,0 +1,36 @@
+using UnityEngine;
+
+public class Gomsik_Default : Character
+{
+    public override void defaultAnimation()
+    {
+        animator.Play("Gomsik_Default_Default");
+    }
+
+    public override void clearAnimation()
+    {
+        animator.Play("Gomsik_Default_Clear");
+    }
+
+    public override void failAnimation()
+    {
+        animator.Play("Gomsik_Default_Fail");
+    }
+
+    public override void provokeAnimation()
+    {
+        animator.Play("Gomsik_Default_Provoke");
+    }
+
+    public override void appearAnimation()
+    {
+        animator.Play("Appear");
+    }
+
+    public void AppearEnd()
+    {
+        MainScene mainScene = GameObject.Find("MainScene").GetComponent<MainScene>();
+        mainScene.CharacterAppearEnd();
+        defaultAnimation();
+    }
+}

@@ -1,0 +1,36 @@
+using UnityEngine;
+
+public class Korong_Flower : Character
+{
+    public override void defaultAnimation()
+    {
+        animator.Play("Korong_Flower_Default");
+    }
+
+    public override void clearAnimation()
+    {
+        animator.Play("Korong_Flower_Clear");
+    }
+
+    public override void failAnimation()
+    {
+        animator.Play("Korong_Flower_Fail");
+    }
+
+    public override void provokeAnimation()
+    {
+        animator.Play("Korong_Flower_Provoke");
+    }
+
+    public override void appearAnimation()
+    {
+        animator.Play("Appear");
+    }
+
+    public void AppearEnd()
+    {
+        MainScene mainScene = GameObject.Find("MainScene").GetComponent<MainScene>();
+        mainScene.CharacterAppearEnd();
+        defaultAnimation();
+    }
+}

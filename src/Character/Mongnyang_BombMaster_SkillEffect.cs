@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Mongnyang_BombMaster_SkillEffect : MonoBehaviour
+{
+    public void EffectEnd()
+    {
+        Destroy(this.gameObject);
+    }
+}

@@ -1,0 +1,36 @@
+using UnityEngine;
+
+public class Mongnyang_Default : Character
+{
+    public override void defaultAnimation()
+    {
+        animator.Play("Mongnyang_Default_Default");
+    }
+
+    public override void clearAnimation()
+    {
+        animator.Play("Mongnyang_Default_Clear");
+    }
+
+    public override void failAnimation()
+    {
+        animator.Play("Mongnyang_Default_Fail");
+    }
+
+    public override void provokeAnimation()
+    {
+        animator.Play("Mongnyang_Default_Provoke");
+    }
+
+    public override void appearAnimation()
+    {
+        animator.Play("Appear");
+    }
+
+    public void AppearEnd()
+    {
+        MainScene mgr = GameObject.Find("MainScene").GetComponent<MainScene>();
+        mgr.CharacterAppearEnd();
+        defaultAnimation();
+    }
+}

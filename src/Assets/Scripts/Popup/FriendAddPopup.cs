@@ -249,9 +249,9 @@ public class FriendAddPopup : DefaultPopup, NetListener {
 				string id = resultdata.GetString ("userId");
 				string cScore = resultdata.GetString ("chrScore");
 				
-				FriendData<Template> data = new FriendData<Template> ();
-				data.SetFriendData (key, id, cScore, (double)0, string.Empty, string.Empty);
-				dataList [i] = data;
+				FriendData<Template> friend = new FriendData<Template> ();
+				friend.SetFriendData (key, id, cScore, (double)0, string.Empty, string.Empty);
+				dataList [i] = friend;
 				
 			}
 			compRecommendList = true;

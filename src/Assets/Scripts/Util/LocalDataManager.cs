@@ -209,8 +209,8 @@ public class LocalDataManager : Context {
 		}
 	}
 
-	public static void FirstAttend() {
-		PlayerPrefsX.SetBool ("LD_EVENT_FIRST", true);
+	public static void FirstAttend(string KEY) {
+		PlayerPrefsX.SetBool (LD_EVENT + KEY + "FIRST", true);
 	}
 
 	public static void SetLastVersion(string version) {

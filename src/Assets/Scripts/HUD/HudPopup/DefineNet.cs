@@ -1,0 +1,3 @@
+public class DefineNet {
+	public const int ITEM_PURCHASE = PROTOCOL.REQ_ITEMPURCHASE;
+}

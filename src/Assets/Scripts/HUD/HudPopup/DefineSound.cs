@@ -1,0 +1,3 @@
+public class DefineSound {
+	public const string UI_BUTTON_BASIC = "UI_Click01";
+}

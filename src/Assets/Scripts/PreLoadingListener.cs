@@ -1,0 +1,4 @@
+public interface PreLoadingListener {
+	void PreLoadingStart();
+	void PreLoadingEnd();
+}

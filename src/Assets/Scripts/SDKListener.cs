@@ -1,0 +1,3 @@
+public interface SDKListener {
+	void ResSDK(int type, string res);
+}

@@ -1,0 +1,7 @@
+namespace TORLATIA.Util
+{
+    public interface IDestroyer
+    {
+        void Destroy();
+    }
+}

@@ -1,0 +1,106 @@
+extern alias server;
+using System;
+using System.IO;
+using System.Text;
+using System.Threading;
+using TORLATIA.Net.CSGFNet;
+using TORLATIA.Net.JsonBase;
+using Xunit;
+using Server = server::GameServer.Server;
+
+public class NetTests {
+	[Fact]
+	public void JsonParsesPrintsBackAndReadsLeniently() {
+		string text = "{\"a\":\"12\",\"b\":7,\"c\":[1,\"2.5\",{\"d\":true}],\"e\":null,\"f\":\"乐宝\"}";
+		JsonObject o = (JsonObject)Json.Parse(text);
+		Assert.Equal(text, o.ToJsonString());
+		Assert.Equal(12, o.GetInt("a"));
+		Assert.Equal("7", o.GetString("b"));
+		Assert.Null(o.GetString("missing"));
+		Assert.Null(o.Get("missing"));
+		Assert.Null(o.GetString("e"));
+		JsonArray c = (JsonArray)o.Get("c");
+		Assert.Equal("1", c.GetString(0));
+		Assert.Equal(2.5f, c.GetFloat(1));
+		Assert.True(((JsonObject)c.Get(2)).GetBoolean("d"));
+		Assert.Throws<JsonException>(() => JsonParser.Parse("{\"a\":"));
+	}
+
+	[Theory]
+	[InlineData(false, false, false)]
+	[InlineData(true, false, false)]
+	[InlineData(false, true, false)]
+	[InlineData(true, true, true)]
+	public void PacketHeaderAndBodyRoundTrip(bool isEnc, bool isZip, bool isEncZip) {
+		JsonObject body = new JsonObject();
+		body.Put("funcId", "Inform");
+		byte[] raw = new GFPacket('S', 0x1234abcdL, 5, body, isEnc, false, isZip, isEncZip).Serialize();
+		Assert.StartsWith("S000000001234abcd000000000000000500", Encoding.ASCII.GetString(raw));
+		Assert.Equal(isEnc || isZip, !Encoding.ASCII.GetString(raw).Contains("Inform"));
+		GFPacket p = GFPacket.Receive(new MemoryStream(raw), 1000, null, isEnc, false, isZip, isEncZip);
+		Assert.Equal('S', p.GetPkind());
+		Assert.Equal(0x1234abcdL, p.GetPser());
+		Assert.Equal(5, p.GetRser());
+		Assert.Equal("{\"funcId\":\"Inform\"}", p.GetJsn().ToJsonString());
+	}
+
+	class Events : IGFNetEventHandler {
+		public Json last;
+		public ManualResetEventSlim got = new ManualResetEventSlim();
+		public void EventReceived(Json data) { last = data; got.Set(); }
+		public Json RequestReceived(Json data) { return null; }
+		public void ExceptionOccurred(Exception e) { }
+		public void ConnectionClosed() { }
+	}
+
+	static JsonObject Call(GFNet net, string funcId) {
+		JsonObject prms = new JsonObject();
+		prms.Put("appId", "6000");
+		JsonObject req = new JsonObject();
+		req.Put("svcId", "SNG");
+		req.Put("funcId", funcId);
+		req.Put("params", prms);
+		JsonArray reqs = new JsonArray();
+		reqs.Add(req);
+		JsonObject body = new JsonObject();
+		body.Put("requests", reqs);
+		JsonObject res = null;
+		ManualResetEventSlim done = new ManualResetEventSlim();
+		net.Request(body, r => { res = (JsonObject)r; done.Set(); });
+		Assert.True(done.Wait(10000));
+		return res;
+	}
+
+	[Fact]
+	public void ClsClientConnectsRequestsAndGetsEvents() {
+		Server srv = new Server(0, 0);
+		srv.Start();
+		try {
+			Events events = new Events();
+			GFNet net = GFNet.Create("127.0.0.1", srv.SocketPort, GFNetType.CLS, events, 10000, true, true, true);
+			JsonObject info = new JsonObject();
+			info.Put("priId", "ALI_tester");
+			JsonObject conn = null;
+			net.Connect(info, r => conn = (JsonObject)r);
+			Assert.True(net.IsRunning());
+			Assert.Equal("1001", ((JsonObject)((JsonArray)conn.Get("users")).Get(0)).GetString("userKey"));
+			JsonObject env = (JsonObject)conn.Get("envVars");
+			Assert.Equal("http://127.0.0.1:" + srv.HttpPort + "/res/", env.GetString("webHost") + "/" + env.GetString("webBase"));
+
+			JsonObject ok = Call(net, "CheckMaintenance");
+			Assert.True(ok.GetBoolean("success"));
+			Assert.Equal(14, ok.GetString("dateTime").Length);
+			JsonObject entry = (JsonObject)((JsonArray)ok.Get("results")).Get(0);
+			Assert.NotNull(((JsonObject)entry.Get("results")).Get("result"));
+
+			srv.Push("close force");
+			JsonObject bad = Call(net, "NoSuchFunc");
+			Assert.False(bad.GetBoolean("success"));
+			Assert.False(((JsonObject)((JsonArray)bad.Get("results")).Get(0)).GetBoolean("success"));
+			Assert.True(events.got.Wait(10000));
+			Assert.Equal("{\"funcId\":\"Close\",\"params\":{\"reason\":\"force\"}}", events.last.ToJsonString());
+		} finally {
+			srv.Stop();
+		}
+	}
+}

@@ -29,10 +29,10 @@ static class Program
 		for (long frame = 1; !Player.HasQuit; frame++)
 		{
 			string line;
-			while (lines.TryTake(out line)) Command(line.Trim());
+			while (lines.TryTake(out line)) lock (Player.Sync) Command(line.Trim());
 			if (Player.HasQuit) break;
 			Player.Step();
-			ShowChanges();
+			lock (Player.Sync) ShowChanges();
 			long wait = frame * 1000 / 30 - clock.ElapsedMilliseconds;
 			if (wait > 0) Thread.Sleep((int)wait);
 		}

@@ -70,10 +70,13 @@ namespace UnityEngine
 				Debug.Log("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
 				return null;
 			}
-			Coroutine c = new Coroutine(this, routine);
-			Player.coroutines.Add(c);
-			c.Advance();
-			return c;
+			lock (Player.Sync)
+			{
+				Coroutine c = new Coroutine(this, routine);
+				Player.coroutines.Add(c);
+				c.Advance();
+				return c;
+			}
 		}
 
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }

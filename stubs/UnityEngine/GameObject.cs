@@ -23,7 +23,7 @@ namespace UnityEngine
 			Attach(tr);
 			if (like != null) tr.CopyFrom(like);
 			if (parent != null) { tr.parentT = parent; parent.children.Add(tr); this.asset = parent.gameObject.asset; }
-			if (!this.asset) Player.objects.Add(this);
+			if (!this.asset) lock (Player.Sync) Player.objects.Add(this);
 		}
 
 		public Transform transform { get { return tr; } }
@@ -33,6 +33,11 @@ namespace UnityEngine
 		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 
 		public void SetActive(bool value)
+		{
+			lock (Player.Sync) SetActiveNow(value);
+		}
+
+		void SetActiveNow(bool value)
 		{
 			if (selfActive == value) return;
 			bool was = activeInHierarchy;
@@ -57,6 +62,11 @@ namespace UnityEngine
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type)
+		{
+			lock (Player.Sync) return AddComponentNow(type);
+		}
+
+		Component AddComponentNow(Type type)
 		{
 			Component c = (Component)Activator.CreateInstance(type, true);
 			Attach(c);

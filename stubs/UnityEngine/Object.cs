@@ -26,7 +26,7 @@ namespace UnityEngine
 		public override int GetHashCode() { return base.GetHashCode(); }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
-		public static void Destroy(Object obj) { if (!Gone(obj)) Player.destroyQueue.Add(obj); }
+		public static void Destroy(Object obj) { lock (Player.Sync) if (!Gone(obj)) Player.destroyQueue.Add(obj); }
 
 		public static void DontDestroyOnLoad(Object obj)
 		{
@@ -52,6 +52,11 @@ namespace UnityEngine
 
 		// Clones the whole tree; fields that point into the tree point into the clone.
 		static Object Clone(Object original, Vector3? position, Quaternion? rotation)
+		{
+			lock (Player.Sync) return CloneNow(original, position, rotation);
+		}
+
+		static Object CloneNow(Object original, Vector3? position, Quaternion? rotation)
 		{
 			GameObject src = original as GameObject ?? (original as Component)?.gameObject;
 			if (src == null) return (Object)original.MemberwiseClone();

@@ -10,6 +10,8 @@ namespace UnityEngine
 {
 	public static class Player
 	{
+		// Held for a frame and by the calls that change the scene, so that game code run by network threads waits for the frame to end.
+		public static readonly object Sync = new object();
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<Object> destroyQueue = new List<Object>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
@@ -31,20 +33,20 @@ namespace UnityEngine
 		public static T[] Live<T>() where T : Component { return Active().SelectMany(o => o.components).OfType<T>().ToArray(); }
 		static GameObject[] Active() { return objects.Where(o => !o.dead && o.activeInHierarchy).ToArray(); }
 
-		public static void LoadScene(int index) { Load(index); }
+		public static void LoadScene(int index) { lock (Sync) Load(index); }
 
 		internal static AsyncOperation RequestLoad(string name, int index)
 		{
 			if (name == null && scenes.ContainsKey(index)) name = scenes[index][0];
 			if (name != null) index = scenes.Where(s => s.Value[0] == name).Select(s => s.Key).DefaultIfEmpty(-1).First();
 			RequestedScene = name ?? index.ToString();
-			if (index < 0 || Blank.FindType(scenes[index][1]) == null)
+			if (!scenes.ContainsKey(index) || Blank.FindType(scenes[index][1]) == null)
 			{
 				Console.WriteLine("Scene '" + RequestedScene + "' is not in the build yet");
 				return null;
 			}
 			var op = new AsyncOperation { scene = index };
-			loads.Add(op);
+			lock (Sync) loads.Add(op);
 			return op;
 		}
 
@@ -65,6 +67,11 @@ namespace UnityEngine
 		}
 
 		public static void Step()
+		{
+			lock (Sync) Frame();
+		}
+
+		static void Frame()
 		{
 			frame++;
 			Time.now += Time.deltaTime;

@@ -44,6 +44,11 @@ namespace UnityEngine
 		// Keeps the world position, as Unity's SetParent(parent) does.
 		public void SetParent(Transform p)
 		{
+			lock (Player.Sync) SetParentNow(p);
+		}
+
+		void SetParentNow(Transform p)
+		{
 			Vector3 pos = position;
 			Quaternion rot = rotation;
 			Vector3 scale = lossyScale;

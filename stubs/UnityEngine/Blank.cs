@@ -20,7 +20,7 @@ namespace UnityEngine
 
 		internal static void Reset() { assets.Clear(); created.Clear(); }
 
-		// The data file: "prefabs" {name: [classes]}, "fields" {"Class.field": count or [classes]}, "clips" {state: [[method, delay, arg?]]}.
+		// The data file: "prefabs" {name: [classes]}, "fields" {"Class.field": count or [classes]}, "clips" {state: [[method, delay, arg?]]}, "children" {name: {path: [classes]}}.
 		internal static JsonElement Data(string section)
 		{
 			if (data.ValueKind == JsonValueKind.Undefined)
@@ -74,7 +74,7 @@ namespace UnityEngine
 			if (assets.TryGetValue(key, out o) && o) return o;
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
-				var go = new GameObject(name, null, null, true);
+				var go = Children(new GameObject(name, null, null, true));
 				JsonElement classes;
 				if (Entry("prefabs", name, out classes))
 					foreach (JsonElement c in classes.EnumerateArray()) Add(go, FindType(c.GetString()));
@@ -130,12 +130,14 @@ namespace UnityEngine
 				int n = named ? entry.GetArrayLength() : entry.ValueKind == JsonValueKind.Number ? entry.GetInt32() : 0;
 				Array a = Array.CreateInstance(et, n);
 				for (int i = 0; i < n; i++)
-					a.SetValue(named ? AssetOf(et, entry[i].GetString()) : Value(owner, et, name + i, default(JsonElement)), i);
+					// each entry is an object of its own, not the live instance
+					a.SetValue(named ? Named(owner, et, entry[i].GetString()) : typeof(MonoBehaviour).IsAssignableFrom(et) && !et.IsAbstract
+						? Child(owner, name + i).gameObject.AddComponent(et) : Value(owner, et, name + i, default(JsonElement)), i);
 				return a;
 			}
 			if (typeof(IList).IsAssignableFrom(type) && type.IsGenericType) return Activator.CreateInstance(type);
 			if (!typeof(Object).IsAssignableFrom(type)) return null;
-			if (entry.ValueKind == JsonValueKind.String) return AssetOf(type, entry.GetString());
+			if (entry.ValueKind == JsonValueKind.String) return Named(owner, type, entry.GetString());
 			if (type == typeof(GameObject)) return Child(owner, name).gameObject;
 			if (typeof(Transform).IsAssignableFrom(type)) return Child(owner, name);
 			// an animator's clip events go to the scripts beside it
@@ -146,13 +148,30 @@ namespace UnityEngine
 				{
 					foreach (Component f in filling) if (type.IsInstanceOfType(f)) return f;
 					Object live = Object.FindObjectOfType(type);
-					if (live != null) return live;
+					if (live != null && !Holds(owner, live)) return live;
 				}
 				return type.IsAbstract ? null : Child(owner, name).gameObject.AddComponent(type);
 			}
 			Object o = (Object)Activator.CreateInstance(type, true);
 			o.name = name;
 			return o;
+		}
+
+		// Two fields of one script (say a coin and an emerald counter) are two objects in its scene.
+		static bool Holds(Component owner, Object o)
+		{
+			for (Type t = owner.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (f.GetValue(owner) == (object)o) return true;
+			return false;
+		}
+
+		// A name in the data file is the owner's child of that name when it has one (see "children"), else the asset of that name.
+		static Object Named(Component owner, Type type, string name)
+		{
+			foreach (Transform c in owner.transform.children)
+				if (c.name == name) return type == typeof(GameObject) ? (Object)c.gameObject : c.gameObject.Find(type);
+			return AssetOf(type, name);
 		}
 
 		static Object AssetOf(Type type, string name)
@@ -162,7 +181,20 @@ namespace UnityEngine
 			return type == typeof(GameObject) ? go : go.Find(type);
 		}
 
-		static Transform Child(Component owner, string name) { return new GameObject(name, null, owner.transform).transform; }
+		static Transform Child(Component owner, string name) { return Children(new GameObject(name, null, owner.transform)).transform; }
+
+		// The children a blank of that name has in its scene or prefab, with their classes: data file "children" {name: {path: [classes]}}.
+		internal static GameObject Children(GameObject go)
+		{
+			JsonElement paths;
+			if (Entry("children", go.name, out paths))
+				foreach (JsonProperty p in paths.EnumerateObject())
+				{
+					GameObject child = go.transform.Find(p.Name).gameObject;
+					foreach (JsonElement c in p.Value.EnumerateArray()) Add(child, FindType(c.GetString()));
+				}
+			return go;
+		}
 	}
 
 	public sealed class HideInInspector : Attribute { }

@@ -77,7 +77,7 @@ namespace UnityEngine
 			{
 				Transform next = null;
 				foreach (Transform c in t.children) if (c.name == part) { next = c; break; }
-				if (next == null) next = new GameObject(part, null, t).transform;
+				if (next == null) next = Blank.Children(new GameObject(part, null, t)).transform;
 				t = next;
 			}
 			return t;

@@ -89,10 +89,10 @@ public class NetManager : Singleton<NetManager>, IGFNetEventHandler
 			string server;
 			bool priIDisDevice = false;
 			svcaID = "601";
-			server = "game.example";
+			server = Environment.GetEnvironmentVariable("PANDA_SERVER") ?? "game.example";
 			priID = "ALI_" + user.GetLeUserId() ;
 			priIDisDevice = true;
-			csock = GFNet.Create(server, 9651, GFNetType.CLS, this, 40000, priIDisDevice, true, true);
+			csock = GFNet.Create(server, int.Parse(Environment.GetEnvironmentVariable("PANDA_SOCKET_PORT") ?? "9651"), GFNetType.CLS, this, 40000, priIDisDevice, true, true);
 
 			print("server : " + server);
 			JsonObject connInfo = new JsonObject();

@@ -214,6 +214,9 @@ public class TitleScene : DefaultScene, NetListener, SDKListener
 		
 		yield return null;
 
+		loadingState = TitleScene.LOADING_FRIEND_LIST;
+		yield return StartCoroutine("LoadingFriendList");
+
 		isLoading = true;
 		SetProgressText("转到主屏幕。");
 		StartCoroutine(this.ChangeScene(TitleScene.SCENE_MAIN));

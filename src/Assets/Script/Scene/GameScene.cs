@@ -1170,7 +1170,7 @@ public class GameScene : DefaultScene, WaitListener, PreLoadingListener, PopupLi
 		curScore = (int)realScore;
 		scoreMgr.SetScore(curScore);
 		
-		if(curPointGoalCnt < pointGoal.Length && curScore > pointGoal[curPointGoalCnt])
+		while(curPointGoalCnt < pointGoal.Length && curScore > pointGoal[curPointGoalCnt])
 		{
 			soundMgr.PlayEffectSound("SE_GetStar01");
 			curPointGoalCnt++;

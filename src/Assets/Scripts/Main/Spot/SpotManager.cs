@@ -818,7 +818,8 @@ public class SpotManager : Context
 	
 	public void CheckBreakBlock(int type)
 	{
-		gameMgr.CheckMission(type + 2);
+		if(type < 8)
+			gameMgr.CheckMission(type + 2);
 	}
 	
 	public void CheckBreakSpecial(int type)
@@ -1080,7 +1081,7 @@ public class SpotManager : Context
 				{
 					spots[spotIdx + sideIdx].breakType = 0;
 					sideIdx++;
-					if(spotIdx + sideIdx >= spots.Length) break;
+					if((spotIdx + sideIdx) % 8 == 0) break;
 				}
 			}
 		}
@@ -1113,10 +1114,10 @@ public class SpotManager : Context
 							spots[locIdx - j].isPoint = false;
 							j ++;
 							count ++;
-							if(locIdx - j < 0) break;
+							if((locIdx - j + 1) % 8 == 0) break;
 						}
 						j = 1;
-						if(locIdx + j < spots.Length)
+						if((locIdx + j) % 8 != 0)
 						{
 							while(spots[locIdx + j].breakType == 0 && count < 3)
 							{
@@ -1124,7 +1125,7 @@ public class SpotManager : Context
 								spots[locIdx + j].isPoint = false;
 								j ++;
 								count ++;
-								if(locIdx + j >= spots.Length) break;
+								if((locIdx + j) % 8 == 0) break;
 							}
 						}
 						spots[spotIdx].breakType = 6;
@@ -1383,7 +1384,7 @@ public class SpotManager : Context
 		bool isDowned = false;
 		for(int i = spotArr.Length - 1; i >= 0; i--)
 		{
-			if(spotArr[i] == 0)
+			if(spotArr[i] == 0 && (makerArr[i] > 0 || i > 7))
 			{
 				int loc = TransferIdxToLoc(i, 8);
 				if(makerArr[i] > 0)

@@ -22,7 +22,7 @@ namespace TORLATIA.Lang
 		private GameObject Create()
 		{
 			GameObject obj = Object.Instantiate(original) as GameObject;
-			obj.name = name + "_" + objs.Count;
+			obj.name = name;
 			obj.SetActive(false);
 			objs.Add(obj);
 			return obj;

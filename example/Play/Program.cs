@@ -52,19 +52,29 @@ static class Program
 			case "screen":
 				foreach (Text t in Player.Live<Text>()) if (t.text != "") Console.WriteLine(Path(t) + ": " + t.text);
 				break;
+			case "type":
+				Text field = Player.Live<Text>().FirstOrDefault(t => t.name == w[1]);
+				if (field == null) Console.WriteLine("no active text " + w[1]); else field.text = string.Join(" ", w.Skip(2));
+				break;
+			case "key": Input.SimulateKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); break;
+			case "focus": Player.Focus(bool.Parse(w[1])); break;
 			case "quit": Application.Quit(); break;
-			default: Console.WriteLine("commands: call <Class>.<Method> [args] | drag <object> <dx> <dy> | click <object> | screen | quit"); break;
+			default: Console.WriteLine("commands: call [<object>:]<Class>.<Method> [args] | drag <object> <dx> <dy> | click <object> | type <text object> <text> | key <KeyCode> | focus <true|false> | screen | quit"); break;
 			}
 		}
 		catch (Exception e) { Console.WriteLine(e.InnerException?.Message ?? e.Message); }
 	}
 
-	// A public method of the live component of that class, as a button wired in a scene would call it.
+	// A public method of the live component of that class, as a button wired in a scene would call it;
+	// "<object>:<Class>.<Method>" picks the one on or under the live object of that name (one of many list rows).
 	static void Call(string target, string[] args)
 	{
+		string on = target.Contains(':') ? "/" + target.Split(':')[0] + "/" : null;
+		target = target.Substring(target.IndexOf(':') + 1);
 		int dot = target.LastIndexOf('.');
 		Type type = typeof(Context).Assembly.GetType(target.Substring(0, dot));
-		UnityEngine.Object live = type == null ? null : UnityEngine.Object.FindObjectOfType(type);
+		UnityEngine.Object live = type == null ? null : on == null ? UnityEngine.Object.FindObjectOfType(type)
+			: Player.Live<Component>().FirstOrDefault(c => type.IsInstanceOfType(c) && ("/" + Path(c) + "/").Contains(on));
 		if (live == null) { Console.WriteLine("no live " + target.Substring(0, dot)); return; }
 		MethodInfo m = type.GetMethods(BindingFlags.Public | BindingFlags.Instance).First(x => x.Name == target.Substring(dot + 1) && x.GetParameters().Length == args.Length);
 		object[] values = m.GetParameters().Select((p, i) => p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, args[i]) : Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
@@ -74,19 +84,19 @@ static class Program
 
 	static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
-	// Nothing is drawn: the texts and pictures that appear, change or go are printed instead.
+	// Nothing is drawn: the texts and pictures that appear, change, move or go are printed instead.
 	static void ShowChanges()
 	{
 		var now = new Dictionary<Component, string>(ReferenceEqualityComparer.Instance);
 		foreach (Text t in Player.Live<Text>())
-			if (t.text != "") now[t] = "\"" + t.text + "\"";
+			if (t.text != "") now[t] = Path(t) + ": \"" + t.text + "\"";
 		foreach (Image i in Player.Live<Image>())
 			if (i.sprite != null || i.color.a < 1 || i.color.r + i.color.g + i.color.b < 3)
-				now[i] = (i.sprite != null ? "picture " + i.sprite.name : "colour") + string.Format(CultureInfo.InvariantCulture, " alpha {0:0.0}", i.color.a);
+				now[i] = Path(i) + ": " + (i.sprite != null ? "picture " + i.sprite.name : "colour") + string.Format(CultureInfo.InvariantCulture, " alpha {0:0.0}", i.color.a);
 		foreach (KeyValuePair<Component, string> e in now)
 		{
 			string was;
-			if (!shown.TryGetValue(e.Key, out was) || was != e.Value) Console.WriteLine(Path(e.Key) + ": " + e.Value);
+			if (!shown.TryGetValue(e.Key, out was) || was != e.Value) Console.WriteLine(e.Value);
 		}
 		foreach (Component c in shown.Keys.Where(c => !now.ContainsKey(c))) Console.WriteLine(Path(c) + ": (hidden)");
 		shown.Clear();

@@ -5,9 +5,9 @@ using TORLATIA.Net.JsonBase;
 
 namespace GameServer {
 	public partial class Server {
-		// the first login of a day stamps the month's attendance (up to 28 days), grants that day's ATTENDANCE_EVENT gift "<CODE>_<n>" and flags it with type 201.
+		// the first login of a day stamps the month's attendance (up to 28 days), grants that day's ATTENDANCE_EVENT gift "<CODE>_<n>" and flags it with type 201;
+		// dateLastConn is this login's time, the client's "today".
 		private Json LoginUpdt(User u, JsonObject p) {
-			DateTime last = u.LastConn == default(DateTime) ? Now : u.LastConn;
 			u.LastConn = Now;
 			JsonArray events = new JsonArray();
 			if (u.AttendDate != Now.Date) {
@@ -22,7 +22,7 @@ namespace GameServer {
 				}
 			}
 			Results.Put("eventResult", events);
-			return Obj("userId", u.UserId, "manner", 0, "dateLastConn", Date(last));
+			return Obj("userId", u.UserId, "manner", 0, "dateLastConn", Date(u.LastConn));
 		}
 
 		private Json AppIdConnLogInsrt(User u, JsonObject p) {

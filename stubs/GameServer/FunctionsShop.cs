@@ -4,9 +4,9 @@ using TORLATIA.Net.JsonBase;
 
 namespace GameServer {
 	public partial class Server {
-		private static readonly string[] Basics = { "COIN", "EMERALD", "HEART" };
+		private static readonly string[] Basics = { "COIN", "EMERALD", "HEART", "ROLLKEY" };
 
-		// BASIC coins, emeralds and hearts (dateEnd: next heart), HEART_INFINITE, every Shop_Item of the setting file as ITEM, anything else as ETC.
+		// BASIC coins, emeralds, hearts (dateEnd: next heart) and roulette keys, HEART_INFINITE, every Shop_Item of the setting file as ITEM, anything else as ETC.
 		private Json ItemMyListSelt(User u, JsonObject p) {
 			Refill(u);
 			JsonArray a = new JsonArray();
@@ -114,14 +114,15 @@ namespace GameServer {
 			return Obj("recKey", key, "mon", Now.ToString("yyyyMM"));
 		}
 
-		// a begun payment ends once: paid (state "2") credits the product's emeralds and bonuses and mails its package goods; unpaid grants nothing.
+		// a begun payment ends once: paid (state "2" with the SDK's order "ORDER_<recKey>" for it) credits the product's emeralds and bonuses
+		// and mails its package goods; anything else grants nothing.
 		private Json ReceiptVerify(User u, JsonObject p) {
 			string prod;
 			if (!u.Payments.TryGetValue(p.GetString("recKey") ?? "", out prod)) {
 				return null;
 			}
 			u.Payments.Remove(p.GetString("recKey"));
-			if (p.GetString("state") == "2") {
+			if (p.GetString("state") == "2" && p.GetString("orderId") == "ORDER_" + p.GetString("recKey")) {
 				Give(u, "EMERALD", Product(prod).GetInt("amount"));
 				JsonArray bonus = (JsonArray)data.Get("cashProdRewards");
 				for (int i = 0; i < bonus.Size(); i++) {

@@ -140,12 +140,9 @@ namespace GameServer {
 			return Ok();
 		}
 
-		// the client searches "LE_<typed>" while priIds are "ALI_<id>" (shown whole as the own ID): the typed part matches a whole priId or its <id>.
 		private Json SearchUserByPriId(User u, JsonObject p) {
-			string id = p.GetString("priId") ?? "";
-			string typed = id.Substring(id.IndexOf('_') + 1);
 			foreach (User f in Users.Values) {
-				if (f.PriId == typed || f.PriId.Substring(f.PriId.IndexOf('_') + 1) == typed) {
+				if (f.PriId == p.GetString("priId")) {
 					return Obj("user", f.PriId, "userKey", f.UserKey, "name", f.UserId);
 				}
 			}

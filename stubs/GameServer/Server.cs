@@ -21,6 +21,7 @@ namespace GameServer {
 		public readonly Dictionary<int, User> Users = new Dictionary<int, User>();
 		public readonly Dictionary<string, User> UsersByPriId = new Dictionary<string, User>();
 		public readonly Dictionary<long, User> Sessions = new Dictionary<long, User>();
+		public readonly List<string> WebLogs = new List<string>();
 		public TimeSpan ClockOffset;
 		public string WebBase = "res/";
 		public readonly string DataDir;
@@ -116,6 +117,11 @@ namespace GameServer {
 			lock (this) {
 				Sessions.TryGetValue(p.GetPser(), out user);
 			}
+			// a session this server does not know (it ended, or the server restarted) is closed: the client's socket is then dead
+			if (user == null && p.GetPser() != 0 && (p.GetPkind() == GFPacket.GFN_PKT_REQUEST || p.GetPkind() == GFPacket.GFN_PKT_CHECK)) {
+				Send(s, GFPacket.GFN_PKT_CLOSE, p.GetPser(), p, null);
+				return;
+			}
 			switch (p.GetPkind()) {
 			case GFPacket.GFN_PKT_CONN:
 				JsonObject conn = Connect(body.GetString("priId"), out user);
@@ -195,6 +201,7 @@ namespace GameServer {
 			JsonArray results = new JsonArray();
 			bool all = true;
 			lock (this) {
+				Dictionary<string, int> goods = user == null ? null : new Dictionary<string, int>(user.Goods);
 				for (int i = 0; i < reqs.Size(); i++) {
 					JsonObject req = (JsonObject)reqs.Get(i);
 					JsonObject prms = (JsonObject)req.Get("params") ?? new JsonObject();
@@ -225,6 +232,9 @@ namespace GameServer {
 					entry.Put("results", Results);
 					results.Add(entry);
 					all &= r != null;
+				}
+				if (!all && goods != null) {
+					user.Goods = goods;	// a failed batch leaves the goods as they were
 				}
 			}
 			JsonObject res = new JsonObject();
@@ -265,6 +275,9 @@ namespace GameServer {
 			string prefix = "/" + WebBase + "china/";
 			if (rl[0] == "POST" && path == "/webportal-api/bigdata/insertLog") {
 				Console.WriteLine("weblog: " + Encoding.UTF8.GetString(body));
+				lock (WebLogs) {
+					WebLogs.Add(Encoding.UTF8.GetString(body));
+				}
 				res = new byte[0];
 			} else if (rl[0] == "GET" && path.StartsWith(prefix) && path.IndexOf('/', prefix.Length) > 0) {
 				string file = Path.Combine(DataDir, "AssetBundles", path.Substring(path.IndexOf('/', prefix.Length) + 1));

@@ -22,4 +22,15 @@ public class QRCodeDecodeController : MonoBehaviour
 		Result result = new QRCodeReader().decode(new BinaryBitmap(new HybridBinarizer(new RGBLuminanceSource(gray, w, h, RGBLuminanceSource.BitmapFormat.Gray8))));
 		if (result != null && onQRScanFinished != null) onQRScanFinished(result.Text);
 	}
+
+	// The example's camera: a plain PBM file ("P1", width, height, then 1 for each black pixel, rows from the top).
+	public void ScanFile(string path)
+	{
+		string[] v = System.IO.File.ReadAllText(path).Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+		int w = int.Parse(v[1]), h = int.Parse(v[2]);
+		string bits = string.Join("", v, 3, v.Length - 3);
+		Texture2D image = new Texture2D(w, h);
+		for (int i = 0; i < w * h; i++) image.SetPixel(i % w, h - 1 - i / w, bits[i] == '1' ? new Color(0f, 0f, 0f) : Color.white);
+		Scan(image);
+	}
 }

@@ -111,9 +111,10 @@ namespace UnityEngine
 				for (Type t = c.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
 					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					{
-						if (!Serialized(f) || f.FieldType.IsValueType || f.IsDefined(typeof(HideInInspector)) || f.GetValue(c) != null) continue;
+						// a field listed in the data file is serialized content even when hidden or set in code
 						JsonElement entry;
-						Entry("fields", t.Name + "." + f.Name, out entry);
+						bool listed = Entry("fields", t.Name + "." + f.Name, out entry);
+						if (!Serialized(f) || f.FieldType.IsValueType || !listed && (f.IsDefined(typeof(HideInInspector)) || f.GetValue(c) != null)) continue;
 						f.SetValue(c, Value(c, f.FieldType, f.Name, entry));
 					}
 			}

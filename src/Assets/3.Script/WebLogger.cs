@@ -5,7 +5,7 @@ using UnityEngine.Networking;
 using TORLATIA.Net.JsonBase;
 
 public class WebLogger : Singleton<WebLogger> {
-    static readonly string url = System.Environment.GetEnvironmentVariable("PANDA_WEBLOG") ?? @"http://webportal.example/webportal-api/bigdata/insertLog";
+    readonly string url = System.Environment.GetEnvironmentVariable("PANDA_WEBLOG") ?? @"http://webportal.example/webportal-api/bigdata/insertLog";
 
     string appId;
     string priId;

@@ -183,7 +183,7 @@ public class MailPopup : DefaultPopup, NetListener {
 	}
 
 	public void ResetList() {
-		SetMailList ();
+		GetMailList ();
 	}
 
 	public void OnBtnReceive( MailData<Template> d) {

@@ -42,16 +42,28 @@ namespace UnityEngine.UI
 		public Texture2D texture;
 	}
 
-	public class Button : MonoBehaviour
+	public class Button : MonoBehaviour, UnityEngine.EventSystems.IPointerClickHandler
 	{
 		// Runtime listeners belong to this button alone: a clone starts with none.
 		[NonSerialized] UnityEvent click;
 		public UnityEvent onClick { get { return click ?? (click = new UnityEvent()); } }
+
+		// A click on the button's object runs its listeners.
+		public void OnPointerClick(UnityEngine.EventSystems.PointerEventData eventData) { onClick.Invoke(); }
 	}
 
-	public class ScrollRect : MonoBehaviour
+	public class ScrollRect : MonoBehaviour, UnityEngine.EventSystems.IBeginDragHandler, UnityEngine.EventSystems.IDragHandler
 	{
 		public float verticalNormalizedPosition;
+		float dragY;
+
+		// Dragging scrolls: a screen's height of drag moves the view by one (1 = top), the way the finger moves the content.
+		public void OnBeginDrag(UnityEngine.EventSystems.PointerEventData eventData) { dragY = eventData.position.y; }
+		public void OnDrag(UnityEngine.EventSystems.PointerEventData eventData)
+		{
+			verticalNormalizedPosition -= (eventData.position.y - dragY) / Screen.height;
+			dragY = eventData.position.y;
+		}
 	}
 
 	public class GridLayoutGroup : MonoBehaviour

@@ -23,6 +23,7 @@ public class TimeChecker : MonoBehaviour {
 	{
 		if (time < 0) { 
 			remainTime.text = "-";
+			isPlay = false;
 			gameObject.GetComponentInParent<MailPopup>().ResetList();
 		} else {
 			int min = (int)time/60;

@@ -131,8 +131,8 @@ public class CharRwd10Popup : DefaultPopup, NetListener
     {
         if (type == 14)
         {
-            personal.SetMyItem(((JsonObject)data).GetString("dateTime"), netMgr.getResult(data, 2));
-            personal.SetMyInven(netMgr.getResult(data, 3));
+            personal.SetMyItem(((JsonObject)data).GetString("dateTime"), netMgr.getResult(data, 12));
+            personal.SetMyInven(netMgr.getResult(data, 13));
 
             isDone = true;
         }

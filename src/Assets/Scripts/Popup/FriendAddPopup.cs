@@ -172,7 +172,7 @@ public class FriendAddPopup : DefaultPopup, NetListener {
 
 	void SetMyID(){
 		myUserID = netMgr.GetPriID ();
-		myUserID = myUserID.Substring (myUserID.IndexOf ("LE_") + 3);
+		myUserID = myUserID.Substring (myUserID.IndexOf ("ALI_") + 4);
 		myID.text = myUserID;
 	}
 
@@ -181,6 +181,7 @@ public class FriendAddPopup : DefaultPopup, NetListener {
 
 		for (int i = 0; i < recommendList.Length && i < dataList.Length; i++) {
 			FriendData<Template> data = dataList [i];
+			recommendList [i].SetActive (true);
 			Transform[] objs = recommendList [i].GetComponentsInChildren<Transform> ();
 			for (int j = 0; j < objs.Length; j++) {
 				if (objs [j].name == ASSET_BUNDLE_CHARACTER) {
@@ -366,7 +367,7 @@ public class FriendAddPopup : DefaultPopup, NetListener {
 	}
 
 	public void OnBtnSearchID(){
-		netMgr.Req_SearchID ("LE_" + searchID.text, this);
+		netMgr.Req_SearchID ("ALI_" + searchID.text, this);
 	}
 
 	public void OnBtnSendID(){

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine
@@ -33,7 +34,11 @@ namespace UnityEngine
 		public static T[] Live<T>() where T : Component { return Active().SelectMany(o => o.components).OfType<T>().ToArray(); }
 		static GameObject[] Active() { return objects.Where(o => !o.dead && o.activeInHierarchy).ToArray(); }
 
-		public static void LoadScene(int index) { lock (Sync) Load(index); }
+		public static void LoadScene(int index)
+		{
+			SynchronizationContext.SetSynchronizationContext(PlayerContext.Instance);
+			lock (Sync) Load(index);
+		}
 
 		internal static AsyncOperation RequestLoad(string name, int index)
 		{
@@ -68,6 +73,7 @@ namespace UnityEngine
 
 		public static void Step()
 		{
+			SynchronizationContext.SetSynchronizationContext(PlayerContext.Instance);
 			lock (Sync) Frame();
 		}
 
@@ -95,7 +101,12 @@ namespace UnityEngine
 
 		public static bool RunUntil(Func<bool> condition, int maxFrames)
 		{
-			for (int i = 0; i < maxFrames && !condition(); i++) Step();
+			for (int i = 0; i < maxFrames && !condition(); i++)
+			{
+				// as fast as frames run, but not past a reply still on its way (up to 10 s)
+				SpinWait.SpinUntil(() => !PlayerContext.Busy, 10000);
+				Step();
+			}
 			return condition();
 		}
 
@@ -156,6 +167,7 @@ namespace UnityEngine
 		// Destroys everything and starts the clock again (for tests).
 		public static void Reset()
 		{
+			SynchronizationContext.SetSynchronizationContext(PlayerContext.Instance);
 			foreach (GameObject go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
 			objects.Clear();
 			destroyQueue.Clear();

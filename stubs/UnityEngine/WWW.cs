@@ -16,7 +16,12 @@ namespace UnityEngine
 		Texture2D tex;
 
 		public WWW(string url) : this(Get(url)) { }
-		WWW(Task<byte[]> load) { this.load = load; }
+		WWW(Task<byte[]> load)
+		{
+			this.load = load;
+			PlayerContext.Instance.OperationStarted();
+			load.ContinueWith(t => PlayerContext.Instance.OperationCompleted());
+		}
 
 		static async Task<byte[]> Get(string url)
 		{

@@ -91,7 +91,7 @@ namespace Game.Tests
 					Assert.Equal("Stage_3", Assert.Single(Player.Live<StageMyCharacter>()).transform.parent.parent.name);
 					StageFriendCharacter friend = Assert.Single(Player.Live<StageFriendCharacter>());
 					Assert.Equal("Stage_1", friend.transform.parent.parent.name);
-					Assert.Equal("panpan", friend.FriendName.text);
+					Assert.Equal(("panpan", "CharacterGallery_GOMSIK_DEFAULT"), (friend.FriendName.text, friend.FriendImage.GetComponent<Image>().sprite.name));
 				}
 			}
 			finally { server.Stop(); }
@@ -277,7 +277,7 @@ namespace Game.Tests
 				{
 					APaymentHelperDemo.testPaid = paid;
 					lock (Player.Sync) { shop.OnBtnEmerald("1"); shop.OnStepBtnPurchase(); }
-					Assert.True(Run(() => !UserPreference.Instance.IsPurchasePhase()));
+					Assert.True(Run(() => !UserPreference.Instance.IsPurchasePhase(), 100000));	// payments don't hold frames for their replies
 					lock (Player.Sync)
 					{
 						Assert.Equal(paid ? "您的购买完成。" : "购买失败。", shop.CompMent.text);
@@ -303,7 +303,7 @@ namespace Game.Tests
 				Opened<PackagePopup>();
 				PackagePopup pack = Live<PackagePopup>();
 				lock (Player.Sync) { pack.OnBtnPackageSpecial(); pack.OnStepBtnPurchase(); }
-				Assert.True(Run(() => pack.CompMent.text == "购买失败。"));
+				Assert.True(Run(() => pack.CompMent.text == "购买失败。", 100000));
 				Assert.Equal(600, u.Count("EMERALD"));
 				lock (Player.Sync) { pack.OnBtnPackageItem(1); pack.OnStepBtnPurchase(); }
 				Assert.True(Run(() => UserPreference.Instance.GetEmerald() == 100));

@@ -33,7 +33,8 @@ namespace UnityEngine.Networking
 		public AsyncOperation Send()
 		{
 			AsyncOperation op = new AsyncOperation();
-			Run().ContinueWith(t => { op.progress = 1f; op.isDone = true; });
+			PlayerContext.Instance.OperationStarted();
+			Run().ContinueWith(t => { op.progress = 1f; op.isDone = true; PlayerContext.Instance.OperationCompleted(); });
 			return op;
 		}
 

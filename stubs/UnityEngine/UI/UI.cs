@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.UI: Text, Image, RawImage, Button, ScrollRect and GridLayoutGroup as components holding plain values; nothing is drawn.
+// Stands in for UnityEngine.UI: Text, Image, RawImage, Button, ScrollRect and GridLayoutGroup as components holding plain values (a button runs its listeners on a click, a scroll view scrolls on a drag); nothing is drawn.
 using System;
 using UnityEngine.Events;
 

@@ -3,7 +3,8 @@ using System.Threading;
 namespace TORLATIA.Util
 {
     /**
-     * Java-style thread: Start() runs Run() on its own background thread.
+     * Java-style thread: Start() runs Run() on its own background thread. Where the starting thread has a
+     * synchronization context (a game's main loop), Run() is sent through it, as one operation of that context.
      */
     public abstract class ThreadWrapper
     {
@@ -13,7 +14,32 @@ namespace TORLATIA.Util
 
         public void Start()
         {
-            thread = new Thread(Run);
+            SynchronizationContext ctx = SynchronizationContext.Current;
+            if (ctx != null)
+            {
+                ctx.OperationStarted();
+            }
+            thread = new Thread(() =>
+            {
+                try
+                {
+                    if (ctx == null)
+                    {
+                        Run();
+                    }
+                    else
+                    {
+                        ctx.Send(s => Run(), null);
+                    }
+                }
+                finally
+                {
+                    if (ctx != null)
+                    {
+                        ctx.OperationCompleted();
+                    }
+                }
+            });
             thread.IsBackground = true;
             thread.Start();
         }

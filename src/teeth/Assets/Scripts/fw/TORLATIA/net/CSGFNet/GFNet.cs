@@ -26,7 +26,7 @@ namespace TORLATIA.Net.CSGFNet
         private Json connjsn;
         private bool useCheck;
         private long seq;
-        private ThreadWrapper checker;
+        private Checker checker;
         private Dictionary<long, ResponseReceived> pending = new Dictionary<long, ResponseReceived>();
 
         /**
@@ -233,18 +233,28 @@ namespace TORLATIA.Net.CSGFNet
 
         /**
          * sends the check packet while running; in CLS the server may answer it with an event.
+         * A plain thread: it runs as long as the connection, and its requests go through the connecting thread's context.
          */
-        private class Checker : ThreadWrapper
+        private class Checker
         {
             private GFNet net;
+            private SynchronizationContext ctx = SynchronizationContext.Current;
 
             public Checker(GFNet net)
             {
                 this.net = net;
             }
 
-            override public void Run()
+            public void Start()
             {
+                Thread thread = new Thread(Run);
+                thread.IsBackground = true;
+                thread.Start();
+            }
+
+            private void Run()
+            {
+                SynchronizationContext.SetSynchronizationContext(ctx);
                 while (net.brunning)
                 {
                     Thread.Sleep(net.GetCheckTime());

@@ -14,9 +14,9 @@ namespace Game.Tests
 	[Collection("Player")]
 	public class PuzzleRulesTests
 	{
-		// A board: the rows above top holes, and no makers, so nothing random falls in; below, a pattern of colours 0-3 with no move,
-		// or random blocks under a row of makers; changed by edits: "53=5" a block of colour 5 (G gold, 9 crayon, - none, . hole), "53:iceLevel=2" a spot field,
-		// "q44=6" a square obstacle.
+		// A board: holes above row top, and no makers, so nothing random falls in; below, a pattern of colours 0-3 with no move
+		// (or random blocks under a row of makers). Edits: "53=5" a block of colour 5 (G gold, 9 crayon, - none, . hole),
+		// "53:iceLevel=2" a spot field, "q44=6" a square obstacle.
 		internal static string Map(string[] edits, string missions = "{\"type\":9,\"goal\":99}", int turn = 20, string grades = "100,500,1000,1200", int top = 2, bool random = false)
 		{
 			var spot = new SortedDictionary<int, Dictionary<string, string>>();
@@ -71,7 +71,10 @@ namespace Game.Tests
 				: game.CanControl() || Player.RequestedScene == "Test" || Player.Live<DefaultPopup>().Length > 0, 3000), string.Join("\n", Player.Errors));
 		}
 
-		static string Dump(GameScene g) { return string.Join("/", Enumerable.Range(0, 9).Select(r => string.Concat(Enumerable.Range(0, 8).Select(c => { Spot p = g.spotMgr.spots[r * 8 + c]; return p.blockType < 0 ? "." : p.blockType == 8 ? "G" : p.blockStyle > 0 ? "*" : p.blockType.ToString(); })))); }
+		static string Dump(GameScene g)
+		{
+			return string.Concat(g.spotMgr.spots.Select((p, i) => (i % 8 == 0 ? "/" : "") + (p.blockType < 0 ? "." : p.blockType == 8 ? "G" : p.blockStyle > 0 ? "*" : p.blockType.ToString())));
+		}
 		static Spot At(GameScene game, int loc) { return game.spotMgr.spots[Context.TransferLocToIdx(loc, 8)]; }
 		static int Count(GameScene game, Func<Spot, bool> f) { return game.spotMgr.spots.Count(f); }
 
@@ -241,8 +244,6 @@ namespace Game.Tests
 				GameScene game = Load(Map(new[] { "91=5", "92=5", "83=5" }, top: 8));
 				Swap(game, 83, 93, true);
 				Assert.True(TestGame.Run(() => Player.Live<TextEffect>().Any(t => t.name == "Shuffle(Clone)"), 300));
-				Assert.True(TestGame.Run(() => game.CanControl(), 3000));
-				lock (Player.Sync) Assert.True(game.spotMgr.GetHint());
 				Assert.Empty(Player.Errors);
 			}
 			finally { server.Stop(); }

@@ -174,6 +174,7 @@ namespace UnityEngine
 			coroutines.Clear();
 			loads.Clear();
 			Blank.Reset();
+			Random.Restart();
 			frame = 0;
 			Time.now = Time.unscaledNow = 0;
 			Time.timeScale = 1f;

@@ -10,25 +10,13 @@ using Xunit;
 using Server = server::GameServer.Server;
 using User = server::GameServer.User;
 using StageRecord = server::GameServer.StageRecord;
+using static Game.Tests.TestGame;
 
 namespace Game.Tests
 {
 	[Collection("Player")]
 	public class LobbyShopTests
 	{
-		static T Live<T>() where T : Component { return Player.Live<T>().FirstOrDefault(); }
-
-		// the first object of that name under the root
-		static Transform Find(Transform root, string name)
-		{
-			foreach (Transform c in Enumerable.Range(0, root.childCount).Select(root.GetChild))
-			{
-				Transform found = c.name == name ? c : Find(c, name);
-				if (found != null) return found;
-			}
-			return null;
-		}
-
 		static string Shown(Component c) { return c.GetComponentInChildren<Text>().text; }
 		static Transform StageAt(int i) { return Player.Live<Stage>().First(s => s.transform.parent.name == "Stage_" + i).transform.parent; }
 		static bool Run(Func<bool> until, int frames = 3000) { return TestGame.Run(until, frames); }

@@ -18,16 +18,10 @@ namespace Game.Tests
 		// the object of that name under the root
 		static GameObject Child(Component root, string name)
 		{
-			for (int i = 0; i < root.transform.childCount; i++)
-			{
-				Transform c = root.transform.GetChild(i);
-				GameObject found = c.name == name ? c.gameObject : Child(c, name);
-				if (found != null) return found;
-			}
-			return null;
+			Transform found = TestGame.Find(root.transform, name);
+			return found == null ? null : found.gameObject;
 		}
 
-		static T Popup<T>() where T : Component { return Player.Live<T>().FirstOrDefault(); }
 		static string Label(Component root, string name) { return Child(root, name).GetComponent<Text>().text; }
 		static void Press(Component root, string name) { lock (Player.Sync) Child(root, name).GetComponent<Button>().onClick.Invoke(); }
 
@@ -37,8 +31,8 @@ namespace Game.Tests
 			lock (Player.Sync)
 			{
 				TestGame.Lobby().OpenFriendPopup();
-				Popup<FriendPopup>().OpenFriendAddPopup();
-				return Popup<FriendAddPopup>();
+				TestGame.Live<FriendPopup>().OpenFriendAddPopup();
+				return TestGame.Live<FriendAddPopup>();
 			}
 		}
 
@@ -56,9 +50,9 @@ namespace Game.Tests
 		{
 			Assert.True(TestGame.Run(() =>
 			{
-				if (Popup<EventPopup>() != null) Popup<EventPopup>().CloseBtnEventPopup();
-				else if (Popup<AttendancePopup>() != null) Popup<AttendancePopup>().CloseAttendancePopup();
-				else if (Popup<SpecialEventPopup>() != null) Popup<SpecialEventPopup>().CloseSpecialEvent();
+				if (TestGame.Live<EventPopup>() != null) TestGame.Live<EventPopup>().CloseBtnEventPopup();
+				else if (TestGame.Live<AttendancePopup>() != null) TestGame.Live<AttendancePopup>().CloseAttendancePopup();
+				else if (TestGame.Live<SpecialEventPopup>() != null) TestGame.Live<SpecialEventPopup>().CloseSpecialEvent();
 				return Time.unscaledTime > 3 && !main.popupMgr.IsPopupOpen();
 			}, 300));
 		}
@@ -74,23 +68,23 @@ namespace Game.Tests
 				User me = users[0], pal = users[1];
 				lock (server) { me.Friends.Add(pal.UserKey); pal.Friends.Add(me.UserKey); }
 				lock (Player.Sync) TestGame.Lobby().OpenFriendPopup();
-				Assert.True(TestGame.Run(() => Popup<FriendPopup>() != null && Child(Popup<FriendPopup>(), "Friend_0") != null, 300));
+				Assert.True(TestGame.Run(() => TestGame.Live<FriendPopup>() != null && Child(TestGame.Live<FriendPopup>(), "Friend_0") != null, 300));
 				lock (Player.Sync)
 				{
-					GameObject row = Child(Popup<FriendPopup>(), "Friend_0");
+					GameObject row = Child(TestGame.Live<FriendPopup>(), "Friend_0");
 					Assert.Equal(pal.UserId, Label(row.transform, "Name"));
 					Press(row.transform, "BtnSend");
 				}
-				Assert.True(TestGame.Run(() => Child(Popup<FriendPopup>(), "RemainTime").activeSelf, 300));
+				Assert.True(TestGame.Run(() => Child(TestGame.Live<FriendPopup>(), "RemainTime").activeSelf, 300));
 				lock (Player.Sync)
 				{
-					GameObject row = Child(Popup<FriendPopup>(), "Friend_0");
+					GameObject row = Child(TestGame.Live<FriendPopup>(), "Friend_0");
 					Assert.False(Child(row.transform, "BtnSend").activeSelf);
 					Assert.StartsWith("11:59", Label(row.transform, "RemainTime"));
 					Assert.Equal(me.UserKey, Assert.Single(pal.Mails.Where(m => m.Code == "FRIEND_GIFT_1")).FromUserKey);
 					Press(row.transform, "BtnDelete");
 				}
-				Assert.True(TestGame.Run(() => Popup<FriendPopup>().NoFriend.activeSelf, 300));
+				Assert.True(TestGame.Run(() => TestGame.Live<FriendPopup>().NoFriend.activeSelf, 300));
 				Assert.Empty(me.Friends);
 				Assert.Empty(pal.Friends);
 				Assert.Empty(Player.Errors);
@@ -131,8 +125,8 @@ namespace Game.Tests
 					add.OnBtnScanQR();
 					TestGame.Lobby().device.GetComponent<Device>().QRDController.Scan(palCode);
 				}
-				Assert.True(TestGame.Run(() => Popup<BtnMessagePopup>() != null, 300));
-				Assert.Equal("已与" + pal.UserKey + "成为好友", Popup<BtnMessagePopup>().ment.text);
+				Assert.True(TestGame.Run(() => TestGame.Live<BtnMessagePopup>() != null, 300));
+				Assert.Equal("已与" + pal.UserKey + "成为好友", TestGame.Live<BtnMessagePopup>().ment.text);
 				Assert.Contains(pal.UserKey, me.Friends);
 				Assert.Contains(me.UserKey, pal.Friends);
 				Assert.Empty(Player.Errors);
@@ -158,8 +152,8 @@ namespace Game.Tests
 					me.Mails.Add(new server::GameServer.Mail { RecKey = "m3", Code = "GIFT", Subject = "礼物", AttachCode = "EMERALD", Amount = 5, Type = 2, DateEnd = server.Now.AddSeconds(10) });
 				}
 				lock (Player.Sync) TestGame.Lobby().OpenMailPopup();
-				Assert.True(TestGame.Run(() => Popup<MailPopup>() != null && Child(Popup<MailPopup>(), "Msg_2") != null, 300));
-				MailPopup mail = Popup<MailPopup>();
+				Assert.True(TestGame.Run(() => TestGame.Live<MailPopup>() != null && Child(TestGame.Live<MailPopup>(), "Msg_2") != null, 300));
+				MailPopup mail = TestGame.Live<MailPopup>();
 				lock (Player.Sync)
 				{
 					Assert.Equal(asker.UserId + "好友申请", Label(Child(mail, "Msg_1").transform, "TitleReceive"));
@@ -191,8 +185,8 @@ namespace Game.Tests
 				User me = users[0], champ = users[1];
 				lock (server) { champ.RankScore = 9000; me.RankScore = 1200; }
 				lock (Player.Sync) TestGame.Lobby().OpenRankingPopup();
-				Assert.True(TestGame.Run(() => Popup<RankingPopup>() != null && Child(Popup<RankingPopup>(), "Ranker_1") != null, 300));
-				RankingPopup rank = Popup<RankingPopup>();
+				Assert.True(TestGame.Run(() => TestGame.Live<RankingPopup>() != null && Child(TestGame.Live<RankingPopup>(), "Ranker_1") != null, 300));
+				RankingPopup rank = TestGame.Live<RankingPopup>();
 				Assert.Equal("2", rank.myRank.text);
 				Assert.Equal("1200", rank.myScore.text);
 				Assert.Equal(me.UserId, rank.myName.text);
@@ -218,7 +212,7 @@ namespace Game.Tests
 				lock (Player.Sync)
 				{
 					main.OpenSettingPopup();
-					SettingPopup settings = Popup<SettingPopup>();
+					SettingPopup settings = TestGame.Live<SettingPopup>();
 					settings.OnBtnBGM();
 					settings.OnBtnEffect();
 					settings.OnBtnPush();
@@ -228,8 +222,8 @@ namespace Game.Tests
 					settings.CloseSettingPopup();
 					Assert.Equal(new[] { false, false, false }, LocalDataManager.GetSettingData().Take(3));
 					main.OpenSettingPopup();
-					Popup<SettingPopup>().OnBtnTerms();
-					Assert.Equal(UserPreference.Instance.GetProvision(), Popup<TermsPopup>().Terms.text);
+					TestGame.Live<SettingPopup>().OnBtnTerms();
+					Assert.Equal(UserPreference.Instance.GetProvision(), TestGame.Live<TermsPopup>().Terms.text);
 				}
 				TestGame.Boot("listener", Application.persistentDataPath);
 				Assert.True(TestGame.Run(() => TestGame.Lobby() != null));
@@ -253,8 +247,8 @@ namespace Game.Tests
 				lock (Player.Sync)
 				{
 					main.OpenSettingPopup();
-					Popup<SettingPopup>().OnBtnCoupon();
-					coupon = Popup<CouponPopup>();
+					TestGame.Live<SettingPopup>().OnBtnCoupon();
+					coupon = TestGame.Live<CouponPopup>();
 				}
 				foreach (string[] c in new[] { new[] { "PANDA2016", "兑换成功\n您的礼物请在邮箱内查看领取" }, new[] { "PANDA2016", "兑换码已被使用\n请重新输入" }, new[] { "PANDA2017", "兑换码无效\n请重新输入" } })
 				{
@@ -282,17 +276,17 @@ namespace Game.Tests
 			TestGame.StartToMain(out server, "reader");
 			try
 			{
-				Assert.True(TestGame.Run(() => Popup<EventPopup>() != null && Popup<EventPopup>().EventImg.sprite != null, 300));
+				Assert.True(TestGame.Run(() => TestGame.Live<EventPopup>() != null && TestGame.Live<EventPopup>().EventImg.sprite != null, 300));
 				lock (Player.Sync)
 				{
-					Assert.Equal(600, Popup<EventPopup>().EventImg.sprite.rect.width);
-					Popup<EventPopup>().OnBtnNoShow();
+					Assert.Equal(600, TestGame.Live<EventPopup>().EventImg.sprite.rect.width);
+					TestGame.Live<EventPopup>().OnBtnNoShow();
 					Assert.True(LocalDataManager.GetEventToday(0));
 				}
-				Assert.True(TestGame.Run(() => Popup<EventPopup>() == null, 10));
+				Assert.True(TestGame.Run(() => TestGame.Live<EventPopup>() == null, 10));
 				TestGame.Boot("reader", Application.persistentDataPath);
 				Assert.True(TestGame.Run(() => TestGame.Lobby() != null && Time.unscaledTime > 8));
-				Assert.Null(Popup<EventPopup>());
+				Assert.Null(TestGame.Live<EventPopup>());
 				Assert.Empty(Player.Errors);
 			}
 			finally { server.Stop(); }
@@ -310,10 +304,10 @@ namespace Game.Tests
 				{
 					server.ClockOffset = new DateTime(2026, 3, day, 12, 0, 0) - DateTime.Now;
 					TestGame.Boot("visitor", device);
-					Assert.True(TestGame.Run(() => Popup<EventPopup>() != null));
-					lock (Player.Sync) Popup<EventPopup>().CloseBtnEventPopup();
-					Assert.True(TestGame.Run(() => Popup<AttendancePopup>() != null, 100));
-					AttendancePopup popup = Popup<AttendancePopup>();
+					Assert.True(TestGame.Run(() => TestGame.Live<EventPopup>() != null));
+					lock (Player.Sync) TestGame.Live<EventPopup>().CloseBtnEventPopup();
+					Assert.True(TestGame.Run(() => TestGame.Live<AttendancePopup>() != null, 100));
+					AttendancePopup popup = TestGame.Live<AttendancePopup>();
 					lock (Player.Sync) popup.attendance[day - 10].Effect.SetActive(false);
 					Assert.True(TestGame.Run(() => popup.attendance[day - 10].Effect.activeSelf, 60));
 				}
@@ -322,7 +316,7 @@ namespace Game.Tests
 				Assert.Equal(new[] { "COIN_100", "HEART_5" }, UserPreference.Instance.GetAttendanceEvent().Take(2));
 				Assert.Equal(2000 + 100, me.Count("COIN"));
 				Assert.Equal(me.Count("HEART"), UserPreference.Instance.GetHeart());
-				AttendancePopup shown = Popup<AttendancePopup>();
+				AttendancePopup shown = TestGame.Live<AttendancePopup>();
 				Assert.Equal(28, shown.attendance.Length);
 				Assert.Equal("EMERALD", shown.attendance[27].icon.sprite.name);
 				Assert.Empty(Player.Errors);
@@ -340,11 +334,11 @@ namespace Game.Tests
 				server.ClockOffset = new DateTime(2026, 12, 25, 12, 0, 0) - DateTime.Now;
 				string device = TestGame.NewDevice();
 				TestGame.Boot("reveller", device);
-				Assert.True(TestGame.Run(() => Popup<EventPopup>() != null));
-				lock (Player.Sync) Popup<EventPopup>().CloseBtnEventPopup();
-				Assert.True(TestGame.Run(() => Popup<AttendancePopup>() != null, 100));
-				lock (Player.Sync) Popup<AttendancePopup>().CloseAttendancePopup();
-				SpecialEventPopup popup = Popup<SpecialEventPopup>();
+				Assert.True(TestGame.Run(() => TestGame.Live<EventPopup>() != null));
+				lock (Player.Sync) TestGame.Live<EventPopup>().CloseBtnEventPopup();
+				Assert.True(TestGame.Run(() => TestGame.Live<AttendancePopup>() != null, 100));
+				lock (Player.Sync) TestGame.Live<AttendancePopup>().CloseAttendancePopup();
+				SpecialEventPopup popup = TestGame.Live<SpecialEventPopup>();
 				Assert.Same(popup.titleSprite[8], popup.titleImg.sprite);
 				User me = server.UsersByPriId["ALI_reveller"];
 				Assert.True(TestGame.Run(() => me.Mails.Any(m => m.Code == "EVENT_CHRISTMAS") && !EventManager.Instance.HasSolarAttendReward(), 100));
@@ -352,11 +346,11 @@ namespace Game.Tests
 				{
 					SpecialEventPopup closed = popup;
 					lock (Player.Sync) closed.CloseSpecialEvent();
-					Assert.True(TestGame.Run(() => (popup = Popup<SpecialEventPopup>()) != closed, 10));
+					Assert.True(TestGame.Run(() => (popup = TestGame.Live<SpecialEventPopup>()) != closed, 10));
 					Assert.Same(popup.titleSprite[title], popup.titleImg.sprite);
 				}
 				lock (Player.Sync) popup.CloseSpecialEvent();
-				Assert.True(TestGame.Run(() => Popup<SpecialEventPopup>() == null, 10));
+				Assert.True(TestGame.Run(() => TestGame.Live<SpecialEventPopup>() == null, 10));
 				TestGame.Boot("reveller", device);
 				Assert.True(TestGame.Run(() => TestGame.Lobby() != null));
 				Assert.False(EventManager.Instance.HasSolarAttendReward());
@@ -377,11 +371,11 @@ namespace Game.Tests
 				User me = server.UsersByPriId["ALI_challenger"];
 				int hearts = me.Count("HEART");
 				lock (Player.Sync) main.OpenEventMapPopup();
-				EventMapPopup map = Popup<EventMapPopup>();
+				EventMapPopup map = TestGame.Live<EventMapPopup>();
 				Assert.Equal(5, map.StageParent.transform.childCount);
 				lock (Player.Sync) Child(map.StageParent.transform, "Stage_0").GetComponentInChildren<StageEvent>().OnBtnStage();
-				Assert.True(TestGame.Run(() => Popup<SelectEventMapPopup>() != null, 100));
-				lock (Player.Sync) Popup<SelectEventMapPopup>().OnClickChallenge();
+				Assert.True(TestGame.Run(() => TestGame.Live<SelectEventMapPopup>() != null, 100));
+				lock (Player.Sync) TestGame.Live<SelectEventMapPopup>().OnClickChallenge();
 				Assert.True(TestGame.Run(() => Player.RequestedScene == Context.SCENE_GAME, 300));
 				GameSetting setting = GameSetting.Instance;
 				Assert.Equal("STAGE_Event_01_01", setting.GetCurStageCode());
@@ -406,24 +400,24 @@ namespace Game.Tests
 				User me = server.UsersByPriId["ALI_gambler"];
 				lock (server) me.Goods["ROLLKEY"] = 11;
 				lock (Player.Sync) main.OpenRoulettePopup();
-				RoulettePopup wheel = Popup<RoulettePopup>();
+				RoulettePopup wheel = TestGame.Live<RoulettePopup>();
 				var before = new Dictionary<string, int>(me.Goods);
 				lock (Player.Sync) wheel.OnBtnRoulette();
-				Assert.True(TestGame.Run(() => Popup<RouletteRewardPopup>() != null, 300));
+				Assert.True(TestGame.Run(() => TestGame.Live<RouletteRewardPopup>() != null, 300));
 				var slot = wheel.GetReward(wheel.GetWinIndex()[0]);
 				string item = slot.GetString("item");
 				Assert.Equal(before[item] + slot.GetInt("amount") - (item == "ROLLKEY" ? 1 : 0), me.Count(item));
 				Assert.Equal(10 + (item == "ROLLKEY" ? slot.GetInt("amount") : 0), me.Count("ROLLKEY"));
-				Assert.Equal(slot.GetString("name"), Popup<RouletteRewardPopup>().rewardName.text);
-				Assert.True(Popup<RouletteRewardPopup>().BtnContinue.activeSelf);
+				Assert.Equal(slot.GetString("name"), TestGame.Live<RouletteRewardPopup>().rewardName.text);
+				Assert.True(TestGame.Live<RouletteRewardPopup>().BtnContinue.activeSelf);
 				lock (server) me.Goods["ROLLKEY"] = 10;
 				lock (Player.Sync)
 				{
-					Popup<RouletteRewardPopup>().CloseRouletteRewardPopup();
+					TestGame.Live<RouletteRewardPopup>().CloseRouletteRewardPopup();
 					wheel.OnBtnRoulette10();
 				}
-				Assert.True(TestGame.Run(() => Popup<RouletteReward10Popup>() != null, 300));
-				RouletteReward10Popup ten = Popup<RouletteReward10Popup>();
+				Assert.True(TestGame.Run(() => TestGame.Live<RouletteReward10Popup>() != null, 300));
+				RouletteReward10Popup ten = TestGame.Live<RouletteReward10Popup>();
 				Assert.Equal(wheel.GetWinIndex().Select(w => wheel.GetReward(w).GetInt("amount").ToString()), ten.rewardItems.Select(r => r.itemCnt.text));
 				Assert.Equal(wheel.GetWinIndex().Select(wheel.GetReward).Where(r => r.GetString("item") == "ROLLKEY").Sum(r => r.GetInt("amount")), me.Count("ROLLKEY"));
 				lock (server) me.Goods["ROLLKEY"] = 0;
@@ -434,8 +428,8 @@ namespace Game.Tests
 					wheel.OnBtnRoulette();
 				}
 				// (a key won on that spin pays for it)
-				Assert.True(TestGame.Run(() => Popup<ErrorPopup>() != null || Popup<RouletteRewardPopup>() != null, 300));
-				Assert.Equal(wheel.GetReward(wheel.GetWinIndex()[0]).GetString("item") == "ROLLKEY", Popup<ErrorPopup>() == null);
+				Assert.True(TestGame.Run(() => TestGame.Live<ErrorPopup>() != null || TestGame.Live<RouletteRewardPopup>() != null, 300));
+				Assert.Equal(wheel.GetReward(wheel.GetWinIndex()[0]).GetString("item") == "ROLLKEY", TestGame.Live<ErrorPopup>() == null);
 				Assert.Equal(before, me.Goods);
 				Assert.Empty(Player.Errors);
 			}
@@ -462,7 +456,7 @@ namespace Game.Tests
 					main.popupMgr.OpenResultClearPopup(1, new[] { 1000, 2000, 3000, 3000 }, 2500, main);
 				}
 				TestGame.Run(() => false, 60);
-				lock (Player.Sync) Popup<ResultClearPopup>().Provoke();
+				lock (Player.Sync) TestGame.Live<ResultClearPopup>().Provoke();
 				Assert.True(TestGame.Run(() => me.Count("COIN") == coins + 20, 100));
 				Console.SetOut(console);
 				string[] lines = shared.ToString().Split('\n').Where(l => l.StartsWith("Share: ")).ToArray();
@@ -493,15 +487,15 @@ namespace Game.Tests
 						GameSetting.Instance.SetClear(true);
 						Application.LoadLevel(Context.SCENE_MAIN);
 					}
-					Assert.True(TestGame.Run(() => Popup<UITutorialPopup>() != null, 300));
-					UITutorialPopup tutorial = Popup<UITutorialPopup>();
+					Assert.True(TestGame.Run(() => TestGame.Live<UITutorialPopup>() != null, 300));
+					UITutorialPopup tutorial = TestGame.Live<UITutorialPopup>();
 					if (type == 2)
 					{
 						Assert.StartsWith("在伙伴商店", tutorial.Ment.text);
 						continue;
 					}
 					for (int step = 0; step < tutorial.Step.Length; step++) lock (Player.Sync) tutorial.NextTutorial();
-					Assert.True(TestGame.Run(() => Popup<TutorialRewardPopup>() != null, 300));
+					Assert.True(TestGame.Run(() => TestGame.Live<TutorialRewardPopup>() != null, 300));
 					Assert.True(LocalDataManager.GetUITutorial(type));
 					Assert.Single(me.Mails.Where(m => m.Code == "TUTORIALSET_" + (type + 1)));
 				}
@@ -521,17 +515,17 @@ namespace Game.Tests
 			{
 				CloseStartPopups(main);
 				Input.SimulateKey(KeyCode.Escape);
-				Assert.True(TestGame.Run(() => Popup<ExitPopup>() != null, 10));
-				lock (Player.Sync) Popup<ExitPopup>().CloseExitPopup();
+				Assert.True(TestGame.Run(() => TestGame.Live<ExitPopup>() != null, 10));
+				lock (Player.Sync) TestGame.Live<ExitPopup>().CloseExitPopup();
 				server.Push("今天双倍金币！");
 				lock (Player.Sync) main.OpenRankingPopup();
 				Assert.True(TestGame.Run(() => main.ticker.notice.text == "今天双倍金币！", 300));
 				Assert.True(main.ticker.back.activeSelf);
 				server.Push("close");
 				lock (Player.Sync) main.OpenMailPopup();
-				Assert.True(TestGame.Run(() => Popup<AppClosePopup>() != null, 300));
-				Assert.Equal("系统维护中", Popup<AppClosePopup>().closeMent.text);
-				lock (Player.Sync) Popup<AppClosePopup>().OnBtnYes();
+				Assert.True(TestGame.Run(() => TestGame.Live<AppClosePopup>() != null, 300));
+				Assert.Equal("系统维护中", TestGame.Live<AppClosePopup>().closeMent.text);
+				lock (Player.Sync) TestGame.Live<AppClosePopup>().OnBtnYes();
 				Assert.True(Player.HasQuit);
 				Assert.Empty(Player.Errors);
 			}

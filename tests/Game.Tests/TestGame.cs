@@ -4,6 +4,7 @@
 extern alias server;
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 using Server = server::GameServer.Server;
@@ -72,6 +73,20 @@ namespace Game.Tests
 					|| TitleScene.loadingState != TitleScene.LOADING_CHECK_VERSION || title.loadingBar.fillAmount >= 1f), 5000);
 				return false;
 			}, maxFrames);
+		}
+
+		// The first live component of that class, or null.
+		public static T Live<T>() where T : Component { return Player.Live<T>().FirstOrDefault(); }
+
+		// The first object of that name under the root.
+		public static Transform Find(Transform root, string name)
+		{
+			foreach (Transform c in Enumerable.Range(0, root.childCount).Select(root.GetChild))
+			{
+				Transform found = c.name == name ? c : Find(c, name);
+				if (found != null) return found;
+			}
+			return null;
 		}
 
 		// Main has loaded: its map, hearts, coins and emeralds are set and its loading cover is gone.

@@ -85,6 +85,7 @@ namespace GameServer {
 						});
 					}
 				} catch (SocketException) {
+				} catch (ObjectDisposedException) {
 				}
 			}) { IsBackground = true }.Start();
 			return l;

@@ -99,15 +99,17 @@ namespace UnityEngine
 			EndOfFrame();
 		}
 
+		// The condition is checked after each frame, so that a reply's handler is always followed by a frame before it is seen.
 		public static bool RunUntil(Func<bool> condition, int maxFrames)
 		{
-			for (int i = 0; i < maxFrames && !condition(); i++)
+			for (int i = 0; i < maxFrames; i++)
 			{
 				// as fast as frames run, but not past a reply still on its way (up to 10 s)
 				SpinWait.SpinUntil(() => !PlayerContext.Busy, 10000);
 				Step();
+				if (condition()) return true;
 			}
-			return condition();
+			return false;
 		}
 
 		static void EndOfFrame()

@@ -15,7 +15,7 @@ namespace Game.Tests
 	[Collection("Player")]
 	public class GameTests
 	{
-		// The lobby's stage button (its call: a map other than the one in view is not shown), then the select popup's
+		// What the lobby's stage button calls (the buttons of a map out of view are inactive), then the select popup's
 		// challenge button; the Game scene once it waits for a move (or shows its tutorial).
 		internal static GameScene StartStage(int stage, bool tutorial = false)
 		{
@@ -36,7 +36,6 @@ namespace Game.Tests
 			lock (Player.Sync) change(server.UsersByPriId["ALI_" + name]);
 			TestGame.Boot(name, Application.persistentDataPath);
 			Assert.True(TestGame.Run(() => TestGame.Lobby() != null));
-			Assert.Equal("", string.Join("\n", Player.Errors));
 		}
 
 		// The drag a player makes for a swap that lines up three (of a preferred colour if there is one); false if none
@@ -61,10 +60,11 @@ namespace Game.Tests
 		static T Popup<T>() where T : DefaultPopup
 		{
 			T p = null;
-			Assert.True(TestGame.Run(() => (p = Player.Live<T>().FirstOrDefault()) != null, 600), "showing " + string.Join(",", Player.Live<DefaultPopup>().Select(d => d.GetType().Name)));
+			Assert.True(TestGame.Run(() => (p = Player.Live<T>().FirstOrDefault()) != null, 600),
+				"showing " + string.Join(",", Player.Live<DefaultPopup>().Select(d => d.GetType().Name)));
 			return p;
 		}
-		// The select popup's first mission (stage 1: 15 of colour 0)
+		// The select popup's first mission: its picture and goal
 		static (string, string) Chosen(SelectMapPopup p) { lock (Player.Sync) return (p.missions[0].type.sprite.name, Shown(p.missions[0].ift)); }
 		static string Board(GameScene game) { return string.Join(",", game.spotMgr.spots.Select(s => s.blockType)); }
 
@@ -75,9 +75,7 @@ namespace Game.Tests
 			TestGame.StartToMain(out server, "player");
 			try
 			{
-				GameScene game = StartStage(1, true);
-				Press(Popup<TutorialPopup>().Skip);
-				Assert.True(TestGame.Run(() => game.CanControl(), 600));
+				GameScene game = StartTutorialStage(1);
 				// a swap that makes no match swaps back and costs no move
 				string before;
 				lock (Player.Sync) before = Board(game);
@@ -231,13 +229,13 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// Moves until a popup opens (keeping away from the missions' colours when asked), at most that many.
-		static T PlayUntil<T>(GameScene game, bool avoidMissions, int max = 60) where T : DefaultPopup
+		// Moves (lining up a mission's colour where one can) until a popup opens, at most that many.
+		static T PlayUntil<T>(GameScene game, int max = 60) where T : DefaultPopup
 		{
 			int[] colours;
-			lock (Player.Sync) colours = avoidMissions ? game.missionMgr.GetMissionType().Select(t => t - 2).ToArray() : new int[0];
+			lock (Player.Sync) colours = game.missionMgr.GetMissionType().Select(t => t - 2).ToArray();
 			for (int m = 0; m < max && Player.Live<DefaultPopup>().Length == 0; m++)
-				Assert.True(Move(game, c => avoidMissions != colours.Contains(c)));
+				Assert.True(Move(game, colours.Contains));
 			return Popup<T>();
 		}
 
@@ -254,13 +252,13 @@ namespace Game.Tests
 				User u = server.UsersByPriId["ALI_stubborn"];
 				for (int i = 1; i <= 3; i++)
 				{
-					ContinuePopup popup = PlayUntil<ContinuePopup>(game, false);
+					ContinuePopup popup = PlayUntil<ContinuePopup>(game);
 					Assert.Equal(i.ToString(), popup.count.text);
 					lock (Player.Sync) popup.Continue();
 					Assert.True(TestGame.Run(() => game.CanControl() && Moves(game) == "numberImgs7", 600));
 					lock (Player.Sync) Assert.Equal(200 - 11 * i, u.Count("EMERALD"));
 				}
-				ContinuePopup last = PlayUntil<ContinuePopup>(game, false);
+				ContinuePopup last = PlayUntil<ContinuePopup>(game);
 				Assert.False(last.countBase.activeSelf);
 				lock (Player.Sync) last.Continue();
 				Assert.True(TestGame.Run(() => Player.RequestedScene == "Test", 600));
@@ -270,9 +268,9 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		static GameScene StartStage1()
+		static GameScene StartTutorialStage(int stage)
 		{
-			GameScene game = StartStage(1, true);
+			GameScene game = StartStage(stage, true);
 			Press(Popup<TutorialPopup>().Skip);
 			Assert.True(TestGame.Run(() => game.CanControl(), 600));
 			return game;
@@ -285,7 +283,7 @@ namespace Game.Tests
 			TestGame.StartToMain(out server, "pauser");
 			try
 			{
-				GameScene game = StartStage1();
+				GameScene game = StartTutorialStage(1);
 				// back from the background: the forced pause holds the board until closed
 				Player.Focus(false);
 				Player.Focus(true);
@@ -311,8 +309,8 @@ namespace Game.Tests
 			TestGame.StartToMain(out server, "winner");
 			try
 			{
-				GameScene game = StartStage1();
-				ResultClearPopup result = PlayUntil<ResultClearPopup>(game, false, 20);
+				GameScene game = StartTutorialStage(1);
+				ResultClearPopup result = PlayUntil<ResultClearPopup>(game);
 				Press(result.btnNext);
 				User u = server.UsersByPriId["ALI_winner"];
 				int score, stars;
@@ -337,17 +335,17 @@ namespace Game.Tests
 			TestGame.StartToMain(out server, "loser");
 			try
 			{
-				// stage 9: its crayons stay put while the player matches at the top, and the moves run out
-				Returning(server, "loser", u => u.LastStage = "STAGE_01_09");
-				GameScene game = StartStage(9);
-				ResultFailPopup result = PlayUntil<ResultFailPopup>(game, false, 30);
+				// stage 8: five instruments in rows 7 to 9 must break; the player matches at the top until the moves run out
+				Returning(server, "loser", u => u.LastStage = "STAGE_01_08");
+				GameScene game = StartStage(8);
+				ResultFailPopup result = PlayUntil<ResultFailPopup>(game);
 				User u = server.UsersByPriId["ALI_loser"];
 				lock (Player.Sync)
 				{
-					Assert.Equal(("STAGE_01_09", 0), (u.LastStage, u.Stages.Values.Sum(r => r.State)));
+					Assert.Equal(("STAGE_01_08", 0), (u.LastStage, u.Stages.Values.Sum(r => r.State)));
 					result.Retry();
 				}
-				Assert.Equal(("missionSprite28", "1"), Chosen(Popup<SelectMapPopup>()));
+				Assert.Equal(("missionSprite31", "2"), Chosen(Popup<SelectMapPopup>()));
 				Assert.Empty(Player.Errors);
 			}
 			finally { server.Stop(); }

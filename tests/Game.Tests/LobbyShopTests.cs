@@ -133,12 +133,12 @@ namespace Game.Tests
 				Opened<HeartShopPopup>();
 				int emeralds = u.Count("EMERALD");
 				lock (Player.Sync) Live<HeartShopPopup>().BuyHeart("HEART_10");
-				Assert.True(Run(() => UserPreference.Instance.GetHeart() == 10));
+				// the reply sets the hearts; the next frame shows them
+				Assert.True(Run(() => UserPreference.Instance.GetHeart() == 10 && main.heartAdditionalCnt.text == "+5"));
 				lock (Player.Sync)
 				{
 					Assert.Equal((10, emeralds - 18), (u.Count("HEART"), u.Count("EMERALD")));
 					Assert.Equal(u.Count("EMERALD"), UserPreference.Instance.GetEmerald());
-					Assert.Equal("+5", main.heartAdditionalCnt.text);
 					Assert.False(main.heartRemainTime.activeSelf);
 					Assert.Null(Live<GameScene>());
 				}
@@ -375,6 +375,45 @@ namespace Game.Tests
 
 		static int Copies(User u) { return u.Chars.Values.Sum(); }
 		static int ClientCopies() { return UserPreference.Instance.GetCharacterTbl().Values.Cast<CharacterData<Template>>().Sum(c => c.GetAmount()); }
+
+		// J19c: coin pull and its retry (450), emerald pull and its retry (26), 10+1 and the retry from its reward popup (270):
+		// each pays on the server, adds the copies, and the game shows the server's coins, emeralds and copies.
+		[Fact]
+		public void GachaPullsAndRetriesPayAndAddCopies()
+		{
+			Server server; User u;
+			MainScene main = Lobby(out server, out u, "gambler6", (s, x) => { x.Goods["COIN"] = 5000; x.Goods["EMERALD"] = 1000; });
+			try
+			{
+				lock (Player.Sync) main.OpenCharacterShopPopup(false);
+				Opened<CharacterShopPopup>();
+				CharacterShopPopup shop = Live<CharacterShopPopup>();
+				var steps = new (bool shopButton, Action pull, string pay, int price, int copies)[] {
+					(true, shop.OnBtnGambleCoin, "COIN", 500, 1), (false, () => Live<CharRwdPopup>().OnBtnRetry(), "COIN", 450, 1),
+					(true, shop.OnBtnGambleCubic, "EMERALD", 30, 1), (false, () => Live<CharRwdPopup>().OnBtnRetry(), "EMERALD", 26, 1),
+					(true, shop.OnBtnGambleCubic10, "EMERALD", 300, 11), (false, () => Live<CharRwd10Popup>().GambleRetry(), "EMERALD", 270, 11) };
+				foreach (var s in steps)
+				{
+					int paid = u.Count(s.pay), copies = Copies(u);
+					Component shown = null, before;
+					lock (Player.Sync)
+					{
+						before = Live<CharRwdPopup>() ?? (Component)Live<CharRwd10Popup>();
+						if (s.shopButton && before != null) Live<CharRwdPopup>().CloseCharRwdPopup();
+						s.pull();
+					}
+					// a new reward popup shows the pull (a closed one stays until the frame ends); the 10+1 retry from its own popup only closes it
+					Assert.True(Run(() => ClientCopies() == copies + s.copies && (s.price == 270 ? Live<CharRwd10Popup>() == null
+						: (shown = Live<CharRwdPopup>() ?? (Component)Live<CharRwd10Popup>()) != null && shown != before)));
+					lock (Player.Sync)
+					{
+						Assert.Equal((paid - s.price, copies + s.copies), (u.Count(s.pay), Copies(u)));
+						Assert.Equal((u.Count("COIN"), u.Count("EMERALD")), (UserPreference.Instance.GetCoin(), UserPreference.Instance.GetEmerald()));
+					}
+				}
+			}
+			finally { server.Stop(); }
+		}
 
 		// J19d: a 1-star copy below 16 costs 100 coins.
 		[Fact]

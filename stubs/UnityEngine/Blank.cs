@@ -20,7 +20,7 @@ namespace UnityEngine
 
 		internal static void Reset() { assets.Clear(); created.Clear(); }
 
-		// The data file: "prefabs" {name: [classes]}, "fields" {"Class.field": count or [classes]}, "clips" {state: [[method, delay, arg?]]}, "children" {name: {path: [classes]}}.
+		// The data file: "prefabs" {name: [classes]}, "fields" {"Class.field": count (1 for a script of its own) or [classes]}, "clips" {state: [[method, delay, arg?]]}, "children" {name: {path: [classes]}}.
 		internal static JsonElement Data(string section)
 		{
 			if (data.ValueKind == JsonValueKind.Undefined)
@@ -145,7 +145,8 @@ namespace UnityEngine
 			if (type == typeof(Animator)) return owner.gameObject.GetComponent<Animator>();
 			if (typeof(Component).IsAssignableFrom(type))
 			{
-				if (type.Assembly != typeof(Object).Assembly)
+				// a script's field is a live one of that class, unless the data file counts it as the owner's own (1)
+				if (type.Assembly != typeof(Object).Assembly && entry.ValueKind != JsonValueKind.Number)
 				{
 					foreach (Component f in filling) if (type.IsInstanceOfType(f)) return f;
 					Object live = Object.FindObjectOfType(type);

@@ -39,7 +39,8 @@ namespace Game.Tests
 		}
 
 		// The drag a player makes for a swap that lines up three (of a preferred colour if there is one); false if none
-		// is left or play does not come back (control, a popup, or the scene's end).
+		// is left or play does not come back (control, a popup, or the scene's end) within 1000 s of game time: a clear's
+		// bonus time, with its specials firing round after round, can take minutes.
 		internal static bool Move(GameScene game, Func<int, bool> prefer = null, Action watch = null)
 		{
 			int[] m;
@@ -50,7 +51,7 @@ namespace Game.Tests
 			{
 				if (watch != null) watch();
 				return !game || game.CanControl() || Player.Live<DefaultPopup>().Length > 0;
-			}, 3000);
+			}, 30000);
 		}
 
 		static void Press(Button b) { lock (Player.Sync) b.onClick.Invoke(); }

@@ -36,6 +36,7 @@ namespace Game.Tests
 			lock (Player.Sync) change(server.UsersByPriId["ALI_" + name]);
 			TestGame.Boot(name, Application.persistentDataPath);
 			Assert.True(TestGame.Run(() => TestGame.Lobby() != null));
+			Assert.Equal("", string.Join("\n", Player.Errors));
 		}
 
 		// The drag a player makes for a swap that lines up three (of a preferred colour if there is one); false if none

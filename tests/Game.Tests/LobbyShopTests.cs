@@ -395,7 +395,7 @@ namespace Game.Tests
 				foreach (var s in steps)
 				{
 					int paid = u.Count(s.pay), copies = Copies(u);
-					Component shown = null, before;
+					Component before;
 					lock (Player.Sync)
 					{
 						before = Live<CharRwdPopup>() ?? (Component)Live<CharRwd10Popup>();
@@ -404,7 +404,7 @@ namespace Game.Tests
 					}
 					// a new reward popup shows the pull (a closed one stays until the frame ends); the 10+1 retry from its own popup only closes it
 					Assert.True(Run(() => ClientCopies() == copies + s.copies && (s.price == 270 ? Live<CharRwd10Popup>() == null
-						: (shown = Live<CharRwdPopup>() ?? (Component)Live<CharRwd10Popup>()) != null && shown != before)));
+						: (Live<CharRwdPopup>() ?? (Component)Live<CharRwd10Popup>()) is Component shown && shown != before)));
 					lock (Player.Sync)
 					{
 						Assert.Equal((paid - s.price, copies + s.copies), (u.Count(s.pay), Copies(u)));

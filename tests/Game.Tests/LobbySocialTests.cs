@@ -261,7 +261,7 @@ namespace Game.Tests
 					Assert.True(TestGame.Run(() => coupon.ment.text != "", 300));
 					Assert.Equal(c[1], coupon.ment.text);
 				}
-				Assert.Equal(new[] { "EMERALD", "HEART" }, me.Mails.Where(m => m.Code == "CLOSEBETA_COUPON").Select(m => m.AttachCode).OrderBy(x => x));
+				Assert.Equal(new[] { "EMERALD", "HEART", "ROLLKEY" }, me.Mails.Where(m => m.Code == "CLOSEBETA_COUPON").Select(m => m.AttachCode).OrderBy(x => x));
 				Assert.True(UserPreference.Instance.IsNewMail());
 				Assert.Empty(Player.Errors);
 			}
@@ -389,7 +389,7 @@ namespace Game.Tests
 		}
 
 		// J30: a spin costs a roll key and the server grants the slot the wheel stops on; ten spins cost ten keys and show eleven cards;
-		// without keys the spin fails and the server keeps the goods as they were.
+		// without keys the spin fails with one error, and the server keeps the goods as they were.
 		[Fact]
 		public void RouletteSpendsRollKeysForTheServersRewards()
 		{
@@ -425,12 +425,12 @@ namespace Game.Tests
 				lock (Player.Sync)
 				{
 					ten.CloseRouletteReward10Popup();
-					wheel.OnBtnRoulette();
+					wheel.OnBtnRoulette10();
 				}
-				// (a key won on that spin pays for it)
-				Assert.True(TestGame.Run(() => TestGame.Live<ErrorPopup>() != null || TestGame.Live<RouletteRewardPopup>() != null, 300));
-				Assert.Equal(wheel.GetReward(wheel.GetWinIndex()[0]).GetString("item") == "ROLLKEY", TestGame.Live<ErrorPopup>() == null);
+				Assert.True(TestGame.Run(() => TestGame.Live<ErrorPopup>() != null, 300));
 				Assert.Equal(before, me.Goods);
+				// the refused spin's wait has ended: its 30 s time limit opens no second error
+				Assert.False(TestGame.Run(() => Player.Live<ErrorPopup>().Count() > 1, 1200));
 				Assert.Empty(Player.Errors);
 			}
 			finally { server.Stop(); }

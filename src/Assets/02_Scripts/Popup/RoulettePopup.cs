@@ -140,6 +140,7 @@ public class RoulettePopup : DefaultPopup, NetListener
         {
             isNetErr = false;
             isClicked = false;
+            listener.Notify(Constants.POPUP_CALL_WAIT_END, null);
             listener.Notify(Constants.POPUP_ERROR, null);
         }
     }

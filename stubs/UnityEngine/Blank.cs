@@ -20,7 +20,8 @@ namespace UnityEngine
 
 		internal static void Reset() { assets.Clear(); created.Clear(); }
 
-		// The data file: "prefabs" {name: [classes]}, "fields" {"Class.field": count (1 for a script of its own) or [classes]}, "clips" {state: [[method, delay, arg?]]}, "children" {name: {path: [classes]}}.
+		// The data file: "prefabs" {name: [classes]}, "fields" {"Class.field": count (1 for a script of its own), [classes] or {member: value} (the values its scene sets)},
+		// "clips" {state: [[method, delay, arg?]]}, "children" {name: {path: [classes]}}.
 		internal static JsonElement Data(string section)
 		{
 			if (data.ValueKind == JsonValueKind.Undefined)
@@ -115,7 +116,9 @@ namespace UnityEngine
 						JsonElement entry;
 						bool listed = Entry("fields", t.Name + "." + f.Name, out entry);
 						if (!Serialized(f) || f.FieldType.IsValueType || !listed && (f.IsDefined(typeof(HideInInspector)) || f.GetValue(c) != null)) continue;
-						f.SetValue(c, Value(c, f.FieldType, f.Name, entry));
+						object v = Value(c, f.FieldType, f.Name, entry);
+						if (entry.ValueKind == JsonValueKind.Object) Set(v, entry);
+						f.SetValue(c, v);
 					}
 			}
 			finally { filling.Remove(c); }
@@ -157,6 +160,14 @@ namespace UnityEngine
 			Object o = (Object)Activator.CreateInstance(type, true);
 			o.name = name;
 			return o;
+		}
+
+		// The values a scene sets on an object: a number, or [x, y] for a Vector2.
+		static void Set(object o, JsonElement members)
+		{
+			foreach (JsonProperty p in members.EnumerateObject())
+				o.GetType().GetField(p.Name).SetValue(o, p.Value.ValueKind == JsonValueKind.Array
+					? (object)new Vector2(p.Value[0].GetSingle(), p.Value[1].GetSingle()) : p.Value.GetSingle());
 		}
 
 		// Two fields of one script (say a coin and an emerald counter) are two objects in its scene.

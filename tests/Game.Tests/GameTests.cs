@@ -55,9 +55,9 @@ namespace Game.Tests
 			}, 30000);
 		}
 
-		static void Press(Button b) { lock (Player.Sync) b.onClick.Invoke(); }
+		internal static void Press(Button b) { lock (Player.Sync) b.onClick.Invoke(); }
 		static int Remain(GameScene game, int mission) { return game.missionMgr.missions[mission].GetRemainCount(); }
-		static string Shown(ImageFontTool f) { Text t = f.GetComponentInChildren<Text>(); return t == null ? "" : t.text; }
+		internal static string Shown(ImageFontTool f) { Text t = f.GetComponentInChildren<Text>(); return t == null ? "" : t.text; }
 		static string Moves(GameScene game) { return game.scoreMgr.move.secondDigit.sprite.name; }
 		static T Popup<T>() where T : DefaultPopup
 		{
@@ -232,7 +232,7 @@ namespace Game.Tests
 		}
 
 		// Moves (lining up a mission's colour where one can) until a popup opens, at most that many.
-		static T PlayUntil<T>(GameScene game, int max = 60) where T : DefaultPopup
+		internal static T PlayUntil<T>(GameScene game, int max = 60) where T : DefaultPopup
 		{
 			int[] colours;
 			lock (Player.Sync) colours = game.missionMgr.GetMissionType().Select(t => t - 2).ToArray();

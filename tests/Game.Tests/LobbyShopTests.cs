@@ -85,6 +85,26 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
+		// J9 on map 2: the map and my character on lastStage are shown; after the first clear of stage 16, stage 17's popup opens.
+		[Fact]
+		public void WorldMapTwoShowsMeAndOpensTheNextStageAfterAClear()
+		{
+			Server server; User u;
+			Lobby(out server, out u, "traveller", (s, x) => { Cleared(x, 15, "STAGE_02_01"); x.Stages["STAGE_02_01"] = new StageRecord(); });
+			try
+			{
+				lock (Player.Sync) Assert.Equal("Stage_15", Assert.Single(Player.Live<StageMyCharacter>()).transform.parent.parent.name);
+				GameScene game = GameTests.StartStage(16);
+				ResultClearPopup result = GameTests.PlayUntil<ResultClearPopup>(game);
+				GameTests.Press(result.btnNext);
+				GameTests.Press(result.btnNext);
+				Assert.True(Run(() => Live<SelectMapPopup>() != null && GameTests.Shown(Live<SelectMapPopup>().stageNum) == "17", 3000));
+				lock (Player.Sync) Assert.Equal(("STAGE_02_02", "Stage_15"), (u.LastStage, StageAt(15).name));
+				Assert.Empty(Player.Errors);
+			}
+			finally { server.Stop(); }
+		}
+
 		// J10: the stage's missions from its stage file; Challenge takes a heart on the server and loads the Game scene.
 		[Fact]
 		public void ChallengeTakesAHeartAndLoadsTheGame()
@@ -154,7 +174,6 @@ namespace Game.Tests
 			Lobby(out server, out u, "booster", (s, x) => Cleared(x, 15, "STAGE_02_01"));
 			try
 			{
-				lock (Player.Sync) Player.Drag("mapListScroll", 0, -3200);
 				Assert.True(Run(() => Player.Live<Stage>().Any(s => s.transform.parent.name == "Stage_15"), 5));
 				lock (Player.Sync) StageAt(15).GetComponentInChildren<Stage>().OnBtnStage();
 				Opened<SelectMapPopup>();

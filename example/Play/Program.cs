@@ -1,4 +1,5 @@
-// Plays Unity's part: registers the build settings, loads scene 0, runs frames in real time, prints what the screen shows as it changes, and reads typed commands.
+// Plays Unity's part: registers the build settings, loads scene 0, runs frames in real time, prints what the screen shows and the music and sounds as they
+// change, and reads typed commands.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -24,6 +25,7 @@ static class Program
 		var lines = new BlockingCollection<string>();
 		new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); }) { IsBackground = true }.Start();
 
+		AudioSource.OneShotStarted += (source, clip) => Console.WriteLine(Path(source) + ": sound " + clip.name);
 		Player.LoadScene(0);
 		Stopwatch clock = Stopwatch.StartNew();
 		for (long frame = 1; !Player.HasQuit; frame++)
@@ -84,7 +86,7 @@ static class Program
 
 	static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
-	// Nothing is drawn: the texts and pictures that appear, change, move or go are printed instead.
+	// Nothing is drawn or heard: the texts, pictures and music that appear, change, move or go are printed instead.
 	static void ShowChanges()
 	{
 		var now = new Dictionary<Component, string>(ReferenceEqualityComparer.Instance);
@@ -93,6 +95,8 @@ static class Program
 		foreach (Image i in Player.Live<Image>())
 			if (i.sprite != null || i.color.a < 1 || i.color.r + i.color.g + i.color.b < 3)
 				now[i] = Path(i) + ": " + (i.sprite != null ? "picture " + i.sprite.name : "colour") + string.Format(CultureInfo.InvariantCulture, " alpha {0:0.0}", i.color.a);
+		foreach (AudioSource a in Player.Live<AudioSource>())
+			if (a.loop && a.isPlaying) now[a] = Path(a) + ": music " + a.clip.name + (a.mute ? " (muted)" : "");
 		foreach (KeyValuePair<Component, string> e in now)
 		{
 			string was;

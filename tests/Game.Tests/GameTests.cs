@@ -1,6 +1,7 @@
 // Job tests of issue 8: a stage started from the lobby is played, cleared or failed (jobs J34-J42).
 extern alias server;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using TORLATIA.Net.JsonBase;
@@ -139,6 +140,9 @@ namespace Game.Tests
 		{
 			Server server;
 			TestGame.StartToMain(out server, "skilled");
+			var heard = new List<string>();
+			Action<AudioSource, AudioClip> hear = (source, clip) => heard.Add(clip.name);
+			AudioSource.OneShotStarted += hear;
 			try
 			{
 				// a map-test board (loaded as the map-test scene does) whose mission cannot be done; in row 9, out of the matches'
@@ -165,9 +169,15 @@ namespace Game.Tests
 						Assert.True(Move(game, null, () => { if (ch.transform.parent == game.spotMgr.effect.transform) fired = m; }));
 					Assert.True(moves == fired, code + " fired at " + fired);
 				}
+				// the five skills with a sound play it from their clip
+				Assert.Equal(5, heard.Count(n => n == "skillSound0"));
 				Assert.Empty(Player.Errors);
 			}
-			finally { server.Stop(); }
+			finally
+			{
+				AudioSource.OneShotStarted -= hear;
+				server.Stop();
+			}
 		}
 
 		// A stage from map 2 on (16): in-game items, continue.
@@ -302,6 +312,44 @@ namespace Game.Tests
 				Assert.Empty(Player.Errors);
 			}
 			finally { server.Stop(); }
+		}
+
+		// J45: the music that each scene asks for plays on the looping source and the effects on the other; switched off
+		// in the settings, both stay silent, in the stage too.
+		[Fact]
+		public void MusicAndEffectsFollowTheScenesAndTheSettings()
+		{
+			Server server;
+			MainScene main = TestGame.StartToMain(out server, "musician");
+			var heard = new List<string>();
+			Action<AudioSource, AudioClip> hear = (source, clip) => heard.Add(clip.name);
+			AudioSource.OneShotStarted += hear;
+			try
+			{
+				AudioSource music = TestGame.Music();
+				Assert.True(TestGame.Run(() => music.isPlaying, 300));
+				lock (Player.Sync)
+				{
+					Assert.Equal(("BG_Title", false), (music.clip.name, music.mute));
+					main.OpenSettingPopup();
+					Assert.Equal("UI_PopUp01", heard.Last());
+					SettingPopup settings = Player.Live<SettingPopup>()[0];
+					settings.OnBtnBGM();
+					settings.OnBtnEffect();
+					heard.Clear();
+					settings.CloseSettingPopup();
+				}
+				GameScene game = StartTutorialStage(1);
+				Assert.True(Move(game));
+				Assert.Equal(("BG_Game", true, true), (music.clip.name, music.isPlaying, music.mute));
+				Assert.Empty(heard);
+				Assert.Empty(Player.Errors);
+			}
+			finally
+			{
+				AudioSource.OneShotStarted -= hear;
+				server.Stop();
+			}
 		}
 
 		[Fact]

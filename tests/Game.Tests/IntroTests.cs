@@ -23,8 +23,7 @@ namespace Game.Tests
 			IntroScene intro = Object.FindObjectOfType<IntroScene>();
 			Assert.Same(intro.logo, intro.bg.sprite);
 			Assert.Equal(stored, UserPreference.Instance.GetUserSettings());
-			Assert.True(SoundManager.Instance.IsMuteBgSound());
-			Assert.False(SoundManager.Instance.IsMuteEffectSound());
+			Assert.Equal((true, false), (TestGame.Music().mute, TestGame.Effects().mute));
 			Assert.Empty(Player.Errors);
 		}
 	}

@@ -216,8 +216,7 @@ namespace Game.Tests
 					settings.OnBtnBGM();
 					settings.OnBtnEffect();
 					settings.OnBtnPush();
-					Assert.True(SoundManager.Instance.IsMuteBgSound());
-					Assert.True(SoundManager.Instance.IsMuteEffectSound());
+					Assert.Equal((true, true), (TestGame.Music().mute, TestGame.Effects().mute));
 					Assert.Same(settings.BtnOnoff[1], settings.Push.GetComponent<Image>().sprite);
 					settings.CloseSettingPopup();
 					Assert.Equal(new[] { false, false, false }, LocalDataManager.GetSettingData().Take(3));
@@ -227,8 +226,7 @@ namespace Game.Tests
 				}
 				TestGame.Boot("listener", Application.persistentDataPath);
 				Assert.True(TestGame.Run(() => TestGame.Lobby() != null));
-				Assert.True(SoundManager.Instance.IsMuteBgSound());
-				Assert.Null(SoundManager.Instance.GetBGSound());
+				Assert.Equal((true, true), (TestGame.Music().mute, TestGame.Effects().mute));
 				Assert.Empty(Player.Errors);
 			}
 			finally { server.Stop(); }

@@ -75,6 +75,10 @@ namespace Game.Tests
 			}, maxFrames);
 		}
 
+		// SoundManager's looping source, which plays the music, and its source for effects.
+		public static AudioSource Music() { return Player.Live<AudioSource>().Single(a => a.loop); }
+		public static AudioSource Effects() { return Player.Live<AudioSource>().Single(a => !a.loop); }
+
 		// The first live component of that class, or null.
 		public static T Live<T>() where T : Component { return Player.Live<T>().FirstOrDefault(); }
 

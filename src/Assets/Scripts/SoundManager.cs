@@ -1,10 +1,21 @@
 using UnityEngine;
+using System.Collections.Generic;
 
+// Plays the music on a looping source and the effects on another, both on this object. The clips come from the five
+// sound bundles that the title downloads, each looked up by its name and loaded once.
 public class SoundManager : Singleton<SoundManager> {
-	private bool isMuteBg;
-	private bool isMuteEffect;
-	private string bgSound;
-	private string effectSound;
+	private static readonly string[] BUNDLES = { Context.ASSET_BUNDLE_SOUND_TITLE, Context.ASSET_BUNDLE_SOUND_GAME, Context.ASSET_BUNDLE_SOUND_RESULT,
+		Context.ASSET_BUNDLE_SOUND_MOVINGPLANE, Context.ASSET_BUNDLE_SOUND_EFFECT };
+
+	private AudioSource bgSource;
+	private AudioSource effectSource;
+	private Dictionary<string, AudioClip> clips = new Dictionary<string, AudioClip>();
+
+	void Awake() {
+		bgSource = gameObject.AddComponent<AudioSource>();
+		bgSource.loop = true;
+		effectSource = gameObject.AddComponent<AudioSource>();
+	}
 
 	public void SoundInit() {
 		bool[] setting = LocalDataManager.GetSettingData();
@@ -13,40 +24,45 @@ public class SoundManager : Singleton<SoundManager> {
 	}
 
 	public void MuteBgSound(bool isMute) {
-		isMuteBg = isMute;
+		bgSource.mute = isMute;
 	}
 
 	public void MuteEffectSound(bool isMute) {
-		isMuteEffect = isMute;
-	}
-
-	public bool IsMuteBgSound() {
-		return isMuteBg;
-	}
-
-	public bool IsMuteEffectSound() {
-		return isMuteEffect;
+		effectSource.mute = isMute;
 	}
 
 	public void PlayBGSound(string clipName) {
-		bgSound = clipName;
-	}
-
-	public void PlayEffectSound(string clipName) {
-		if (!isMuteEffect) {
-			effectSound = clipName;
+		AudioClip clip = GetClip(clipName);
+		if (clip != null) {
+			bgSource.clip = clip;
+			bgSource.Play();
 		}
 	}
 
+	public void PlayEffectSound(string clipName) {
+		PlayPlayerSound(GetClip(clipName));
+	}
+
 	public void PlayPlayerSound(AudioClip clip) {
-		PlayEffectSound(clip.name);
+		if (clip != null) {
+			effectSource.PlayOneShot(clip);
+		}
 	}
 
-	public string GetBGSound() {
-		return isMuteBg ? null : bgSound;
-	}
-
-	public string GetEffectSound() {
-		return effectSound;
+	// null until the bundle that holds it is downloaded
+	private AudioClip GetClip(string clipName) {
+		AudioClip clip;
+		if (clips.TryGetValue(clipName, out clip)) {
+			return clip;
+		}
+		foreach (string name in BUNDLES) {
+			AssetBundle bundle = AssetBundleManager.GetAssetBundle(name);
+			if (bundle != null && bundle.Contains(clipName)) {
+				clip = bundle.LoadAsset(clipName, typeof(AudioClip)) as AudioClip;
+				clips[clipName] = clip;
+				break;
+			}
+		}
+		return clip;
 	}
 }

@@ -148,8 +148,8 @@ namespace UnityEngine
 			if (type == typeof(Animator)) return owner.gameObject.GetComponent<Animator>();
 			if (typeof(Component).IsAssignableFrom(type))
 			{
-				// a script's field is a live one of that class, unless the data file counts it as the owner's own (1)
-				if (type.Assembly != typeof(Object).Assembly && entry.ValueKind != JsonValueKind.Number)
+				// a script's field is a live one of that class, unless the data file counts it as the owner's own (1) or gives its values
+				if (type.Assembly != typeof(Object).Assembly && entry.ValueKind != JsonValueKind.Number && entry.ValueKind != JsonValueKind.Object)
 				{
 					foreach (Component f in filling) if (type.IsInstanceOfType(f)) return f;
 					Object live = Object.FindObjectOfType(type);

@@ -58,7 +58,7 @@ namespace Game.Tests
 
 		internal static void Press(Button b) { lock (Player.Sync) b.onClick.Invoke(); }
 		static int Remain(GameScene game, int mission) { return game.missionMgr.missions[mission].GetRemainCount(); }
-		internal static string Shown(ImageFontTool f) { Text t = f.GetComponentInChildren<Text>(); return t == null ? "" : t.text; }
+		static string Shown(ImageFontTool f) { Text t = f.GetComponentInChildren<Text>(); return t == null ? "" : t.text; }
 		static string Moves(GameScene game) { return game.scoreMgr.move.secondDigit.sprite.name; }
 		static T Popup<T>() where T : DefaultPopup
 		{
@@ -333,7 +333,7 @@ namespace Game.Tests
 					Assert.Equal(("BG_Title", false), (music.clip.name, music.mute));
 					main.OpenSettingPopup();
 					Assert.Equal("UI_PopUp01", heard.Last());
-					SettingPopup settings = Player.Live<SettingPopup>()[0];
+					SettingPopup settings = TestGame.Live<SettingPopup>();
 					settings.OnBtnBGM();
 					settings.OnBtnEffect();
 					heard.Clear();

@@ -98,8 +98,12 @@ namespace Game.Tests
 				ResultClearPopup result = GameTests.PlayUntil<ResultClearPopup>(game);
 				GameTests.Press(result.btnNext);
 				GameTests.Press(result.btnNext);
-				Assert.True(Run(() => Live<SelectMapPopup>() != null && GameTests.Shown(Live<SelectMapPopup>().stageNum) == "17", 3000));
-				lock (Player.Sync) Assert.Equal(("STAGE_02_02", "Stage_15"), (u.LastStage, StageAt(15).name));
+				Assert.True(Run(() => Live<SelectMapPopup>() != null && Shown(Live<SelectMapPopup>().stageNum) == "17", 3000));
+				lock (Player.Sync)
+				{
+					Assert.Equal("STAGE_02_02", u.LastStage);
+					Assert.Contains(Player.Live<Stage>(), s => s.transform.parent.name == "Stage_16");
+				}
 				Assert.Empty(Player.Errors);
 			}
 			finally { server.Stop(); }

@@ -189,6 +189,11 @@ namespace Game.Tests
 						Assert.Equal((4, 1), (game.missionMgr.missions[0].GetRemainCount(), game.missionMgr.missions[1].GetRemainCount()));
 					}
 				}
+				// at the turn's end jelly spreads to one block next to it: 16 jellies in rows 5-8, with 60 such blocks, away from the match 21-23
+				GameScene jelly = Load(Map(Enumerable.Range(51, 38).Where(l => l % 10 > 0 && l % 10 < 9 && (l / 10 + l % 10) % 2 == 0)
+					.Select(l => l + ":waterLevel=1").Concat(new[] { "21=5", "22=5", "33=5" }).Concat(Spare).ToArray()));
+				Swap(jelly, 33, 23);
+				lock (Player.Sync) Assert.Equal(17, Count(jelly, p => p.isJelly()));
 				Assert.Empty(Player.Errors);
 			}
 			finally { server.Stop(); }

@@ -104,7 +104,7 @@ public class SpotManager : Context
 	int jellyBombCnt;
 	int appearCnt;
 	int appearIdx;
-	int[] appearList = new int[50];
+	int[] appearList = new int[72 * 4];
 	//bonus
 	int[] flowerIdx;
 	int flowerCnt;

@@ -1366,7 +1366,6 @@ public class GameScene : DefaultScene, WaitListener, PreLoadingListener, PopupLi
 
 			gameDataObj.Put("result", "Success");
 			gameDataObj.Put("moveCount", moveCnt);
-			SendGameLog();
 			netMgr.Req_PlayEnd(Singleton<PersonalData>.Instance, user, curScore, curPointGoalCnt < 3 ? curPointGoalCnt : 3, curStageCode, nextStageCode, curStageReward, this, false, setting.isMapEvent, setting.isHeartUnlimit);
 			Wait(true);
 		}

@@ -170,7 +170,7 @@ public class Hint : Context {
 					return true;
 				}
 			} else {
-				if(row-2 < 0 || col-2 < 0) return false;
+				if(row-2 < 0 || col-1 < 0) return false;
 				int t = spotMgr.spots[(row-2) * 8 + (col-1)].blockType;
 				if(spotMgr.spots[(row-2) * 8 + (col-1)].CanMove() == false) return false;
 				if(type == t) {
@@ -192,7 +192,7 @@ public class Hint : Context {
 					return true;
 				}
 			} else {
-				if(row+2 >= spotMgr.yCnt || col-2 < 0) return false;
+				if(row+2 >= spotMgr.yCnt || col-1 < 0) return false;
 				int t = spotMgr.spots[(row+2) * 8 + (col-1)].blockType;
 				if(spotMgr.spots[(row+2) * 8 + (col-1)].CanMove() == false) return false;
 				if(type == t) {

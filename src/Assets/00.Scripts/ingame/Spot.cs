@@ -279,7 +279,7 @@ public class Spot : Context
 			remainBombTurn = -1;
 			newBlock = spotMgr.GetBlock();
 			newBlock.transform.SetParent(this.transform);
-			newBlock.transform.localPosition = Vector3.one;
+			newBlock.transform.localPosition = Vector3.zero;
 			block = newBlock.GetComponent<Block>();
 			block.SetListener(spotMgr, this);
 			block.SetImage(blockType, blockStyle, remainBombTurn, bombType);
@@ -312,7 +312,7 @@ public class Spot : Context
 				remainBombTurn /= 2;
 			newBlock = spotMgr.GetBlock();
 			newBlock.transform.SetParent(this.transform);
-			newBlock.transform.localPosition = Vector3.one;
+			newBlock.transform.localPosition = Vector3.zero;
 			block = newBlock.GetComponent<Block>();
 			block.SetListener(spotMgr, this);
 			block.SetImage(blockType, blockStyle, remainBombTurn, bombType);
@@ -322,7 +322,7 @@ public class Spot : Context
 			remainBombTurn = -1;
 			newBlock = spotMgr.GetBlock();
 			newBlock.transform.SetParent(this.transform);
-			newBlock.transform.localPosition = Vector3.one;
+			newBlock.transform.localPosition = Vector3.zero;
 			block = newBlock.GetComponent<Block>();
 			block.SetListener(spotMgr, this);
 			block.SetImage(blockType, blockStyle, remainBombTurn, bombType);

@@ -482,7 +482,7 @@ public class Spot : Context
 	
 	public void ChangeStyle()
 	{
-		blockStyle = Random.Range(1, 4);
+		blockStyle = Random.Range(1, 5);
 		remainBombTurn = -1;
 		block.SetImage(blockType, blockStyle, remainBombTurn, bombType);
 	}

@@ -157,7 +157,7 @@ public class ResultClearPopup : DefaultPopup
         {
             currentScore += Random.Range(100, POINT_TYPE_4LINE);
 
-            if (currentScore > score)
+            if (currentScore >= score)
             {
                 currentScore = score;
                 isKeyBlock = false;

@@ -237,14 +237,14 @@ namespace TORLATIA.Net.CSGFNet
                                         case 'Q':
                                             net.brunning = false;
                                             net.sesskey = 0;
-                                            net.InformClosed ();
+                                            Send (net.InformClosed);
                                             break;
                                         case 'D':
                                             net.sesskey = ip.GetPser ();
                                             Console.WriteLine ("session key received.");
                                             if (handler != null) {
                                                 try {
-                                                    handler.Invoke (ip.GetJsn ());
+                                                    Send (() => handler.Invoke (ip.GetJsn ()));
                                                 } catch (Exception) {
                                                 }
                                             }
@@ -252,13 +252,13 @@ namespace TORLATIA.Net.CSGFNet
                                         case 'S':
                                             if (handler != null) {
                                                 try {
-                                                    handler.Invoke (ip.GetJsn ());
+                                                    Send (() => handler.Invoke (ip.GetJsn ()));
                                                 } catch (Exception) {
                                                 }
                                             }
                                             break;
                                         default:
-                                            net.PacketRcvProc (ip);
+                                            Send (() => net.PacketRcvProc (ip));
                                             break;
                                         }
                                     } catch (Exception) {
@@ -284,7 +284,7 @@ namespace TORLATIA.Net.CSGFNet
                     {
                         if (retry == GFNet.maxRetry-1) {
                             if (handler != null) {
-                                handler.Invoke(GFNet.errRes);
+                                Send(() => handler.Invoke(GFNet.errRes));
                             }
                         }
                     }

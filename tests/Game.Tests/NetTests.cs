@@ -1,10 +1,14 @@
 extern alias server;
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using TORLATIA.Net.CSGFNet;
 using TORLATIA.Net.JsonBase;
+using TORLATIA.Util;
 using Xunit;
 using Server = server::GameServer.Server;
 
@@ -102,5 +106,29 @@ public class NetTests {
 		} finally {
 			srv.Stop();
 		}
+	}
+
+	// issue 18, GFNetCLS/Encryptor/ThreadWrapper
+	// a main loop's context, as the player's: what other threads send to it runs between frames (a frame holds the lock)
+	class Loop : SynchronizationContext {
+		public override void Send(SendOrPostCallback d, object state) { lock (this) d(state); }
+	}
+
+	class Pause : ThreadWrapper {
+		public override void Run() { Thread.Sleep(100); }
+	}
+
+	[Fact]
+	public void WrappedThreadRunsBesideTheMainLoopThatJoinsIt() {
+		Task main = Task.Run(() => {
+			Loop loop = new Loop();
+			SynchronizationContext.SetSynchronizationContext(loop);
+			lock (loop) {
+				Pause t = new Pause();
+				t.Start();
+				t.Join();
+			}
+		});
+		Assert.True(main.Wait(5000));
 	}
 }

@@ -4,17 +4,19 @@ namespace TORLATIA.Util
 {
     /**
      * Java-style thread: Start() runs Run() on its own background thread. Where the starting thread has a
-     * synchronization context (a game's main loop), Run() is sent through it, as one operation of that context.
+     * synchronization context (a game's main loop), Run() counts as one operation of that context, and Send() runs
+     * a callback through it.
      */
     public abstract class ThreadWrapper
     {
         private Thread thread;
+        private SynchronizationContext ctx;
 
         public abstract void Run();
 
         public void Start()
         {
-            SynchronizationContext ctx = SynchronizationContext.Current;
+            ctx = SynchronizationContext.Current;
             if (ctx != null)
             {
                 ctx.OperationStarted();
@@ -23,14 +25,7 @@ namespace TORLATIA.Util
             {
                 try
                 {
-                    if (ctx == null)
-                    {
-                        Run();
-                    }
-                    else
-                    {
-                        ctx.Send(s => Run(), null);
-                    }
+                    Run();
                 }
                 finally
                 {
@@ -42,6 +37,18 @@ namespace TORLATIA.Util
             });
             thread.IsBackground = true;
             thread.Start();
+        }
+
+        protected void Send(Action action)
+        {
+            if (ctx == null)
+            {
+                action();
+            }
+            else
+            {
+                ctx.Send(s => action(), null);
+            }
         }
 
         public void Join()

@@ -230,9 +230,11 @@ namespace TORLATIA.Net.CSGFNet
                                     op = new GFPacket (pi, net.sesskey, 0, req, net.isEnc, net.isDebug, net.isZip, net.isEncZip);
                                 }
                                 op.Send (strm, net.timeout);
+                                bool answered = false;
                                 while (true) {
                                     try {
                                         GFPacket ip = GFPacket.Receive (strm, net.timeout,this, net.isEnc, net.isDebug, net.isZip, net.isEncZip);
+                                        answered = true;
                                         switch (ip.GetPkind ()) {
                                         case 'Q':
                                             net.brunning = false;
@@ -262,6 +264,9 @@ namespace TORLATIA.Net.CSGFNet
                                             break;
                                         }
                                     } catch (Exception) {
+                                        if (!answered && op.GetPkind () != GFPacket.GFN_PKT_CHECK) {
+                                            throw; // no answer (a check may have none): the attempt failed
+                                        }
                                         break; // end loop, disconnected by client
                                     }
                                 }

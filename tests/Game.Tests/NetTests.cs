@@ -131,4 +131,29 @@ public class NetTests {
 		});
 		Assert.True(main.Wait(5000));
 	}
+
+	[Fact]
+	public void ClsRequestClosedUnansweredEndsInError() {
+		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		new Thread(() => {
+			try {
+				bool first = true;
+				while (true) {
+					using (TcpClient c = l.AcceptTcpClient()) {
+						GFPacket.Receive(c.GetStream(), 1000, null, false, false, false, false);
+						if (first) new GFPacket('D', 7, 0, new JsonObject(), false, false, false, false).Send(c.GetStream(), 0);
+						first = false;
+					}
+				}
+			} catch (Exception) { }
+		}) { IsBackground = true }.Start();
+		try {
+			GFNet net = GFNet.Create("127.0.0.1", ((IPEndPoint)l.LocalEndpoint).Port, GFNetType.CLS, new Events(), 2000, true, true, false);
+			net.Connect(new JsonObject(), r => { });
+			Assert.False(Call(net, "CheckMaintenance").GetBoolean("success"));
+		} finally {
+			l.Stop();
+		}
+	}
 }

@@ -73,6 +73,7 @@ namespace TORLATIA.Net.CSGFNet
                         }
                     }
                 }), 'C', this);
+                this.conns = null;
                 requester.Run();
                 rtn = this.conns;
             }
@@ -88,7 +89,7 @@ namespace TORLATIA.Net.CSGFNet
             {
                 try
                 {
-                    GFPacket pkt = new GFPacket('Q', this.sesskey, 0, null, this.isEnc, this.isDebug, this.isZip, this.isEncZip);
+                    GFPacket pkt = new GFPacket('Q', Interlocked.Read(ref this.sesskey), 0, null, this.isEnc, this.isDebug, this.isZip, this.isEncZip);
                     this.brunning = true;
                     this.SendInternal(pkt);
                     Thread.Sleep(1000);
@@ -97,7 +98,7 @@ namespace TORLATIA.Net.CSGFNet
                 {
                 }
                 this.brunning = false;
-                this.sesskey = 0;
+                Interlocked.Exchange(ref this.sesskey, 0);
             }
         }
 
@@ -112,7 +113,7 @@ namespace TORLATIA.Net.CSGFNet
 
         internal override long NextSeq()
         {
-            return this.sesskey;
+            return Interlocked.Read(ref this.sesskey);
         }
 
         /**
@@ -227,7 +228,7 @@ namespace TORLATIA.Net.CSGFNet
                                 if (reqpkt != null) {
                                     op = reqpkt;
                                 } else {
-                                    op = new GFPacket (pi, net.sesskey, 0, req, net.isEnc, net.isDebug, net.isZip, net.isEncZip);
+                                    op = new GFPacket (pi, Interlocked.Read (ref net.sesskey), 0, req, net.isEnc, net.isDebug, net.isZip, net.isEncZip);
                                 }
                                 op.Send (strm, net.timeout);
                                 bool answered = false;
@@ -238,11 +239,11 @@ namespace TORLATIA.Net.CSGFNet
                                         switch (ip.GetPkind ()) {
                                         case 'Q':
                                             net.brunning = false;
-                                            net.sesskey = 0;
+                                            Interlocked.Exchange (ref net.sesskey, 0);
                                             Send (net.InformClosed);
                                             break;
                                         case 'D':
-                                            net.sesskey = ip.GetPser ();
+                                            Interlocked.Exchange (ref net.sesskey, ip.GetPser ());
                                             Console.WriteLine ("session key received.");
                                             if (handler != null) {
                                                 try {
@@ -281,6 +282,7 @@ namespace TORLATIA.Net.CSGFNet
                                 }
                             }
                         } else {
+                            socket.Close ();
                             throw new Exception ("connect failed.");
                         }
                         break;

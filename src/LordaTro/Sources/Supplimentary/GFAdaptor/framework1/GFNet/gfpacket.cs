@@ -298,7 +298,9 @@ namespace TORLATIA.Net.CSGFNet {
 					body = new byte[pkt.blen];
 					StrUtils.Read(s, body);
 					BuildBody(pkt, body, 0, pkt.blen, isEnc, isDebug, isZip, isEncZip);
-					pkt.body = body;
+					if(pkt.body == null) {
+						pkt.body = body;
+					}
 				}
 
 				return pkt;
@@ -339,9 +341,9 @@ namespace TORLATIA.Net.CSGFNet {
 			long rt = GetPser() - p.GetPser();
 
 			if(rt < -4294967040L || rt > 4294967040L) {
-				return (int) (p.GetPser() - GetPser());
+				return Math.Sign(p.GetPser() - GetPser());
 			} else {
-				return (int) rt;
+				return Math.Sign(rt);
 			}
 		}
 	}

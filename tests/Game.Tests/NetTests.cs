@@ -1,10 +1,14 @@
 extern alias server;
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using TORLATIA.Net.CSGFNet;
 using TORLATIA.Net.JsonBase;
+using TORLATIA.Util;
 using Xunit;
 using Server = server::GameServer.Server;
 
@@ -101,6 +105,55 @@ public class NetTests {
 			Assert.Equal("{\"funcId\":\"Close\",\"params\":{\"reason\":\"force\"}}", events.last.ToJsonString());
 		} finally {
 			srv.Stop();
+		}
+	}
+
+	// issue 18, GFNetCLS/Encryptor/ThreadWrapper
+	// a main loop's context, as the player's: what other threads send to it runs between frames (a frame holds the lock)
+	class Loop : SynchronizationContext {
+		public override void Send(SendOrPostCallback d, object state) { lock (this) d(state); }
+	}
+
+	class Pause : ThreadWrapper {
+		public override void Run() { Thread.Sleep(100); }
+	}
+
+	[Fact]
+	public void WrappedThreadRunsBesideTheMainLoopThatJoinsIt() {
+		Task main = Task.Run(() => {
+			Loop loop = new Loop();
+			SynchronizationContext.SetSynchronizationContext(loop);
+			lock (loop) {
+				Pause t = new Pause();
+				t.Start();
+				t.Join();
+			}
+		});
+		Assert.True(main.Wait(5000));
+	}
+
+	[Fact]
+	public void ClsRequestClosedUnansweredEndsInError() {
+		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		new Thread(() => {
+			try {
+				bool first = true;
+				while (true) {
+					using (TcpClient c = l.AcceptTcpClient()) {
+						GFPacket.Receive(c.GetStream(), 1000, null, false, false, false, false);
+						if (first) new GFPacket('D', 7, 0, new JsonObject(), false, false, false, false).Send(c.GetStream(), 0);
+						first = false;
+					}
+				}
+			} catch (Exception) { }
+		}) { IsBackground = true }.Start();
+		try {
+			GFNet net = GFNet.Create("127.0.0.1", ((IPEndPoint)l.LocalEndpoint).Port, GFNetType.CLS, new Events(), 2000, true, true, false);
+			net.Connect(new JsonObject(), r => { });
+			Assert.False(Call(net, "CheckMaintenance").GetBoolean("success"));
+		} finally {
+			l.Stop();
 		}
 	}
 }

@@ -15,7 +15,7 @@ public class PopupManager : Context {
 	public void SetPopupManager(){
 		int poolCount = 5;
 		coverPool = new XObjectPool(Tool.LoadPrefabs("Cover"), poolCount, "Cover");
-		covers = new GameObject[poolCount];
+		covers = new GameObject[popupOrder.Length];
 	}
 	#endregion
 

@@ -530,6 +530,27 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
+		// Six popups stacked: each one has its cover (the stack has room for nine), and all close again.
+		[Fact]
+		public void SixStackedPopupsEachHaveACover()
+		{
+			Server server;
+			MainScene main = TestGame.StartToMain(out server, "stacker");
+			try
+			{
+				CloseStartPopups(main);
+				Transform mgr = main.popupMgr.transform;
+				lock (Player.Sync)
+					for (int i = 0; i < 6; i++) main.popupMgr.OpenMessagePopup("" + i, main);
+				Assert.Equal(6, Player.Live<MessagePopup>().Count());
+				Assert.Equal(6, Enumerable.Range(0, mgr.childCount).Count(i => mgr.GetChild(i).name == "Cover" && mgr.GetChild(i).gameObject.activeSelf));
+				lock (Player.Sync) main.popupMgr.CloseAllPopup();
+				Assert.True(TestGame.Run(() => !Player.Live<MessagePopup>().Any(), 5));
+				Assert.Empty(Player.Errors);
+			}
+			finally { server.Stop(); }
+		}
+
 		// J43: the history and network-time logs of opening the ranking reach the server's log endpoint.
 		[Fact]
 		public void WebLogsReachTheServersLogEndpoint()

@@ -386,6 +386,28 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
+		// J29, back from a better grade on the event map's last stage, whose next stage is on no map: the map plays the grade's change effect.
+		[Fact]
+		public void EventMapShowsABetterGradeOnItsLastStage()
+		{
+			Server server;
+			MainScene main = TestGame.StartToMain(out server, "finisher");
+			try
+			{
+				CloseStartPopups(main);
+				lock (Player.Sync)
+				{
+					((StageData<Template>)UserPreference.Instance.GetStageTable()["STAGE_Event_01_05"]).SetMyStageInfo(1, 0, 5000, 3);
+					GameSetting.Instance.SetStageCode("STAGE_Event_01_05", string.Empty, string.Empty, 0, 0);
+					GameSetting.Instance.SetClear(true);
+					main.OpenEventMapPopup();
+				}
+				Assert.True(TestGame.Run(() => Player.Live<ChangeEffect>().Any(), 5));
+				Assert.False(TestGame.Run(() => Player.Errors.Any(), 5));
+			}
+			finally { server.Stop(); }
+		}
+
 		// J30: a spin costs a roll key and the server grants the slot the wheel stops on; ten spins cost ten keys and show eleven cards;
 		// without keys the spin fails with one error, and the server keeps the goods as they were.
 		[Fact]

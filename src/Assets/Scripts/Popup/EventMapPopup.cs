@@ -209,10 +209,11 @@ public class EventMapPopup : DefaultPopup, PopupListener{
 				isAppear = false;
 				ChangeStage.GetComponent<Animator> ().Play ("ChangeEffect");
 
-				EffectCharacterAppear.SetActive (true);
-				EffectCharacterAppear.GetComponent<Animator> ().Play ("CharApear");
-				MyCharacter.GetComponent<StageMyCharacter> ().AppearCharacter ();
-
+				if (EffectCharacterAppear != null) {
+					EffectCharacterAppear.SetActive (true);
+					EffectCharacterAppear.GetComponent<Animator> ().Play ("CharApear");
+					MyCharacter.GetComponent<StageMyCharacter> ().AppearCharacter ();
+				}
 			}
 
 			isSetDone = false;
@@ -224,7 +225,9 @@ public class EventMapPopup : DefaultPopup, PopupListener{
 	{
 		switch (type) {
 		case 5:
-			EffectCharacterAppear.SetActive (false);		
+			if (EffectCharacterAppear != null) {
+				EffectCharacterAppear.SetActive (false);
+			}
 			break;
 		default:
 			break;

@@ -438,6 +438,26 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
+		// J19c refused: the server refuses a coin pull that it can't be paid for; the pull's wait ends with the one error popup.
+		[Fact]
+		public void RefusedPullEndsItsWaitWithOneError()
+		{
+			Server server; User u;
+			MainScene main = Lobby(out server, out u, "broke");
+			try
+			{
+				lock (Player.Sync) main.OpenCharacterShopPopup(false);
+				Opened<CharacterShopPopup>();
+				lock (server) u.Goods["COIN"] = 0;
+				lock (Player.Sync) Live<CharacterShopPopup>().OnBtnGambleCoin();
+				Assert.True(Run(() => Live<ErrorPopup>() != null));
+				Assert.Null(Live<WaitIcon>());
+				// no wait is left to run into its 30 s time limit
+				Assert.False(Run(() => Player.Live<ErrorPopup>().Length > 1, 1200));
+			}
+			finally { server.Stop(); }
+		}
+
 		// J19d: a 1-star copy below 16 costs 100 coins.
 		[Fact]
 		public void BuyingACopyCostsCoinsByStarAndCount()

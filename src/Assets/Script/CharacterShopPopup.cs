@@ -240,6 +240,8 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 		if (isNetErr)
 		{
 			isNetErr = false;
+			isClicked = false;
+			listener.Notify(34, null, null);
 			listener.Notify(2, null, null);
 		}
 	}

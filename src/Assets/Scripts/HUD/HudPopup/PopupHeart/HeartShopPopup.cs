@@ -57,6 +57,7 @@ public class HeartShopPopup : DefaultPopup, NetListener {
 		if(isNetErr) {
 			listener.Notify(DefaultPopup.NONE_POPUP_NETWORK_ERROR, null, null);
 			isNetErr = false;
+			isClicked = false;
 		}
 	}
 

@@ -213,6 +213,7 @@ public class ItemShopPopup : DefaultPopup, NetListener {
 		}
 		if (isNetErr) {
 			isNetErr = false;
+			isClicked = false;
 			listener.Notify(DefaultPopup.NONE_POPUP_NETWORK_ERROR, null, null);
 		}
 	}

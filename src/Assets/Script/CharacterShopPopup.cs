@@ -409,7 +409,7 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 	private void SetContentHeight()
 	{
 		int rows = ((noOfItems % 4 <= 0) ? (noOfItems / 4) : (noOfItems / 4 + 1));
-		float height = (float)rows * gridLayout.cellSize.y + (float)(rows - 2) * gridLayout.spacing.y;
+		float height = (float)rows * gridLayout.cellSize.y + (float)(rows - 1) * gridLayout.spacing.y;
 		scrollContent.sizeDelta = new Vector2(700f, height);
 	}
 

@@ -1186,7 +1186,13 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 		if (user.GetEmerald() >= POINT_TYPE_4LINE)
 		{
 			GambleEmerald10();
-			if (!isClicked)
+			if (WinCharacterCode.Length <= 0)
+			{
+				JsonObject message = new JsonObject();
+				message.Put("message", "没有字符可用。");
+				listener.Notify(14, message, null);
+			}
+			else if (!isClicked)
 			{
 				isClicked = true;
 				listener.Notify(32, null, null);
@@ -1205,7 +1211,13 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 		if (user.GetEmerald() >= 270)
 		{
 			GambleEmerald10();
-			if (!isClicked)
+			if (WinCharacterCode.Length <= 0)
+			{
+				JsonObject message = new JsonObject();
+				message.Put("message", "没有字符可用。");
+				listener.Notify(14, message, null);
+			}
+			else if (!isClicked)
 			{
 				isClicked = true;
 				listener.Notify(32, null, null);

@@ -116,7 +116,7 @@ public class RankingPopup : DefaultPopup, NetListener
             }
         }
         int num = (rankCnt < 5) ? 5 : rankCnt;
-        float height = num * gridLayout.cellSize.y + (num - 2) * gridLayout.spacing.y;
+        float height = num * gridLayout.cellSize.y + (num - 1) * gridLayout.spacing.y;
         gridLayout.GetComponent<RectTransform>().sizeDelta = new Vector2(533f, height);
         if (num > 5)
         {

@@ -132,7 +132,7 @@ public class MailPopup : DefaultPopup, NetListener {
 		NoMail.SetActive (cnt == 0);
 
 		int max = mailCnt < 4 ? 4 : mailCnt;
-		float size = max * gridLayout.cellSize.y + (max - 2) * gridLayout.spacing.y;
+		float size = max * gridLayout.cellSize.y + (max - 1) * gridLayout.spacing.y;
 		gridLayout.GetComponent <RectTransform>().sizeDelta = new Vector2(533, size);
 		if(max > 4) {
 			gridLayout.GetComponent <RectTransform>().anchoredPosition 	= new Vector2(0, (4 - max) * 75.5f);

@@ -141,7 +141,10 @@ public class UITutorialPopup : DefaultPopup, NetListener {
 			print("보상을 받자");
 
 			// 보상을 받아버리자.
-			netMgr.Req_TutorialReward(tutoType+1, this);
+			if (!isDone) {
+				isDone = true;
+				netMgr.Req_TutorialReward(tutoType+1, this);
+			}
 
 		} else {
 			Step [curStep].SetActive (false);

@@ -14,6 +14,7 @@ public class Ticker : Context
 
     public void SetTicker(string txt)
     {
+        StopAllCoroutines();
         tickerCnt = 0;
 
         notice.text = txt;

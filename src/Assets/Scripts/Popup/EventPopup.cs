@@ -44,6 +44,7 @@ public class EventPopup : DefaultPopup {
 		if( www.error == null ){
 			EventImg.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2 (0.5f, 0.5f));
 		}
+		www.Dispose();
 	}
 
 	public void CloseBtnEventPopup(){

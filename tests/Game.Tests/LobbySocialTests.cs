@@ -386,6 +386,28 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
+		// J29, back from a better grade on the event map's last stage, whose next stage is on no map: the map plays the grade's change effect.
+		[Fact]
+		public void EventMapShowsABetterGradeOnItsLastStage()
+		{
+			Server server;
+			MainScene main = TestGame.StartToMain(out server, "finisher");
+			try
+			{
+				CloseStartPopups(main);
+				lock (Player.Sync)
+				{
+					((StageData<Template>)UserPreference.Instance.GetStageTable()["STAGE_Event_01_05"]).SetMyStageInfo(1, 0, 5000, 3);
+					GameSetting.Instance.SetStageCode("STAGE_Event_01_05", string.Empty, string.Empty, 0, 0);
+					GameSetting.Instance.SetClear(true);
+					main.OpenEventMapPopup();
+				}
+				Assert.True(TestGame.Run(() => Player.Live<ChangeEffect>().Any(), 5));
+				Assert.False(TestGame.Run(() => Player.Errors.Any(), 5));
+			}
+			finally { server.Stop(); }
+		}
+
 		// J30: a spin costs a roll key and the server grants the slot the wheel stops on; ten spins cost ten keys and show eleven cards;
 		// without keys the spin fails with one error, and the server keeps the goods as they were.
 		[Fact]
@@ -525,6 +547,27 @@ namespace Game.Tests
 				Assert.Equal("系统维护中", TestGame.Live<AppClosePopup>().closeMent.text);
 				lock (Player.Sync) TestGame.Live<AppClosePopup>().OnBtnYes();
 				Assert.True(Player.HasQuit);
+				Assert.Empty(Player.Errors);
+			}
+			finally { server.Stop(); }
+		}
+
+		// Six popups stacked: each one has its cover (the stack has room for nine), and all close again.
+		[Fact]
+		public void SixStackedPopupsEachHaveACover()
+		{
+			Server server;
+			MainScene main = TestGame.StartToMain(out server, "stacker");
+			try
+			{
+				CloseStartPopups(main);
+				Transform mgr = main.popupMgr.transform;
+				lock (Player.Sync)
+					for (int i = 0; i < 6; i++) main.popupMgr.OpenMessagePopup("" + i, main);
+				Assert.Equal(6, Player.Live<MessagePopup>().Count());
+				Assert.Equal(6, Enumerable.Range(0, mgr.childCount).Count(i => mgr.GetChild(i).name == "Cover" && mgr.GetChild(i).gameObject.activeSelf));
+				lock (Player.Sync) main.popupMgr.CloseAllPopup();
+				Assert.True(TestGame.Run(() => !Player.Live<MessagePopup>().Any(), 5));
 				Assert.Empty(Player.Errors);
 			}
 			finally { server.Stop(); }

@@ -240,6 +240,8 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 		if (isNetErr)
 		{
 			isNetErr = false;
+			isClicked = false;
+			listener.Notify(34, null, null);
 			listener.Notify(2, null, null);
 		}
 	}
@@ -407,7 +409,7 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 	private void SetContentHeight()
 	{
 		int rows = ((noOfItems % 4 <= 0) ? (noOfItems / 4) : (noOfItems / 4 + 1));
-		float height = (float)rows * gridLayout.cellSize.y + (float)(rows - 2) * gridLayout.spacing.y;
+		float height = (float)rows * gridLayout.cellSize.y + (float)(rows - 1) * gridLayout.spacing.y;
 		scrollContent.sizeDelta = new Vector2(700f, height);
 	}
 
@@ -1184,7 +1186,13 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 		if (user.GetEmerald() >= POINT_TYPE_4LINE)
 		{
 			GambleEmerald10();
-			if (!isClicked)
+			if (WinCharacterCode.Length <= 0)
+			{
+				JsonObject message = new JsonObject();
+				message.Put("message", "没有字符可用。");
+				listener.Notify(14, message, null);
+			}
+			else if (!isClicked)
 			{
 				isClicked = true;
 				listener.Notify(32, null, null);
@@ -1203,7 +1211,13 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 		if (user.GetEmerald() >= 270)
 		{
 			GambleEmerald10();
-			if (!isClicked)
+			if (WinCharacterCode.Length <= 0)
+			{
+				JsonObject message = new JsonObject();
+				message.Put("message", "没有字符可用。");
+				listener.Notify(14, message, null);
+			}
+			else if (!isClicked)
 			{
 				isClicked = true;
 				listener.Notify(32, null, null);

@@ -26,8 +26,11 @@ namespace Game.Tests
 
 		static string Result(string json) { return "{\"results\":{\"result\":" + json + "}}"; }
 
-		[Fact]
-		public void PersonalDataFillsTheDataClasses()
+		const string Emeralds = "{\"name\":\"60\",\"prodCode\":\"emerald_60\",\"chargeAmount\":6,\"amount\":60}";
+		const string Package = "{\"name\":\"pack\",\"prodCode\":\"package_special\",\"chargeAmount\":30,\"amount\":300}";
+
+		// PersonalData.SetPersonalData of this inventory and cash product list and plain other results; Lebao (1 star) is the only character.
+		static CharacterData<Template> LoadPersonalData(string inventory, string cashProducts)
 		{
 			UserPreference user = UserPreference.Instance;
 			CharacterData<Template> lebao = new CharacterData<Template>();
@@ -40,9 +43,8 @@ namespace Game.Tests
 			user.SetCharacterAbility(ability);
 
 			string[] results = {
-				"[{\"customType\":\"BUILDING\",\"code\":\"LEBAO_DEFAULT\",\"amount\":2}]",
-				"[{\"name\":\"60\",\"prodCode\":\"emerald_60\",\"chargeAmount\":6,\"amount\":60},"
-					+ "{\"name\":\"pack\",\"prodCode\":\"package_special\",\"chargeAmount\":30,\"amount\":300}]",
+				inventory,
+				cashProducts,
 				"[]",
 				"[{\"customType\":\"BASIC\",\"code\":\"HEART\",\"amount\":3,\"recKey\":7,\"dateEnd\":\"20240101121000\"}]",
 				"{\"lastStage\":\"STAGE_01_02\",\"chrScore\":\"DEFAULT\"}",
@@ -55,6 +57,15 @@ namespace Game.Tests
 				"[]" };
 			string json = "{\"dateTime\":\"20240101120000\",\"results\":[" + string.Join(",", System.Array.ConvertAll(results, Result)) + "]}";
 			PersonalData.Instance.SetPersonalData(JsonParser.Parse(json));
+			return lebao;
+		}
+
+		[Fact]
+		public void PersonalDataFillsTheDataClasses()
+		{
+			UserPreference user = UserPreference.Instance;
+			CharacterData<Template> lebao = LoadPersonalData("[{\"customType\":\"BUILDING\",\"code\":\"LEBAO_DEFAULT\",\"amount\":2}]",
+				"[" + Emeralds + "," + Package + "]");
 
 			Assert.Equal(2, lebao.GetAmount());
 			Assert.Equal(7.5f, lebao.GetScoreAbility());
@@ -72,6 +83,26 @@ namespace Game.Tests
 			Assert.Equal("emerald_60", bonus.GetRewardCode());
 			Assert.Equal("HEART", bonus.GetBonusCode());
 			Assert.Equal(5, bonus.GetAmount());
+		}
+
+		// A character in the inventory with amount 0 is not owned: its own score ability, not among the user's characters.
+		[Fact]
+		public void PersonalDataTakesACharacterOfAmountZero()
+		{
+			CharacterData<Template> lebao = LoadPersonalData("[{\"customType\":\"BUILDING\",\"code\":\"LEBAO_DEFAULT\",\"amount\":0}]", "[" + Emeralds + "," + Package + "]");
+			Assert.Equal(0, lebao.GetAmount());
+			Assert.Equal(5f, lebao.GetScoreAbility());
+			Assert.Empty(UserPreference.Instance.GetPosCharacter());
+		}
+
+		// Only emerald products, no package: there is no package product and the rest still loads.
+		[Fact]
+		public void PersonalDataTakesCashProductsWithoutAPackage()
+		{
+			UserPreference.Instance.SetEventTable(null);
+			LoadPersonalData("[]", "[" + Emeralds + "]");
+			Assert.Null(UserPreference.Instance.GetPackageProduct());
+			Assert.Equal("41", UserPreference.Instance.GetEventTable()[0].GetRecKey());
 		}
 
 		[Fact]

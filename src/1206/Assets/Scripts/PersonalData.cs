@@ -89,7 +89,7 @@ public class PersonalData : Singleton<PersonalData> {
 					CharacterData<Template> data = (CharacterData<Template>)info[charCode];
 					int amount = cha.GetInt("amount");
 
-					data.SetPersonalInfo(true, amount, user.GetCharacterAbility(data.GetStarGrade()-1)[amount-1]);
+					data.SetPersonalInfo(true, amount, amount > 0 ? user.GetCharacterAbility(data.GetStarGrade()-1)[amount-1] : data.GetOrigScoreAbility());
                     if (cha.GetInt("amount") > 0 ) {
                         captured[num++] = charCode;
                     }

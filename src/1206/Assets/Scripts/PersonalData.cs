@@ -136,7 +136,7 @@ public class PersonalData : Singleton<PersonalData> {
 		user.SetCashProductTable(cashProduct);
 		user.SetPackageProduct(pack);
         
-        Debug.Log(Singleton<UserPreference>.Instance.GetPackageProduct().GetPrice());
+        if (pack != null) Debug.Log(Singleton<UserPreference>.Instance.GetPackageProduct().GetPrice());
 	}
 
 	private void SetSaleProduct(Json j)

@@ -179,5 +179,29 @@ namespace Game.Tests
 			}
 			finally { server.Stop(); }
 		}
+
+		class FailingServer : Server
+		{
+			public FailingServer(int socketPort, int httpPort, string function) : base(socketPort, httpPort) { functions.Remove(function); }
+		}
+
+		// A login update or nickname update that the server fails shows the net-error popup, as a failed connect does.
+		[Theory]
+		[InlineData("USR:LoginUpdt")]
+		[InlineData("USR:GameUserIdUpdt")]
+		public void FailedLoginShowsNetError(string function)
+		{
+			Server down = TestGame.StartServer();
+			down.Stop();
+			Server server = new FailingServer(down.SocketPort, down.HttpPort, function);
+			server.Start();
+			try
+			{
+				TestGame.Boot("refused", TestGame.NewDevice());
+				Assert.True(TestGame.Run(() => Player.LoadedScene == Context.SCENE_TITLE && TitleScene.loadingState == TitleScene.LOADING_NET_ERR_POP, 3000));
+				lock (Player.Sync) Assert.True(Object.FindObjectOfType<TitleScene>().netErrPopup.activeSelf);
+			}
+			finally { server.Stop(); }
+		}
 	}
 }

@@ -202,9 +202,17 @@ public class NetManager : Singleton<NetManager>, IGFNetEventHandler
 		{
 			CheckNetworkTimeEnd();
 			Debug.Log("response : " + result.ToJsonStringPretty());
-			Debug.Log("success=" + ((JsonObject)result).GetBoolean("success"));
-			JsonObject r = (JsonObject)((JsonObject)((JsonArray)((JsonObject)result).Get("results")).Get(0)).Get("results");
-			listener.NetComp(PROTOCOL.REQ_LOGIN, r);
+			bool success = ((JsonObject)result).GetBoolean("success");
+			Debug.Log("success=" + success);
+			if (success)
+			{
+				JsonObject r = (JsonObject)((JsonObject)((JsonArray)((JsonObject)result).Get("results")).Get(0)).Get("results");
+				listener.NetComp(PROTOCOL.REQ_LOGIN, r);
+			}
+			else
+			{
+				listener.OnNetError(PROTOCOL.REQ_LOGIN);
+			}
 		});
 	}
 	public void Req_GameUserIDUpdate(string nick, NetListener listener)
@@ -228,8 +236,16 @@ public class NetManager : Singleton<NetManager>, IGFNetEventHandler
 		{
 			CheckNetworkTimeEnd();
 			Debug.Log("response : " + result.ToJsonStringPretty());
-			Debug.Log("success=" + ((JsonObject)result).GetBoolean("success"));
-			listener.NetComp(PROTOCOL.REQ_GAMEUSERID_UPDATE, result);
+			bool success = ((JsonObject)result).GetBoolean("success");
+			Debug.Log("success=" + success);
+			if (success)
+			{
+				listener.NetComp(PROTOCOL.REQ_GAMEUSERID_UPDATE, result);
+			}
+			else
+			{
+				listener.OnNetError(PROTOCOL.REQ_GAMEUSERID_UPDATE);
+			}
 		});
 	}
 

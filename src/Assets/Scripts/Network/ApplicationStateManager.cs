@@ -18,8 +18,9 @@ public class ApplicationStateManager : Singleton<ApplicationStateManager>
 			string os = SystemInfo.operatingSystem;
 			try
 			{
-				int a = int.Parse(""+os[11]);
-				int b = int.Parse(""+os[13]);
+				string[] ver = os.Substring(11).Split(' ')[0].Split('.');
+				int a = int.Parse(ver[0]);
+				int b = ver.Length > 1 ? int.Parse(ver[1]) : 0;
 				Debug.Log(a + " / " + b + " / " + ApplicationChrome.dimmed);
 				if(a > 4 || (a == 4 && b >= 4))
 				{

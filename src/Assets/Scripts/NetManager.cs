@@ -1192,6 +1192,7 @@ public class NetManager : Singleton<NetManager>, IGFNetEventHandler
 			else
 			{
 				listener.OnNetError(PROTOCOL.REQ_PLAYEND);
+				isLoading = false;
 			}
 		});
 

@@ -439,8 +439,8 @@ public class NetManager : Singleton<NetManager>, IGFNetEventHandler
             else
             {
                 listener.OnNetError(PROTOCOL.REQ_STAGE_FRIENDLIST);
+                isLoading = false;
             }
-            isLoading = false;
         });
     }
     private void Req_StageFriendUsersInfo(JsonArray list, NetListener listener)
@@ -1855,8 +1855,8 @@ public class NetManager : Singleton<NetManager>, IGFNetEventHandler
 			else
 			{
 				listener.OnNetError(PROTOCOL.REQ_FRIEND_MAILLIST);
+				isLoading = false;
 			}
-			isLoading = false;
 		});
 	}
 	private void Req_MailListUsersInfo(JsonArray list, JsonArray mailList, Json r, NetListener listener)
@@ -1946,8 +1946,8 @@ public class NetManager : Singleton<NetManager>, IGFNetEventHandler
 			else
 			{
 				listener.OnNetError(PROTOCOL.REQ_FRIEND_RECEIVEMAIL);
+				isLoading = false;
 			}
-			isLoading = false;
 		});
 	}
 	public void Req_AcceptFriend(string recKey, bool accept, NetListener listener)
@@ -1986,8 +1986,8 @@ public class NetManager : Singleton<NetManager>, IGFNetEventHandler
 			else
 			{
 				listener.OnNetError(PROTOCOL.REQ_FRIEND_RECEIVEMAIL);
+				isLoading = false;
 			}
-			isLoading = false;
 		});
 	}
 	public void Req_RankingList(NetListener listener)

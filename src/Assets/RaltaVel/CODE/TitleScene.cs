@@ -828,7 +828,7 @@ public class TitleScene : DefaultScene, NetListener, SDKListener
 	{
 		loadFileCount = 0;
 		Hashtable mapTbl = user.GetMapTable();
-		loadFileNum = CharactertBundleName.Length + mapTbl.Count + 16;
+		loadFileNum = CharactertBundleName.Length + mapTbl.Count + 15;
 		for(int i = 0; i < CharactertBundleName.Length; i++)
 		{
 			yield return StartCoroutine("LoadCharacter", CharactertBundleName[i]);

@@ -1,4 +1,5 @@
 // Stands in for UnityEngine.Networking's UnityWebRequest, UploadHandlerRaw and DownloadHandlerBuffer: a real HTTP request with HttpClient.
+using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -16,7 +17,7 @@ namespace UnityEngine.Networking
 	{
 	}
 
-	public class UnityWebRequest
+	public class UnityWebRequest : IDisposable
 	{
 		readonly string url, method;
 		readonly List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
@@ -46,5 +47,8 @@ namespace UnityEngine.Networking
 				if (!msg.Headers.TryAddWithoutValidation(h.Key, h.Value)) msg.Content?.Headers.TryAddWithoutValidation(h.Key, h.Value);
 			using (HttpResponseMessage res = await WWW.client.SendAsync(msg)) responseCode = (long)res.StatusCode;
 		}
+
+		// Nothing native is held: the response is released as it comes.
+		public void Dispose() { }
 	}
 }

@@ -202,9 +202,17 @@ public class NetManager : Singleton<NetManager>, IGFNetEventHandler
 		{
 			CheckNetworkTimeEnd();
 			Debug.Log("response : " + result.ToJsonStringPretty());
-			Debug.Log("success=" + ((JsonObject)result).GetBoolean("success"));
-			JsonObject r = (JsonObject)((JsonObject)((JsonArray)((JsonObject)result).Get("results")).Get(0)).Get("results");
-			listener.NetComp(PROTOCOL.REQ_LOGIN, r);
+			bool success = ((JsonObject)result).GetBoolean("success");
+			Debug.Log("success=" + success);
+			if (success)
+			{
+				JsonObject r = (JsonObject)((JsonObject)((JsonArray)((JsonObject)result).Get("results")).Get(0)).Get("results");
+				listener.NetComp(PROTOCOL.REQ_LOGIN, r);
+			}
+			else
+			{
+				listener.OnNetError(PROTOCOL.REQ_LOGIN);
+			}
 		});
 	}
 	public void Req_GameUserIDUpdate(string nick, NetListener listener)
@@ -228,8 +236,16 @@ public class NetManager : Singleton<NetManager>, IGFNetEventHandler
 		{
 			CheckNetworkTimeEnd();
 			Debug.Log("response : " + result.ToJsonStringPretty());
-			Debug.Log("success=" + ((JsonObject)result).GetBoolean("success"));
-			listener.NetComp(PROTOCOL.REQ_GAMEUSERID_UPDATE, result);
+			bool success = ((JsonObject)result).GetBoolean("success");
+			Debug.Log("success=" + success);
+			if (success)
+			{
+				listener.NetComp(PROTOCOL.REQ_GAMEUSERID_UPDATE, result);
+			}
+			else
+			{
+				listener.OnNetError(PROTOCOL.REQ_GAMEUSERID_UPDATE);
+			}
 		});
 	}
 
@@ -423,8 +439,8 @@ public class NetManager : Singleton<NetManager>, IGFNetEventHandler
             else
             {
                 listener.OnNetError(PROTOCOL.REQ_STAGE_FRIENDLIST);
+                isLoading = false;
             }
-            isLoading = false;
         });
     }
     private void Req_StageFriendUsersInfo(JsonArray list, NetListener listener)
@@ -1176,6 +1192,7 @@ public class NetManager : Singleton<NetManager>, IGFNetEventHandler
 			else
 			{
 				listener.OnNetError(PROTOCOL.REQ_PLAYEND);
+				isLoading = false;
 			}
 		});
 
@@ -1838,8 +1855,8 @@ public class NetManager : Singleton<NetManager>, IGFNetEventHandler
 			else
 			{
 				listener.OnNetError(PROTOCOL.REQ_FRIEND_MAILLIST);
+				isLoading = false;
 			}
-			isLoading = false;
 		});
 	}
 	private void Req_MailListUsersInfo(JsonArray list, JsonArray mailList, Json r, NetListener listener)
@@ -1929,8 +1946,8 @@ public class NetManager : Singleton<NetManager>, IGFNetEventHandler
 			else
 			{
 				listener.OnNetError(PROTOCOL.REQ_FRIEND_RECEIVEMAIL);
+				isLoading = false;
 			}
-			isLoading = false;
 		});
 	}
 	public void Req_AcceptFriend(string recKey, bool accept, NetListener listener)
@@ -1969,8 +1986,8 @@ public class NetManager : Singleton<NetManager>, IGFNetEventHandler
 			else
 			{
 				listener.OnNetError(PROTOCOL.REQ_FRIEND_RECEIVEMAIL);
+				isLoading = false;
 			}
-			isLoading = false;
 		});
 	}
 	public void Req_RankingList(NetListener listener)

@@ -38,14 +38,14 @@ public class WebLogger : Singleton<WebLogger> {
 
     private IEnumerator Post(string bodyJsonString) {
         Debug.Log("url : " + url);
-        using (var request = new UnityWebRequest(url, "POST")) {
-            byte[] bodyRaw = System.Text.Encoding.UTF8.GetBytes(bodyJsonString);
-            request.uploadHandler = new UploadHandlerRaw(bodyRaw);
-            request.downloadHandler = new DownloadHandlerBuffer();
-            request.SetRequestHeader("Content-Type", "application/json");
-            yield return request.Send();
-            Debug.Log("Status Code: " + request.responseCode);
-        }
+        var request = new UnityWebRequest(url, "POST");
+        byte[] bodyRaw = System.Text.Encoding.UTF8.GetBytes(bodyJsonString);
+        request.uploadHandler = new UploadHandlerRaw(bodyRaw);
+        request.downloadHandler = new DownloadHandlerBuffer();
+        request.SetRequestHeader("Content-Type", "application/json");
+        yield return request.Send();
+        Debug.Log("Status Code: " + request.responseCode);
+        request.Dispose();
     }
 
     string CoordinateMessage(string msg) {

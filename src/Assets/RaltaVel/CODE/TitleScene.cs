@@ -788,25 +788,25 @@ public class TitleScene : DefaultScene, NetListener, SDKListener
 	{
 		string url = Context.PANDA_RES_URL + "bundle.json?rnd=" + wwwRandomKey;
 		print (url);
-		using (WWW www = new WWW(url))
+		WWW www = new WWW(url);
+		
+		while (!www.isDone)
 		{
-			while (!www.isDone)
-			{
-				SetLoadingProgress(www.progress);
-				yield return null;
-			}
-			
-			if(www.error != null)
-			{
-				yield return StartCoroutine("BundleError", www.error);
-			}
-			else
-			{
-				JsonBase.JsonObject jo = (JsonBase.JsonObject)JsonBase.JsonParser.Parse(www.text);
-
-				versionList = (JsonBase.JsonObject)jo.Get("BUNDLE_VERSION");
-			}
+			SetLoadingProgress(www.progress);
+			yield return null;
 		}
+		
+		if(www.error != null)
+		{
+			yield return StartCoroutine("BundleError", www.error);
+		}
+		else
+		{
+			JsonBase.JsonObject jo = (JsonBase.JsonObject)JsonBase.JsonParser.Parse(www.text);
+
+			versionList = (JsonBase.JsonObject)jo.Get("BUNDLE_VERSION");
+		}
+		www.Dispose();
 	}
 	
 	private int GetBundleVersion(string bundleKey)

@@ -1,8 +1,11 @@
 extern alias server;
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using TORLATIA.Net.CSGFNet;
 using TORLATIA.Net.JsonBase;
 using Xunit;
@@ -103,4 +106,31 @@ public class NetTests {
 			srv.Stop();
 		}
 	}
+
+	// The TCP, UDP and HTTP clients of the framework, against plain servers on this machine.
+	static Task Serve(TcpListener l, string response) {
+		return Task.Run(() => {
+			using TcpClient c = l.AcceptTcpClient();
+			NetworkStream ns = c.GetStream();
+			StreamReader r = new StreamReader(ns);
+			while (r.ReadLine() is string line && line.Length > 0) {
+			}
+			byte[] b = Encoding.ASCII.GetBytes(response);
+			ns.Write(b, 0, b.Length);
+			ns.ReadByte();
+		});
+	}
+
+	[Theory]
+	[InlineData("content-length: 5\r\n\r\nhello")]
+	[InlineData("transfer-encoding: chunked\r\n\r\n5\r\nhello\r\n0\r\n\r\n")]
+	public void HttpReadsLowercaseHeaderNames(string rest) {
+		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		Task server = Serve(l, "HTTP/1.1 200 OK\r\n" + rest);
+		byte[] got = GFNetHTTP.GetResource("http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port + "/x", 5000);
+		Assert.Equal("hello", Encoding.ASCII.GetString(got));
+		l.Stop();
+	}
+
 }

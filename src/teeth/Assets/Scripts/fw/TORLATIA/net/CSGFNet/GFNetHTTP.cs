@@ -256,12 +256,12 @@ namespace TORLATIA.Net.CSGFNet
                         status = Convert.ToInt32(line.Substring(idx, idx2 - idx));
                         reason = line.Substring(idx2 + 1);
                     }
-                    else if (line.StartsWith("Content-Length"))
+                    else if (line.StartsWith("Content-Length", StringComparison.OrdinalIgnoreCase))
                     {
                         string s = line.Substring(line.IndexOf(':') + 1);
                         length = Convert.ToInt32(s.Trim());
                     }
-                    else if (line.StartsWith("Transfer-Encoding"))
+                    else if (line.StartsWith("Transfer-Encoding", StringComparison.OrdinalIgnoreCase))
                     {
                         string s = line.Substring(line.IndexOf(':') + 1);
                         chunked = s.IndexOf("chunked") > -1;

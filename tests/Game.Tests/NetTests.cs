@@ -127,10 +127,28 @@ public class NetTests {
 	public void HttpReadsLowercaseHeaderNames(string rest) {
 		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
 		l.Start();
-		Task server = Serve(l, "HTTP/1.1 200 OK\r\n" + rest);
+		Serve(l, "HTTP/1.1 200 OK\r\n" + rest);
 		byte[] got = GFNetHTTP.GetResource("http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port + "/x", 5000);
 		Assert.Equal("hello", Encoding.ASCII.GetString(got));
 		l.Stop();
 	}
 
+	[Fact]
+	public void HttpsOffersTls12OrLater() {
+		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		Task.Run(() => GFNetHTTP.GetResource("https://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port + "/", 5000));
+		Task<TcpClient> accept = l.AcceptTcpClientAsync();
+		Assert.True(accept.Wait(5000));
+		using TcpClient c = accept.Result;
+		c.ReceiveTimeout = 5000;
+		byte[] hello = new byte[11];
+		int n = 0, k = 1;
+		while (n < hello.Length && k > 0) {
+			n += k = c.GetStream().Read(hello, n, hello.Length - n);
+		}
+		// a TLS handshake record holding a ClientHello whose version is 3.3 (TLS 1.2; TLS 1.3 offers itself as 1.2 here)
+		Assert.Equal(new byte[] { 0x16, 1, 3, 3 }, new byte[] { hello[0], hello[5], hello[9], hello[10] });
+		l.Stop();
+	}
 }

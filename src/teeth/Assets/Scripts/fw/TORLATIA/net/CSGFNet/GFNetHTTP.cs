@@ -235,7 +235,7 @@ namespace TORLATIA.Net.CSGFNet
                         })
                        );
 
-                    ssl.AuthenticateAsClient(cnhost, null, SslProtocols.Ssl3 | SslProtocols.Tls, false);
+                    ssl.AuthenticateAsClient(cnhost, null, SslProtocols.None, false);
                     ns = ssl;
 
                 }

@@ -151,4 +151,20 @@ public class NetTests {
 		Assert.Equal(new byte[] { 0x16, 1, 3, 3 }, new byte[] { hello[0], hello[5], hello[9], hello[10] });
 		l.Stop();
 	}
+
+	[Fact]
+	public void ConnectGivesUpAtItsTimeoutWhenTheHostDoesNotAnswer() {
+		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start(0);
+		IPEndPoint ep = (IPEndPoint)l.LocalEndpoint;
+		for (int i = 0; i < 4; i++) {
+			new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp).ConnectAsync(ep);
+		}
+		Thread.Sleep(200);
+		Socket sock = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+		Task<bool> conn = Task.Run(() => sock.ConnectTimeouted("127.0.0.1", ep.Port, 500));
+		Assert.True(conn.Wait(5000));
+		Assert.False(conn.Result);
+		l.Stop();
+	}
 }

@@ -9,6 +9,7 @@ namespace TORLATIA.Net.CSGFNet
         {
             IAsyncResult ar = sock.BeginConnect(addr, port, null, null);
             SocketWaiter wth = new SocketWaiter(sock, ar, timeout);
+            wth.Start();
             try
             {
                 sock.EndConnect(ar);

@@ -25,7 +25,7 @@ namespace TORLATIA.Net.CSGFNet
         override public void Run()
         {
 
-            if (!isSucceeded)
+            if (!ar.AsyncWaitHandle.WaitOne(timeout) && !isSucceeded)
             {
                 sock.Close();
 

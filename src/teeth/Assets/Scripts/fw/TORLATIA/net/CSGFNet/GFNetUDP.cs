@@ -34,7 +34,7 @@ namespace TORLATIA.Net.CSGFNet
             public DatagramPacket(byte[] data, GFNetUDP net)
             {
                 buffer = data;
-                ep = new IPEndPoint(IPAddress.Any, 0);
+                ep = new IPEndPoint(net.endpoint.AddressFamily == AddressFamily.InterNetworkV6 ? IPAddress.IPv6Any : IPAddress.Any, 0);
                 length = 0;
                 this.net = net;
             }
@@ -187,7 +187,8 @@ namespace TORLATIA.Net.CSGFNet
 
                 }
 
-                sock = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+                sock = new Socket(endpoint.AddressFamily, SocketType.Dgram, ProtocolType.Udp);
+                sock.Bind(new IPEndPoint(endpoint.AddressFamily == AddressFamily.InterNetworkV6 ? IPAddress.IPv6Any : IPAddress.Any, 0));
 
 
                 sock.ReceiveTimeout = GetTimeout();

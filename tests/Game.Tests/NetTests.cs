@@ -167,4 +167,15 @@ public class NetTests {
 		Assert.False(conn.Result);
 		l.Stop();
 	}
+
+	[Fact]
+	public void UdpConnectReachesAnIPv6HostAndClosesWhenItTimesOut() {
+		using UdpClient srv = new UdpClient(new IPEndPoint(IPAddress.IPv6Loopback, 0));
+		srv.Client.ReceiveTimeout = 5000;
+		GFNet net = GFNet.Create("::1", ((IPEndPoint)srv.Client.LocalEndPoint).Port, GFNetType.UDP, new Events(), 300, true, true, false);
+		Assert.Throws<GFNetException>(() => net.Connect(new JsonObject(), r => { }));
+		IPEndPoint from = null;
+		Assert.Equal((byte)'C', srv.Receive(ref from)[0]);
+		new UdpClient(from).Dispose(); // the client's port is free again
+	}
 }

@@ -215,6 +215,7 @@ namespace TORLATIA.Net.CSGFNet
             }
             catch (GFNetException e)
             {
+                ClosePrivate();
                 throw e;
             }
             catch (Exception e)

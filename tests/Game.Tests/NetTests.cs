@@ -178,4 +178,37 @@ public class NetTests {
 		Assert.Equal((byte)'C', srv.Receive(ref from)[0]);
 		new UdpClient(from).Dispose(); // the client's port is free again
 	}
+
+	class Closer : Events, IGFNetEventHandler {
+		public GFNet net;
+		public Thread closer;
+		public ManualResetEventSlim closing = new ManualResetEventSlim();
+		public new void EventReceived(Json data) {
+			closer = new Thread(net.Close) { IsBackground = true };
+			closer.Start();
+			closing.Set();
+			// lets Close take the lock this event holds, then waits for it again, as for a packet read meanwhile
+			Monitor.Wait(net, 500);
+		}
+	}
+
+	[Fact]
+	public void TcpCloseWhileAnEventWaitsDoesNotDeadlock() {
+		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		Task.Run(() => {
+			using TcpClient c = l.AcceptTcpClient();
+			Stream s = c.GetStream();
+			GFPacket.Receive(s, 5000, null, false, false, false, false);
+			new GFPacket('D', 1, 1, new JsonObject(), false, false, false, false).Send(s, 5000);
+			new GFPacket('E', 2, 0, new JsonObject(), false, false, false, false).Send(s, 5000);
+			s.ReadByte();
+		});
+		Closer h = new Closer();
+		h.net = GFNet.Create("127.0.0.1", ((IPEndPoint)l.LocalEndpoint).Port, GFNetType.TCP, h, 5000, true, true, false);
+		h.net.Connect(new JsonObject(), r => { });
+		Assert.True(h.closing.Wait(5000));
+		Assert.True(h.closer.Join(5000));
+		l.Stop();
+	}
 }

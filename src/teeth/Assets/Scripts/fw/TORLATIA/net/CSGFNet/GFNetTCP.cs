@@ -93,6 +93,7 @@ namespace TORLATIA.Net.CSGFNet
 
         override internal void ClosePrivate()
         {
+            ThreadWrapper rcv;
             lock (this)
             {
                 brunning = false;
@@ -114,19 +115,22 @@ namespace TORLATIA.Net.CSGFNet
                 {
                 }
 
-                if (receiver != null)
-                {
-                    try
-                    {
-                        receiver.Join();
-                    }
-                    catch (Exception e)
-                    {
-                    }
-                }
+                rcv = receiver;
 
                 sock = null;
             }//sync
+
+            // the receiver takes this lock to pass on a packet it has read, so it is joined outside
+            if (rcv != null)
+            {
+                try
+                {
+                    rcv.Join();
+                }
+                catch (Exception e)
+                {
+                }
+            }
         }
 
 

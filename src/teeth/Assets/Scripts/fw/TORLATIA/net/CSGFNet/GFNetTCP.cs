@@ -24,7 +24,7 @@ namespace TORLATIA.Net.CSGFNet
             if (brunning)
             {
                 byte[] buf = data.Serialize();
-                lock (sock)
+                lock (this)
                 {
                     try
                     {

@@ -270,6 +270,7 @@ namespace TORLATIA.Net.CSGFNet
                         }
                     }
                 }
+                net.checker = null;
             }
         }
     }

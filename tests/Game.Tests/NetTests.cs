@@ -211,4 +211,30 @@ public class NetTests {
 		Assert.True(h.closer.Join(5000));
 		l.Stop();
 	}
+
+	[Fact]
+	public void TcpReconnectsWhenTheServerDropsTheConnection() {
+		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		Task.Run(() => {
+			for (int i = 0; i < 2; i++) {
+				using TcpClient c = l.AcceptTcpClient();
+				Stream s = c.GetStream();
+				GFPacket.Receive(s, 5000, null, false, false, false, false);
+				new GFPacket('D', 1, 1, new JsonObject(), false, false, false, false).Send(s, 5000);
+				if (i == 1) {
+					new GFPacket('E', 2, 0, Json.Parse("{\"funcId\":\"Inform\"}"), false, false, false, false).Send(s, 5000);
+					s.ReadByte();
+				}
+			}
+		});
+		Events events = new Events();
+		GFNet net = GFNet.Create("127.0.0.1", ((IPEndPoint)l.LocalEndpoint).Port, GFNetType.TCP, events, 5000, true, true, false);
+		net.Connect(new JsonObject(), r => { });
+		Assert.True(events.got.Wait(5000));
+		Assert.Equal("{\"funcId\":\"Inform\"}", events.last.ToJsonString());
+		Assert.True(net.IsRunning());
+		net.Close();
+		l.Stop();
+	}
 }

@@ -52,6 +52,7 @@ namespace TORLATIA.Net.CSGFNet
                 if (sock != null)
                 {
                     ClosePrivate();
+                    brunning = true;
                 }
 
                 try
@@ -189,6 +190,7 @@ namespace TORLATIA.Net.CSGFNet
                         {
 
                           owner.Reconnect();
+                          break; // the connection has a receiver of its own
 
                         }
                         catch (GFNetException ex)

@@ -156,4 +156,135 @@ public class NetTests {
 			l.Stop();
 		}
 	}
+
+	// The TCP, UDP and HTTP clients of the framework, against plain servers on this machine.
+	static Task Serve(TcpListener l, string response) {
+		return Task.Run(() => {
+			using TcpClient c = l.AcceptTcpClient();
+			NetworkStream ns = c.GetStream();
+			StreamReader r = new StreamReader(ns);
+			while (r.ReadLine() is string line && line.Length > 0) {
+			}
+			byte[] b = Encoding.ASCII.GetBytes(response);
+			ns.Write(b, 0, b.Length);
+			ns.ReadByte();
+		});
+	}
+
+	[Theory]
+	[InlineData("content-length: 5\r\n\r\nhello")]
+	[InlineData("transfer-encoding: chunked\r\n\r\n5\r\nhello\r\n0\r\n\r\n")]
+	public void HttpReadsLowercaseHeaderNames(string rest) {
+		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		Serve(l, "HTTP/1.1 200 OK\r\n" + rest);
+		byte[] got = GFNetHTTP.GetResource("http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port + "/x", 5000);
+		Assert.Equal("hello", Encoding.ASCII.GetString(got));
+		l.Stop();
+	}
+
+	[Fact]
+	public void HttpsOffersTls12OrLater() {
+		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		Task.Run(() => GFNetHTTP.GetResource("https://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port + "/", 5000));
+		Task<TcpClient> accept = l.AcceptTcpClientAsync();
+		Assert.True(accept.Wait(5000));
+		using TcpClient c = accept.Result;
+		c.ReceiveTimeout = 5000;
+		byte[] hello = new byte[11];
+		int n = 0, k = 1;
+		while (n < hello.Length && k > 0) {
+			n += k = c.GetStream().Read(hello, n, hello.Length - n);
+		}
+		// a TLS handshake record holding a ClientHello whose version is 3.3 (TLS 1.2; TLS 1.3 offers itself as 1.2 here)
+		Assert.Equal(new byte[] { 0x16, 1, 3, 3 }, new byte[] { hello[0], hello[5], hello[9], hello[10] });
+		l.Stop();
+	}
+
+	[Fact]
+	public void ConnectGivesUpAtItsTimeoutWhenTheHostDoesNotAnswer() {
+		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start(0);
+		IPEndPoint ep = (IPEndPoint)l.LocalEndpoint;
+		for (int i = 0; i < 4; i++) {
+			new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp).ConnectAsync(ep);
+		}
+		Thread.Sleep(200);
+		Socket sock = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+		Task<bool> conn = Task.Run(() => sock.ConnectTimeouted("127.0.0.1", ep.Port, 500));
+		Assert.True(conn.Wait(5000));
+		Assert.False(conn.Result);
+		l.Stop();
+	}
+
+	[Fact]
+	public void UdpConnectReachesAnIPv6HostAndClosesWhenItTimesOut() {
+		using UdpClient srv = new UdpClient(new IPEndPoint(IPAddress.IPv6Loopback, 0));
+		srv.Client.ReceiveTimeout = 5000;
+		GFNet net = GFNet.Create("::1", ((IPEndPoint)srv.Client.LocalEndPoint).Port, GFNetType.UDP, new Events(), 300, true, true, false);
+		Assert.Throws<GFNetException>(() => net.Connect(new JsonObject(), r => { }));
+		IPEndPoint from = null;
+		Assert.Equal((byte)'C', srv.Receive(ref from)[0]);
+		new UdpClient(from).Dispose(); // the client's port is free again
+	}
+
+	class Closer : Events, IGFNetEventHandler {
+		public GFNet net;
+		public Thread closer;
+		public ManualResetEventSlim closing = new ManualResetEventSlim();
+		public new void EventReceived(Json data) {
+			closer = new Thread(net.Close) { IsBackground = true };
+			closer.Start();
+			closing.Set();
+			// lets Close take the lock this event holds, then waits for it again, as for a packet read meanwhile
+			Monitor.Wait(net, 500);
+		}
+	}
+
+	[Fact]
+	public void TcpCloseWhileAnEventWaitsDoesNotDeadlock() {
+		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		Task.Run(() => {
+			using TcpClient c = l.AcceptTcpClient();
+			Stream s = c.GetStream();
+			GFPacket.Receive(s, 5000, null, false, false, false, false);
+			new GFPacket('D', 1, 1, new JsonObject(), false, false, false, false).Send(s, 5000);
+			new GFPacket('E', 2, 0, new JsonObject(), false, false, false, false).Send(s, 5000);
+			s.ReadByte();
+		});
+		Closer h = new Closer();
+		h.net = GFNet.Create("127.0.0.1", ((IPEndPoint)l.LocalEndpoint).Port, GFNetType.TCP, h, 5000, true, true, false);
+		h.net.Connect(new JsonObject(), r => { });
+		Assert.True(h.closing.Wait(5000));
+		Assert.True(h.closer.Join(5000));
+		l.Stop();
+	}
+
+	[Fact]
+	public void TcpReconnectsWhenTheServerDropsTheConnection() {
+		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		Task.Run(() => {
+			for (int i = 0; i < 2; i++) {
+				using TcpClient c = l.AcceptTcpClient();
+				Stream s = c.GetStream();
+				GFPacket.Receive(s, 5000, null, false, false, false, false);
+				new GFPacket('D', 1, 1, new JsonObject(), false, false, false, false).Send(s, 5000);
+				if (i == 1) {
+					new GFPacket('E', 2, 0, Json.Parse("{\"funcId\":\"Inform\"}"), false, false, false, false).Send(s, 5000);
+					s.ReadByte();
+				}
+			}
+		});
+		Events events = new Events();
+		GFNet net = GFNet.Create("127.0.0.1", ((IPEndPoint)l.LocalEndpoint).Port, GFNetType.TCP, events, 5000, true, true, false);
+		net.Connect(new JsonObject(), r => { });
+		Assert.True(events.got.Wait(5000));
+		Assert.Equal("{\"funcId\":\"Inform\"}", events.last.ToJsonString());
+		Assert.True(net.IsRunning());
+		net.Close();
+		l.Stop();
+	}
 }

@@ -24,7 +24,7 @@ namespace TORLATIA.Net.CSGFNet
             if (brunning)
             {
                 byte[] buf = data.Serialize();
-                lock (sock)
+                lock (this)
                 {
                     try
                     {
@@ -52,6 +52,7 @@ namespace TORLATIA.Net.CSGFNet
                 if (sock != null)
                 {
                     ClosePrivate();
+                    brunning = true;
                 }
 
                 try
@@ -93,6 +94,7 @@ namespace TORLATIA.Net.CSGFNet
 
         override internal void ClosePrivate()
         {
+            ThreadWrapper rcv;
             lock (this)
             {
                 brunning = false;
@@ -114,19 +116,22 @@ namespace TORLATIA.Net.CSGFNet
                 {
                 }
 
-                if (receiver != null)
-                {
-                    try
-                    {
-                        receiver.Join();
-                    }
-                    catch (Exception e)
-                    {
-                    }
-                }
+                rcv = receiver;
 
                 sock = null;
             }//sync
+
+            // the receiver takes this lock to pass on a packet it has read, so it is joined outside
+            if (rcv != null)
+            {
+                try
+                {
+                    rcv.Join();
+                }
+                catch (Exception e)
+                {
+                }
+            }
         }
 
 
@@ -185,6 +190,7 @@ namespace TORLATIA.Net.CSGFNet
                         {
 
                           owner.Reconnect();
+                          break; // the connection has a receiver of its own
 
                         }
                         catch (GFNetException ex)

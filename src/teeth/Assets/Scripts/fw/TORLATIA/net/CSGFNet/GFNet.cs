@@ -233,7 +233,7 @@ namespace TORLATIA.Net.CSGFNet
 
         /**
          * sends the check packet while running; in CLS the server may answer it with an event.
-         * A plain thread: it runs as long as the connection, and its requests go through the connecting thread's context.
+         * A plain thread: it runs as long as the connection, and its requests' callbacks go through the connecting thread's context.
          */
         private class Checker
         {

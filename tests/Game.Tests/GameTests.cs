@@ -1,4 +1,4 @@
-// Job tests of issue 8: a stage started from the lobby is played, cleared or failed (jobs J34-J42).
+// A stage started from the lobby is played, cleared or failed.
 extern alias server;
 using System;
 using System.Collections.Generic;

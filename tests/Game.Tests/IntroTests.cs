@@ -1,4 +1,4 @@
-// Job test of issue 3 (the start): scene 0 applies the stored user settings, shows its logo and asks for the Title scene.
+// The start: scene 0 applies the stored user settings, shows its logo and asks for the Title scene.
 using System.IO;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Job tests of issue 6: the world map, stage select and start, boosters, next map, map-clear reward, hearts and the shops,
+// The world map, stage select and start, boosters, next map, map-clear reward, hearts and the shops,
 // each through MainScene or the popup it opens, checked against the server stand-in's state.
 extern alias server;
 using System;

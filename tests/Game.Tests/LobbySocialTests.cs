@@ -1,4 +1,4 @@
-// Job tests of issue 7: the lobby's friends, mail, ranking, settings, coupon, notices and events, attendance, event map,
+// The lobby's friends, mail, ranking, settings, coupon, notices and events, attendance, event map,
 // roulette, share, UI tutorials, exit and pushes, web log and resume, each through MainScene against the server stand-in.
 extern alias server;
 using System;

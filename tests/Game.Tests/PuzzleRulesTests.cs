@@ -1,4 +1,4 @@
-// Rules tests of issue 8: boards of their own, played in the Game scene's map-test mode as GameScene plays a stage.
+// Rules tests: boards of their own, played in the Game scene's map-test mode as GameScene plays a stage.
 extern alias server;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Starts the game as the README's start does, for the job tests: the server stand-in in-process on free ports, the settings
+// Starts the game as the README's start does, for the tests: the server stand-in in-process on free ports, the settings
 // pointing the game at it, a fresh device, the build settings and scene 0; then plays the title as a user would.
 // Call game code between frames inside lock (Player.Sync): network replies run game code on other threads.
 extern alias server;

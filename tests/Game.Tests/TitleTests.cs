@@ -1,4 +1,4 @@
-// Job tests of issue 5: the title runs from the terms to the lobby against the server stand-in (jobs J2-J8).
+// The title runs from the terms to the lobby against the server stand-in.
 extern alias server;
 using System.Linq;
 using UnityEngine;

@@ -54,7 +54,7 @@ namespace Game.Tests
 			u.LastStage = last;
 		}
 
-		// J9: medals from the stage records, the star count, my character on lastStage and a friend's marker on the friend's stage.
+		// Medals from the stage records, the star count, my character on lastStage and a friend's marker on the friend's stage.
 		[Fact]
 		public void WorldMapShowsMedalsStarsMeAndAFriend()
 		{
@@ -85,7 +85,7 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J9 on map 2: the map and my character on lastStage are shown; after the first clear of stage 16, stage 17's popup opens.
+		// On map 2: the map and my character on lastStage are shown; after the first clear of stage 16, stage 17's popup opens.
 		[Fact]
 		public void WorldMapTwoShowsMeAndOpensTheNextStageAfterAClear()
 		{
@@ -109,7 +109,7 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J10: the stage's missions from its stage file; Challenge takes a heart on the server and loads the Game scene.
+		// The stage's missions from its stage file; Challenge takes a heart on the server and loads the Game scene.
 		[Fact]
 		public void ChallengeTakesAHeartAndLoadsTheGame()
 		{
@@ -138,7 +138,7 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J14 and J10's other branch: no hearts shows the timer, Challenge opens the heart shop, a pack of 10 shows "+5".
+		// No hearts shows the timer, Challenge opens the heart shop, a pack of 10 shows "+5".
 		[Fact]
 		public void WithoutHeartsChallengeOpensTheHeartShop()
 		{
@@ -170,7 +170,7 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J11: on stage 16 a booster with none left opens the buy popup; x5 is paid in emeralds and the booster is ticked.
+		// On stage 16 a booster with none left opens the buy popup; x5 is paid in emeralds and the booster is ticked.
 		[Fact]
 		public void BoosterBoughtBeforeTheStageIsTicked()
 		{
@@ -198,7 +198,7 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J12: at the end of map 1 the plane sells the next map for coins; lastStage moves on and the plane flies me to map 2.
+		// At the end of map 1 the plane sells the next map for coins; lastStage moves on and the plane flies me to map 2.
 		[Fact]
 		public void NextMapForCoinsFliesThePlaneToMapTwo()
 		{
@@ -222,7 +222,7 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J13: fifteen golds open the map's reward; claiming it completes the mission, mails the ticket and shows the completion.
+		// Fifteen golds open the map's reward; claiming it completes the mission, mails the ticket and shows the completion.
 		[Fact]
 		public void MapClearRewardIsClaimedWithFifteenGolds()
 		{
@@ -250,7 +250,7 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J15: the coin info popup leads to the character shop, which shows the copies the server counts.
+		// The coin info popup leads to the character shop, which shows the copies the server counts.
 		[Fact]
 		public void CoinInfoLeadsToTheCharacterShop()
 		{
@@ -272,7 +272,7 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J16: the SDK answers unpaid, so the purchase fails and nothing is credited; paid (the test's own switch), the emeralds come.
+		// The SDK answers unpaid, so the purchase fails and nothing is credited; paid (the test's own switch), the emeralds come.
 		[Fact]
 		public void EmeraldPurchaseFailsUnpaidAndCreditsWhenPaid()
 		{
@@ -302,7 +302,7 @@ namespace Game.Tests
 			finally { APaymentHelperDemo.testPaid = false; server.Stop(); }
 		}
 
-		// J17: the unpaid special pack fails; the emerald pack costs 500 and its goods go to the mail.
+		// The unpaid special pack fails; the emerald pack costs 500 and its goods go to the mail.
 		[Fact]
 		public void PackageShopMailsTheEmeraldPackAndFailsTheUnpaidSpecialPack()
 		{
@@ -328,7 +328,7 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J18: x5 then x1 of +7 moves; x5 past the cap of 99 is refused and nothing is sent.
+		// x5 then x1 of +7 moves; x5 past the cap of 99 is refused and nothing is sent.
 		[Fact]
 		public void ItemShopBuysX5AndX1UpToTheCap()
 		{
@@ -363,7 +363,7 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J19a/b: the collection shows the copies; info and equip select the character on the server and reopen the shop with it.
+		// The collection shows the copies; info and equip select the character on the server and reopen the shop with it.
 		[Fact]
 		public void CharacterInfoEquipsAnOwnedCharacter()
 		{
@@ -399,7 +399,7 @@ namespace Game.Tests
 		static int Copies(User u) { return u.Chars.Values.Sum(); }
 		static int ClientCopies() { return UserPreference.Instance.GetCharacterTbl().Values.Cast<CharacterData<Template>>().Sum(c => c.GetAmount()); }
 
-		// J19c: coin pull and its retry (450), emerald pull and its retry (26), 10+1 and the retry from its reward popup (270):
+		// Coin pull and its retry (450), emerald pull and its retry (26), 10+1 and the retry from its reward popup (270):
 		// each pays on the server, adds the copies, and the game shows the server's coins, emeralds and copies.
 		[Fact]
 		public void GachaPullsAndRetriesPayAndAddCopies()
@@ -438,7 +438,7 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J19c refused: the server refuses a coin pull that it can't be paid for; the pull's wait ends with the one error popup.
+		// The server refuses a coin pull that it can't be paid for; the pull's wait ends with the one error popup.
 		[Fact]
 		public void RefusedPullEndsItsWaitWithOneError()
 		{
@@ -458,7 +458,7 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J19d: a 1-star copy below 16 costs 100 coins.
+		// A 1-star copy below 16 costs 100 coins.
 		[Fact]
 		public void BuyingACopyCostsCoinsByStarAndCount()
 		{
@@ -480,7 +480,7 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J19e: the shop tutorial (UI tutorial 2) opens the shop in tutorial mode; its pull is free and ends the tutorial.
+		// The shop tutorial (UI tutorial 2) opens the shop in tutorial mode; its pull is free and ends the tutorial.
 		[Fact]
 		public void ShopTutorialPullIsFree()
 		{

@@ -57,7 +57,7 @@ namespace Game.Tests
 			}, 300));
 		}
 
-		// J20: the friend list from the server, a heart sent with the 12 h wait, and a friend deleted.
+		// The friend list from the server, a heart sent with the 12 h wait, and a friend deleted.
 		[Fact]
 		public void FriendPopupListsSendsAHeartAndDeletes()
 		{
@@ -92,7 +92,7 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J21: own ID and searched ID are the priId's user part (S7); a search sends a request, the other user is recommended,
+		// Own ID and searched ID are the priId's user part; a search sends a request, the other user is recommended,
 		// and scanning the other user's QR code makes the two friends.
 		[Fact]
 		public void FriendAddPopupSearchesRecommendsAndScansAnotherUsersCode()
@@ -134,8 +134,8 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J22: the mail list from the server; an attachment received into the goods, a friend request accepted, and a mail that expires
-		// while the list is open refetched once (slip S19: it rebuilt the list every frame).
+		// The mail list from the server; an attachment received into the goods, a friend request accepted, and a mail that expires
+		// while the list is open refetched once, not every frame.
 		[Fact]
 		public void MailPopupReceivesAnAttachmentAcceptsAFriendAndDropsExpiredMail()
 		{
@@ -174,7 +174,7 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J23: my rank and score and the top list, from the server's best scores.
+		// My rank and score and the top list, from the server's best scores.
 		[Fact]
 		public void RankingPopupShowsMyRankAndTheTopList()
 		{
@@ -200,8 +200,8 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J24: BGM, effects and push switched off are kept in LD_SETTING and muted in SoundManager, also on the next start;
-		// Terms opens the terms text (Coupon: J25).
+		// BGM, effects and push switched off are kept in LD_SETTING and muted in SoundManager, also on the next start;
+		// Terms opens the terms text (the coupon: CouponIsRedeemedOnceIntoTheMail).
 		[Fact]
 		public void SettingsAreStoredAndAppliedAndOpenTheTerms()
 		{
@@ -232,7 +232,7 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J25: the server's coupon code gives SUCCESS once, with its reward in the mail, then ALREADY_GIVEN; an unknown code gives NO_EVENT.
+		// The server's coupon code gives SUCCESS once, with its reward in the mail, then ALREADY_GIVEN; an unknown code gives NO_EVENT.
 		[Fact]
 		public void CouponIsRedeemedOnceIntoTheMail()
 		{
@@ -266,7 +266,7 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J26: the notice opens at the start with its banner fetched from the server; "not today" keeps it closed that day.
+		// The notice opens at the start with its banner fetched from the server; "not today" keeps it closed that day.
 		[Fact]
 		public void NoticeShowsTheServersBannerUntilNotToday()
 		{
@@ -290,7 +290,7 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J27: the first login of a day gets that day's gift from the server; the popup shows the 28 gifts and stamps today's cell.
+		// The first login of a day gets that day's gift from the server; the popup shows the 28 gifts and stamps today's cell.
 		[Fact]
 		public void AttendanceStampsTodayAfterTheServersDailyGift()
 		{
@@ -322,7 +322,7 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J28: a festival's first login asks for the solar gift once (into the mail), then the event-map and plus-one notices follow.
+		// A festival's first login asks for the solar gift once (into the mail), then the event-map and plus-one notices follow.
 		[Fact]
 		public void FestivalGiftThenEventMapAndPlusOneNotices()
 		{
@@ -358,7 +358,7 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J29: the event map's five stages; the first one's challenge starts the event stage on the server and loads the Game scene.
+		// The event map's five stages; the first one's challenge starts the event stage on the server and loads the Game scene.
 		[Fact]
 		public void EventMapStartsTheFirstEventStage()
 		{
@@ -386,7 +386,7 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J29, back from a better grade on the event map's last stage, whose next stage is on no map: the map plays the grade's change effect.
+		// Back from a better grade on the event map's last stage, whose next stage is on no map: the map plays the grade's change effect.
 		[Fact]
 		public void EventMapShowsABetterGradeOnItsLastStage()
 		{
@@ -408,7 +408,7 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J30: a spin costs a roll key and the server grants the slot the wheel stops on; ten spins cost ten keys and show eleven cards;
+		// A spin costs a roll key and the server grants the slot the wheel stops on; ten spins cost ten keys and show eleven cards;
 		// without keys the spin fails with one error, and the server keeps the goods as they were.
 		[Fact]
 		public void RouletteSpendsRollKeysForTheServersRewards()
@@ -456,7 +456,7 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J31: promotion, invite and provoke go to the share sheet with the setting file's SHARESDK texts; provoke pays 20 coins.
+		// Promotion, invite and provoke go to the share sheet with the setting file's SHARESDK texts; provoke pays 20 coins.
 		[Fact]
 		public void SharesPromotionInviteAndAPaidProvoke()
 		{
@@ -487,7 +487,7 @@ namespace Game.Tests
 			finally { Console.SetOut(console); server.Stop(); }
 		}
 
-		// J32: back from the first clears of stages 1 to 3, the UI tutorials 0 to 2 open; the first two mail their reward at
+		// Back from the first clears of stages 1 to 3, the UI tutorials 0 to 2 open; the first two mail their reward at
 		// their last step (the third one's comes with the character shop's tutorial).
 		[Fact]
 		public void UITutorialsFollowTheFirstClearsAndPayTheirRewards()
@@ -524,7 +524,7 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J33: Escape shows the exit popup, whose Yes quits; pushes typed on the server reach the lobby after its next request:
+		// Escape shows the exit popup, whose Yes quits; pushes typed on the server reach the lobby after its next request:
 		// an Inform runs the ticker, a Close shows AppClosePopup.
 		[Fact]
 		public void EscapeAndServerPushesShowExitCloseAndTicker()
@@ -573,7 +573,7 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J43: the history and network-time logs of opening the ranking reach the server's log endpoint.
+		// The history and network-time logs of opening the ranking reach the server's log endpoint.
 		[Fact]
 		public void WebLogsReachTheServersLogEndpoint()
 		{
@@ -594,7 +594,7 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J44: after the server restarts, the lobby's next request finds its session closed; on resume the game goes back through
+		// After the server restarts, the lobby's next request finds its session closed; on resume the game goes back through
 		// the title to the lobby on a new session.
 		[Fact]
 		public void ResumeWithADeadSocketGoesBackThroughTheTitle()

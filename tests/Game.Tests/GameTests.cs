@@ -314,7 +314,7 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J45: the music that each scene asks for plays on the looping source and the effects on the other; switched off
+		// The music that each scene asks for plays on the looping source and the effects on the other; switched off
 		// in the settings, both stay silent, in the stage too.
 		[Fact]
 		public void MusicAndEffectsFollowTheScenesAndTheSettings()

@@ -108,7 +108,6 @@ public class NetTests {
 		}
 	}
 
-	// issue 18, GFNetCLS/Encryptor/ThreadWrapper
 	// a main loop's context, as the player's: what other threads send to it runs between frames (a frame holds the lock)
 	class Loop : SynchronizationContext {
 		public override void Send(SendOrPostCallback d, object state) { lock (this) d(state); }

@@ -22,7 +22,7 @@ namespace Game.Tests
 		{
 			JsonObject idx = new JsonObject();
 			idx.Put("idx", stage - 1);
-			lock (Player.Sync) TestGame.Lobby().Notify(10, idx, null);
+			lock (Player.Sync) TestGame.Lobby().Notify(Constants.POPUP_CALL_SELECT_MAP, idx, null);
 			Assert.True(TestGame.Run(() => Player.Live<SelectMapPopup>().Length > 0, 300));
 			lock (Player.Sync) Player.Live<SelectMapPopup>()[0].OnClickChallenge();
 			GameScene game = null;

@@ -141,7 +141,7 @@ public class NetTests {
 				while (true) {
 					using (TcpClient c = l.AcceptTcpClient()) {
 						GFPacket.Receive(c.GetStream(), 1000, null, false, false, false, false);
-						if (first) new GFPacket('D', 7, 0, new JsonObject(), false, false, false, false).Send(c.GetStream(), 0);
+						if (first) new GFPacket(GFPacket.GFN_PKT_ACCEPT, 7, 0, new JsonObject(), false, false, false, false).Send(c.GetStream(), 0);
 						first = false;
 					}
 				}
@@ -249,8 +249,8 @@ public class NetTests {
 			using TcpClient c = l.AcceptTcpClient();
 			Stream s = c.GetStream();
 			GFPacket.Receive(s, 5000, null, false, false, false, false);
-			new GFPacket('D', 1, 1, new JsonObject(), false, false, false, false).Send(s, 5000);
-			new GFPacket('E', 2, 0, new JsonObject(), false, false, false, false).Send(s, 5000);
+			new GFPacket(GFPacket.GFN_PKT_ACCEPT, 1, 1, new JsonObject(), false, false, false, false).Send(s, 5000);
+			new GFPacket(GFPacket.GFN_PKT_EVENT, 2, 0, new JsonObject(), false, false, false, false).Send(s, 5000);
 			s.ReadByte();
 		});
 		Closer h = new Closer();
@@ -270,9 +270,9 @@ public class NetTests {
 				using TcpClient c = l.AcceptTcpClient();
 				Stream s = c.GetStream();
 				GFPacket.Receive(s, 5000, null, false, false, false, false);
-				new GFPacket('D', 1, 1, new JsonObject(), false, false, false, false).Send(s, 5000);
+				new GFPacket(GFPacket.GFN_PKT_ACCEPT, 1, 1, new JsonObject(), false, false, false, false).Send(s, 5000);
 				if (i == 1) {
-					new GFPacket('E', 2, 0, Json.Parse("{\"funcId\":\"Inform\"}"), false, false, false, false).Send(s, 5000);
+					new GFPacket(GFPacket.GFN_PKT_EVENT, 2, 0, Json.Parse("{\"funcId\":\"Inform\"}"), false, false, false, false).Send(s, 5000);
 					s.ReadByte();
 				}
 			}

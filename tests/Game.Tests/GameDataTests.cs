@@ -128,10 +128,9 @@ namespace Game.Tests
 
 		EventManager Today(string date, bool attend)
 		{
-			EventManager mgr = events;
-			mgr.SetWholeEvent();
-			mgr.SetTodayEvent(date + "093000", attend);
-			return mgr;
+			events.SetWholeEvent();
+			events.SetTodayEvent(date + "093000", attend);
+			return events;
 		}
 
 		[Fact]

@@ -1,4 +1,4 @@
-// Job tests of issue 8: a stage started from the lobby is played, cleared or failed (jobs J34-J42).
+// A stage started from the lobby is played, cleared or failed.
 extern alias server;
 using System;
 using System.Collections.Generic;
@@ -22,7 +22,7 @@ namespace Game.Tests
 		{
 			JsonObject idx = new JsonObject();
 			idx.Put("idx", stage - 1);
-			lock (Player.Sync) TestGame.Lobby().Notify(10, idx, null);
+			lock (Player.Sync) TestGame.Lobby().Notify(Constants.POPUP_CALL_SELECT_MAP, idx, null);
 			Assert.True(TestGame.Run(() => Player.Live<SelectMapPopup>().Length > 0, 300));
 			lock (Player.Sync) Player.Live<SelectMapPopup>()[0].OnClickChallenge();
 			GameScene game = null;
@@ -314,7 +314,7 @@ namespace Game.Tests
 			finally { server.Stop(); }
 		}
 
-		// J45: the music that each scene asks for plays on the looping source and the effects on the other; switched off
+		// The music that each scene asks for plays on the looping source and the effects on the other; switched off
 		// in the settings, both stay silent, in the stage too.
 		[Fact]
 		public void MusicAndEffectsFollowTheScenesAndTheSettings()

@@ -72,7 +72,7 @@ namespace TORLATIA.Net.CSGFNet
                             Console.WriteLine("exception in handler eventReceived():" + e + ":" + clsname);
                         }
                     }
-                }), 'C', this);
+                }), GFPacket.GFN_PKT_CONN, this);
                 this.conns = null;
                 requester.Run();
                 rtn = this.conns;
@@ -89,7 +89,7 @@ namespace TORLATIA.Net.CSGFNet
             {
                 try
                 {
-                    GFPacket pkt = new GFPacket('Q', Interlocked.Read(ref this.sesskey), 0, null, this.isEnc, this.isDebug, this.isZip, this.isEncZip);
+                    GFPacket pkt = new GFPacket(GFPacket.GFN_PKT_CLOSE, Interlocked.Read(ref this.sesskey), 0, null, this.isEnc, this.isDebug, this.isZip, this.isEncZip);
                     this.brunning = true;
                     this.SendInternal(pkt);
                     Thread.Sleep(1000);
@@ -160,7 +160,7 @@ namespace TORLATIA.Net.CSGFNet
          */
         public override void Request(JsonBase.Json req, GFNet.ResponseReceived handler)
         {
-            Request(req, handler, 'R');
+            Request(req, handler, GFPacket.GFN_PKT_REQUEST);
         }
 
         /**
@@ -181,7 +181,7 @@ namespace TORLATIA.Net.CSGFNet
              * @param handler handle for the response
              * @param pi packet type
              */
-            char pi = 'R';
+            char pi = GFPacket.GFN_PKT_REQUEST;
             public Requester(JsonBase.Json req, GFNet.ResponseReceived handler, char pi, GFNetCLS net)
             {
                 this.handler = handler;
@@ -237,12 +237,12 @@ namespace TORLATIA.Net.CSGFNet
                                         GFPacket ip = GFPacket.Receive (strm, net.timeout,this, net.isEnc, net.isDebug, net.isZip, net.isEncZip);
                                         answered = true;
                                         switch (ip.GetPkind ()) {
-                                        case 'Q':
+                                        case GFPacket.GFN_PKT_CLOSE:
                                             net.brunning = false;
                                             Interlocked.Exchange (ref net.sesskey, 0);
                                             Send (net.InformClosed);
                                             break;
-                                        case 'D':
+                                        case GFPacket.GFN_PKT_ACCEPT:
                                             Interlocked.Exchange (ref net.sesskey, ip.GetPser ());
                                             Console.WriteLine ("session key received.");
                                             if (handler != null) {
@@ -252,7 +252,7 @@ namespace TORLATIA.Net.CSGFNet
                                                 }
                                             }
                                             break;
-                                        case 'S':
+                                        case GFPacket.GFN_PKT_RESPONSE:
                                             if (handler != null) {
                                                 try {
                                                     Send (() => handler.Invoke (ip.GetJsn ()));

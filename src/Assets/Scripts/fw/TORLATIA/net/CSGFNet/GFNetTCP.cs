@@ -73,7 +73,7 @@ namespace TORLATIA.Net.CSGFNet
                     sock.SendTimeout = GetTimeout();
                     s = new NetworkStream(sock);
 
-                    GFPacket reqspkt = new GFPacket('C', NextSeq(), 0, reqjsn, isEnc, isDebug, isZip, isEncZip);
+                    GFPacket reqspkt = new GFPacket(GFPacket.GFN_PKT_CONN, NextSeq(), 0, reqjsn, isEnc, isDebug, isZip, isEncZip);
 
                     reqspkt.Send(s, timeout);
 

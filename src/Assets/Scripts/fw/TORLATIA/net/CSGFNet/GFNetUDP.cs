@@ -195,7 +195,7 @@ namespace TORLATIA.Net.CSGFNet
                 sock.SendTimeout = GetTimeout();
 
                 // must be done before sending connection packet.
-                GFPacket pkt = new GFPacket('C', NextSeq(), 0, reqjsn, isEnc, isDebug, isZip, isEncZip, sessKey);
+                GFPacket pkt = new GFPacket(GFPacket.GFN_PKT_CONN, NextSeq(), 0, reqjsn, isEnc, isDebug, isZip, isEncZip, sessKey);
 
                 reqspkt = pkt;
 
@@ -236,7 +236,7 @@ namespace TORLATIA.Net.CSGFNet
                 int cnt = 0;
                 try
                 {
-                    GFPacket pkt = new GFPacket('Q', NextSeq(), 0, null, isEnc, isDebug, isZip, isEncZip, sessKey);
+                    GFPacket pkt = new GFPacket(GFPacket.GFN_PKT_CLOSE, NextSeq(), 0, null, isEnc, isDebug, isZip, isEncZip, sessKey);
 
                     SendInternal(pkt);
 
@@ -536,7 +536,7 @@ namespace TORLATIA.Net.CSGFNet
 
                                 if (sudp.rcvbuf.Count > 0)
                                 {
-                                    GFPacket resreq = new GFPacket('T',
+                                    GFPacket resreq = new GFPacket(GFPacket.GFN_PKT_RESENDRQ,
                                             sudp.NextSeq(), GetNextSeq(),
                                             null, sudp.isEnc, sudp.isDebug, sudp.isZip,
                                             sudp.isEncZip, sudp.sessKey);

@@ -464,19 +464,19 @@ namespace TORLATIA.Net.CSGFNet
             private bool IsAfterPacket(GFPacket pkt)
             {
 
-                long d = (long)(pkt.GetPser() - GetNextSeq());
+                long d = pkt.GetPser() - GetNextSeq();
 
-                if (d < (long)(-0xf0000000))
+                if (d < -0xf0000000)
                 {
                     return true; // pkt came lastly over last-BAD range
                 }
-                else if (d > (long)(0xf0000000))
+                else if (d > 0xf0000000)
                 {
                     return false; // pkt came lastly in last-GOOD range
                 }
                 else
                 {
-                    return d >= (long)0; // pkt came lastly in GOOD range;
+                    return d >= 0; // pkt came lastly in GOOD range;
                 }
             }
 

@@ -168,7 +168,7 @@ namespace TORLATIA.Net.CSGFNet {
 
 				if (isEncZip) {
 
-					String encZipStr = ((JsonObject)(object)pkt.jsn).GetString("encZipStr");
+					String encZipStr = ((JsonObject)pkt.jsn).GetString("encZipStr");
 
 					if (encZipStr != null) {
 
@@ -188,7 +188,7 @@ namespace TORLATIA.Net.CSGFNet {
 				} else {
 
 					if(isEnc) {
-						String encStr = ((JsonObject)(object)pkt.jsn).GetString("encStr");
+						String encStr = ((JsonObject)pkt.jsn).GetString("encStr");
 						if(encStr != null) {
 
 							if(isDebug) {
@@ -209,7 +209,7 @@ namespace TORLATIA.Net.CSGFNet {
 					}
 
 					bool hasZipStr = isZip;
-					String zipStr = ((JsonObject)(object)pkt.jsn).GetString("zipStr");
+					String zipStr = ((JsonObject)pkt.jsn).GetString("zipStr");
 					if(zipStr != null) {
 						hasZipStr = true;
 					}
@@ -247,7 +247,7 @@ namespace TORLATIA.Net.CSGFNet {
 
 			GFPacket pkt = new GFPacket();
 
-			pkt.pkind = (char) ((int) inp[idx++]);
+			pkt.pkind = (char) inp[idx++];
 			if(hasSessKey) {
 				pkt.sessKey = StrUtils.HexToLong(inp, idx, 8);
 				idx += 8;

@@ -103,17 +103,13 @@ namespace TORLATIA.Net.CSGFNet
 
             pkt.SetSessKey(sessKey);
 
-            byte[] buf = pkt.Serialize();
-
-            return new DatagramPacket(buf, endpoint, this);
+            return new DatagramPacket(pkt.Serialize(), endpoint, this);
         }
 
         private GFPacket CreatePacket(DatagramPacket pkt)
         {
 
-            GFPacket tpkt = GFPacket.Deserialize(pkt.GetData(), false, isEnc, isDebug, isZip, isEncZip, true);
-
-            return tpkt;
+            return GFPacket.Deserialize(pkt.GetData(), false, isEnc, isDebug, isZip, isEncZip, true);
         }
 
         private void ProcessPacket(GFPacket pkt)

@@ -153,9 +153,7 @@ namespace TORLATIA.Net.CSGFNet {
 					StrUtils.Write(os, body);
 				}
 
-				byte[] serialized = os.ToArray();
-
-				return serialized;
+				return os.ToArray();
 			} catch(Exception e) {
 				throw new GFNetException("write failed.", e);
 			}
@@ -278,8 +276,7 @@ namespace TORLATIA.Net.CSGFNet {
 
 		public void Send(Stream s, int timeout) {
 			try {
-				byte[] serialized = this.Serialize();
-				StrUtils.Write(s, serialized);
+				StrUtils.Write(s, this.Serialize());
 			} catch(GFNetException ge) {
 				throw ge;
 			} catch(Exception e) {

@@ -201,7 +201,7 @@ namespace TORLATIA.Net.CSGFNet
         private Stream ProcessStream()
         {
 
-            bool brunning = false;
+            bool failed = false;
             try
             {
                 int length = 0;
@@ -316,19 +316,19 @@ namespace TORLATIA.Net.CSGFNet
             }
             catch (GFNetException e)
             {
-                brunning = true;
+                failed = true;
 
                 throw e;
             }
             catch (Exception e)
             {
                 Console.WriteLine(e.StackTrace);
-                brunning = true;
+                failed = true;
                 throw new GFNetException("HTTP process failed.", e);
             }
             finally
             {
-                if (brunning)
+                if (failed)
                 {
                     Cancel();
                 }

@@ -61,8 +61,8 @@ namespace TORLATIA.Net.CSGFNet {
 
 				if(jsn != null) {
 					if(isEncZip) {
-						byte[] zipStr = Zipper.Encode(jstr, charset);
-						String encZipStr = Encryptor.EncryptB64(zipStr, pser);
+						byte[] zipData = Zipper.Encode(jstr, charset);
+						String encZipStr = Encryptor.EncryptB64(zipData, pser);
 
 						JsonObject jObj = new JsonObject();
 						jObj.Put("encZipStr", encZipStr);

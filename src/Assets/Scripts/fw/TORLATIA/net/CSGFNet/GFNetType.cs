@@ -5,9 +5,9 @@ namespace TORLATIA.Net.CSGFNet
     public class GFNetType
     {
 
-        public static readonly GFNetType TCP = new GFNetType("GFNetTCP");
-        public static readonly GFNetType UDP = new GFNetType("GFNetUDP");
-        public static readonly GFNetType CLS = new GFNetType("GFNetCLS");
+        public static readonly GFNetType TCP = new GFNetType(TYPE_TCP);
+        public static readonly GFNetType UDP = new GFNetType(TYPE_UDP);
+        public static readonly GFNetType CLS = new GFNetType(TYPE_CLS);
 
         const string TYPE_TCP = "GFNetTCP";
         const string TYPE_UDP = "GFNetUDP";

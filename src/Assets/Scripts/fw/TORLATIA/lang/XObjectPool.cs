@@ -21,7 +21,7 @@ namespace TORLATIA.Lang
 
 		private GameObject Create()
 		{
-			GameObject obj = Object.Instantiate(original) as GameObject;
+			GameObject obj = Object.Instantiate(original);
 			obj.name = name;
 			obj.SetActive(false);
 			objs.Add(obj);

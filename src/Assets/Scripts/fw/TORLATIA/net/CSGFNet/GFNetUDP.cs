@@ -103,17 +103,13 @@ namespace TORLATIA.Net.CSGFNet
 
             pkt.SetSessKey(sessKey);
 
-            byte[] buf = pkt.Serialize();
-
-            return new DatagramPacket(buf, endpoint, this);
+            return new DatagramPacket(pkt.Serialize(), endpoint, this);
         }
 
         private GFPacket CreatePacket(DatagramPacket pkt)
         {
 
-            GFPacket tpkt = GFPacket.Deserialize(pkt.GetData(), false, isEnc, isDebug, isZip, isEncZip, true);
-
-            return tpkt;
+            return GFPacket.Deserialize(pkt.GetData(), false, isEnc, isDebug, isZip, isEncZip, true);
         }
 
         private void ProcessPacket(GFPacket pkt)
@@ -195,7 +191,7 @@ namespace TORLATIA.Net.CSGFNet
                 sock.SendTimeout = GetTimeout();
 
                 // must be done before sending connection packet.
-                GFPacket pkt = new GFPacket('C', NextSeq(), 0, reqjsn, isEnc, isDebug, isZip, isEncZip, sessKey);
+                GFPacket pkt = new GFPacket(GFPacket.GFN_PKT_CONN, NextSeq(), 0, reqjsn, isEnc, isDebug, isZip, isEncZip, sessKey);
 
                 reqspkt = pkt;
 
@@ -236,7 +232,7 @@ namespace TORLATIA.Net.CSGFNet
                 int cnt = 0;
                 try
                 {
-                    GFPacket pkt = new GFPacket('Q', NextSeq(), 0, null, isEnc, isDebug, isZip, isEncZip, sessKey);
+                    GFPacket pkt = new GFPacket(GFPacket.GFN_PKT_CLOSE, NextSeq(), 0, null, isEnc, isDebug, isZip, isEncZip, sessKey);
 
                     SendInternal(pkt);
 
@@ -464,19 +460,19 @@ namespace TORLATIA.Net.CSGFNet
             private bool IsAfterPacket(GFPacket pkt)
             {
 
-                long d = (long)(pkt.GetPser() - GetNextSeq());
+                long d = pkt.GetPser() - GetNextSeq();
 
-                if (d < (long)(-0xf0000000))
+                if (d < -0xf0000000)
                 {
                     return true; // pkt came lastly over last-BAD range
                 }
-                else if (d > (long)(0xf0000000))
+                else if (d > 0xf0000000)
                 {
                     return false; // pkt came lastly in last-GOOD range
                 }
                 else
                 {
-                    return d >= (long)0; // pkt came lastly in GOOD range;
+                    return d >= 0; // pkt came lastly in GOOD range;
                 }
             }
 
@@ -536,7 +532,7 @@ namespace TORLATIA.Net.CSGFNet
 
                                 if (sudp.rcvbuf.Count > 0)
                                 {
-                                    GFPacket resreq = new GFPacket('T',
+                                    GFPacket resreq = new GFPacket(GFPacket.GFN_PKT_RESENDRQ,
                                             sudp.NextSeq(), GetNextSeq(),
                                             null, sudp.isEnc, sudp.isDebug, sudp.isZip,
                                             sudp.isEncZip, sudp.sessKey);

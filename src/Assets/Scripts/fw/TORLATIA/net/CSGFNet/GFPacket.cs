@@ -61,8 +61,8 @@ namespace TORLATIA.Net.CSGFNet {
 
 				if(jsn != null) {
 					if(isEncZip) {
-						byte[] zipStr = Zipper.Encode(jstr, charset);
-						String encZipStr = Encryptor.EncryptB64(zipStr, pser);
+						byte[] zipData = Zipper.Encode(jstr, charset);
+						String encZipStr = Encryptor.EncryptB64(zipData, pser);
 
 						JsonObject jObj = new JsonObject();
 						jObj.Put("encZipStr", encZipStr);
@@ -153,9 +153,7 @@ namespace TORLATIA.Net.CSGFNet {
 					StrUtils.Write(os, body);
 				}
 
-				byte[] serialized = os.ToArray();
-
-				return serialized;
+				return os.ToArray();
 			} catch(Exception e) {
 				throw new GFNetException("write failed.", e);
 			}
@@ -168,7 +166,7 @@ namespace TORLATIA.Net.CSGFNet {
 
 				if (isEncZip) {
 
-					String encZipStr = ((JsonObject)(object)pkt.jsn).GetString("encZipStr");
+					String encZipStr = ((JsonObject)pkt.jsn).GetString("encZipStr");
 
 					if (encZipStr != null) {
 
@@ -188,7 +186,7 @@ namespace TORLATIA.Net.CSGFNet {
 				} else {
 
 					if(isEnc) {
-						String encStr = ((JsonObject)(object)pkt.jsn).GetString("encStr");
+						String encStr = ((JsonObject)pkt.jsn).GetString("encStr");
 						if(encStr != null) {
 
 							if(isDebug) {
@@ -209,7 +207,7 @@ namespace TORLATIA.Net.CSGFNet {
 					}
 
 					bool hasZipStr = isZip;
-					String zipStr = ((JsonObject)(object)pkt.jsn).GetString("zipStr");
+					String zipStr = ((JsonObject)pkt.jsn).GetString("zipStr");
 					if(zipStr != null) {
 						hasZipStr = true;
 					}
@@ -247,7 +245,7 @@ namespace TORLATIA.Net.CSGFNet {
 
 			GFPacket pkt = new GFPacket();
 
-			pkt.pkind = (char) ((int) inp[idx++]);
+			pkt.pkind = (char) inp[idx++];
 			if(hasSessKey) {
 				pkt.sessKey = StrUtils.HexToLong(inp, idx, 8);
 				idx += 8;
@@ -278,8 +276,7 @@ namespace TORLATIA.Net.CSGFNet {
 
 		public void Send(Stream s, int timeout) {
 			try {
-				byte[] serialized = this.Serialize();
-				StrUtils.Write(s, serialized);
+				StrUtils.Write(s, this.Serialize());
 			} catch(GFNetException ge) {
 				throw ge;
 			} catch(Exception e) {

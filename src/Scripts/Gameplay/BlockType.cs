@@ -16,8 +16,8 @@ public enum BlockType {
 	Bomb = 0,
 	JellyBomb = 1,
 
-	Drum = 0,
-	Undead = 1,
-	Lonely = 2,
-	Welcome = 3
+	NoInstrument = 0,
+	Drum = 1,
+	Flute = 2,
+	String = 3
 }

@@ -27,16 +27,16 @@ public class BurstSpot : MonoBehaviour
 		jellyImg.sprite = jelly[jellyIdx];
 		snareImg.sprite = snare[snareIdx];
 		switch (instType) {
-		case (int)BlockType.Drum:
+		case (int)BlockType.NoInstrument:
 			instrumentImg.sprite = drum[0];
 			break;
-		case (int)BlockType.Undead:
+		case (int)BlockType.Drum:
 			instrumentImg.sprite = drum[instIdx];
 			break;
-		case (int)BlockType.Lonely:
+		case (int)BlockType.Flute:
 			instrumentImg.sprite = flute[instIdx];
 			break;
-		case (int)BlockType.Welcome:
+		case (int)BlockType.String:
 			instrumentImg.sprite = harp[instIdx];
 			break;
 		}

@@ -469,7 +469,7 @@ public class Block : Context
 	{
 		switch (changeType)
 		{
-		case (int)ChangeType.HorizonChange:
+		case (int)ChangeType.Normal:
 			arriveSpot.Arrive(gameObject);
 			break;
 		case (int)ChangeType.Special:

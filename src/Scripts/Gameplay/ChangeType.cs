@@ -1,6 +1,6 @@
 // flag of Block.Change: 0 normal swap, 1 special, 2 bomb
 public enum ChangeType {
-	HorizonChange = 0,
+	Normal = 0,
 	Special = 1,
 	Boom = 2
 }

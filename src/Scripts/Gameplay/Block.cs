@@ -680,7 +680,7 @@ public class Block : Context
 	{
 		int DropSpd = mgr.dropStartSpd;
 		int accel = 5;
-		blockImg.fillOrigin = (int)Image.FillMethod.Vertical;
+		blockImg.fillOrigin = (int)Image.OriginVertical.Top;
 		while (transform.localPosition.y != dropArriveY)
 		{
 			if (DropSpd < mgr.dropEndSpd)

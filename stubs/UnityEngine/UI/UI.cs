@@ -24,7 +24,7 @@ namespace UnityEngine.UI
 
 	public class Image : MonoBehaviour
 	{
-		public enum FillMethod { Vertical = 1 }
+		public enum OriginVertical { Bottom, Top }
 
 		public Sprite sprite;
 		public Color color = Color.white;

@@ -425,7 +425,6 @@ public class Hint : Context {
 	}
 
 	private void getSpecialHintBlocks(int row, int col) {
-		int hintIdx2 = spotMgr.spots[row*8 + col].blockType;
 		for(int i=row-1; i<spotMgr.yCnt && i<row+2; i++) {
 			for(int j=col-1; j<8 && j<col+2; j++) {
 				if(i < 0 || j < 0 || (i == row && j == col)) continue;
@@ -445,7 +444,6 @@ public class Hint : Context {
 
 	private void getTwoSpecialHintBlocks(int row, int col) {
 		Debug.Log("getTwoSpecialHintBlocks : " + row + " / " + col);
-		int hintIdx2 = spotMgr.spots[row*8 + col].blockType;
 		for(int i=row-1; i<spotMgr.yCnt && i<row+2; i++) {
 			for(int j=col-1; j<8 && j<col+2; j++) {
 				if(i < 0 || j < 0 || (i == row && j == col)) continue;

@@ -14,8 +14,8 @@ public class Hint : Context {
 	int[] hintIdx;
 
 	public void SetHint() {
-		var hintObj = AssetBundleManager.GetAssetBundle(ASSET_BUNDLE_GAME_EFFECT);
-		GameObject hint = hintObj.LoadAsset("Hint") as GameObject;
+		var bundle = AssetBundleManager.GetAssetBundle(ASSET_BUNDLE_GAME_EFFECT);
+		GameObject hint = bundle.LoadAsset("Hint") as GameObject;
 		hintPool = new XObjectPool(hint, 4, "hint");
 		DisplayHint(false);
 	}

@@ -522,11 +522,11 @@ public class GameScene : DefaultScene, WaitListener, PreLoadingListener, PopupLi
 	{
 		switch (type)
 		{
-		case 0:
+		case Constants.POPUP_CLOSE:
 			popupMgr.ClosePopup();
 			break;
 			
-		case 3:
+		case Constants.POPUP_REFRESH:
 			popupMgr.ClosePopup();
 			GoBackLoading();
 			break;
@@ -562,7 +562,7 @@ public class GameScene : DefaultScene, WaitListener, PreLoadingListener, PopupLi
 		case 24:
 			Retry(false);
 			break;
-		case 9:
+		case Constants.POPUP_CALL_LACK_EMERALD:
 			popupMgr.OpenShortagePopup(this);
 			break;
 		case 25:
@@ -577,7 +577,7 @@ public class GameScene : DefaultScene, WaitListener, PreLoadingListener, PopupLi
 		case 28:
 			ForcedClear();
 			break;
-		case 30:
+		case Constants.POPUP_CALL_EMERALD_SHOP:
 			popupMgr.ClosePopup();
 			popupMgr.OpenEmeraldShopPopup(this);
 			break;
@@ -1470,10 +1470,10 @@ public class GameScene : DefaultScene, WaitListener, PreLoadingListener, PopupLi
 	{
 		switch (type)
 		{
-		case 10:
+		case PROTOCOL.REQ_PLAYEND:
 			isComp = true;
 			break;
-		case 100:
+		case Constants.MESSAGE_CLOSE:
 			closeMsg = ((JsonObject)data).GetString("reason");
 			switch(closeMsg)
 			{
@@ -1487,7 +1487,7 @@ public class GameScene : DefaultScene, WaitListener, PreLoadingListener, PopupLi
 			}
 			isClose = true;
 			break;
-		case 101:
+		case Constants.MESSAGE_TICKER:
 			tickerMsg = ((JsonObject)data).GetString("message");
 			isTicker = true;
 			break;
@@ -1498,7 +1498,7 @@ public class GameScene : DefaultScene, WaitListener, PreLoadingListener, PopupLi
 	{
 		switch (type)
 		{
-		case 10:
+		case PROTOCOL.REQ_PLAYEND:
 			isEndErr = true;
 			break;
 		}

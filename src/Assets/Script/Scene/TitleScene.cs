@@ -60,8 +60,8 @@ public class TitleScene : DefaultScene, NetListener, SDKListener
 	private const int REQ_PURCHASE = 12;
 	private const int REQ_STAGE_FRIEND_LIST = 27;
 	private const int REQ_GAME_USER_ID_UPDATE = 29;
-	private const int REQ_PURCHASE_MAY = 100;
-	private const int REQ_PURCHASE_JUNE = 101;
+	private const int IEVT_NTF_CLOSE = 100;
+	private const int IEVT_NTF_INFORM = 101;
 	
 	public static int loadingState = TitleScene.LOADING_INIT;
 	public static bool isLoading = false;
@@ -560,10 +560,10 @@ public class TitleScene : DefaultScene, NetListener, SDKListener
 			personal.CompLastStageUpdt(j);
 			loadingState = LOADING_PERSONAL_DATA_COMPLETE;
 		break;
-		case REQ_PURCHASE_MAY:
+		case IEVT_NTF_CLOSE:
 			//nothing
 		break;
-		case REQ_PURCHASE_JUNE:
+		case IEVT_NTF_INFORM:
 		break;
 		}
 	}

@@ -57,7 +57,7 @@ public class TitleScene : DefaultScene, NetListener, SDKListener
 	private const int REQ_LOGIN_CHECK = 2;
 	private const int REQ_PERSONAL_DATA = 3;
 	private const int REQ_UPDATE_LAST_STAGE = 4;
-	private const int REQ_PURCHASE = 12;
+	private const int RESULT_MONTHLY_EVENT = 12;
 	private const int REQ_STAGE_FRIEND_LIST = 27;
 	private const int REQ_GAME_USER_ID_UPDATE = 29;
 	private const int IEVT_NTF_CLOSE = 100;
@@ -529,10 +529,10 @@ public class TitleScene : DefaultScene, NetListener, SDKListener
 		case REQ_PERSONAL_DATA:
 			personal.SetPersonalData(j);
 			
-			print((JsonBase.JsonArray)netMgr.getResult(j, REQ_PURCHASE));
-			if(((JsonBase.JsonArray)netMgr.getResult(j, REQ_PURCHASE)).Size() > 0)
+			print((JsonBase.JsonArray)netMgr.getResult(j, RESULT_MONTHLY_EVENT));
+			if(((JsonBase.JsonArray)netMgr.getResult(j, RESULT_MONTHLY_EVENT)).Size() > 0)
 			{
-				int monthlyCnt = ((JsonBase.JsonObject)((JsonBase.JsonArray)netMgr.getResult(j, REQ_PURCHASE)).Get(0)).GetInt("eventCnt");
+				int monthlyCnt = ((JsonBase.JsonObject)((JsonBase.JsonArray)netMgr.getResult(j, RESULT_MONTHLY_EVENT)).Get(0)).GetInt("eventCnt");
 				print("monthlyCnt : " + monthlyCnt);
 				user.SetMonthlyEventCnt(monthlyCnt);
 			}

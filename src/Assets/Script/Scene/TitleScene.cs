@@ -1611,7 +1611,7 @@ public class TitleScene : DefaultScene, NetListener, SDKListener
 	{
 		switch(type)
 		{
-		case 0:
+		case Constants.SDK_COMPLETE_LOGIN:
 			Singleton<UserPreference>.Instance.SetLeUserId(res);
 			LeLoginFinish();
 			break;

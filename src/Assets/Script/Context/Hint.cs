@@ -14,8 +14,8 @@ public class Hint : Context {
 	int[] hintIdx;
 
 	public void SetHint() {
-		var hintObj = AssetBundleManager.GetAssetBundle(ASSET_BUNDLE_GAME_EFFECT);
-		GameObject hint = hintObj.LoadAsset("Hint") as GameObject;
+		var bundle = AssetBundleManager.GetAssetBundle(ASSET_BUNDLE_GAME_EFFECT);
+		GameObject hint = bundle.LoadAsset("Hint") as GameObject;
 		hintPool = new XObjectPool(hint, 4, "hint");
 		DisplayHint(false);
 	}
@@ -425,7 +425,6 @@ public class Hint : Context {
 	}
 
 	private void getSpecialHintBlocks(int row, int col) {
-		int hintIdx2 = spotMgr.spots[row*8 + col].blockType;
 		for(int i=row-1; i<spotMgr.yCnt && i<row+2; i++) {
 			for(int j=col-1; j<8 && j<col+2; j++) {
 				if(i < 0 || j < 0 || (i == row && j == col)) continue;
@@ -445,7 +444,6 @@ public class Hint : Context {
 
 	private void getTwoSpecialHintBlocks(int row, int col) {
 		Debug.Log("getTwoSpecialHintBlocks : " + row + " / " + col);
-		int hintIdx2 = spotMgr.spots[row*8 + col].blockType;
 		for(int i=row-1; i<spotMgr.yCnt && i<row+2; i++) {
 			for(int j=col-1; j<8 && j<col+2; j++) {
 				if(i < 0 || j < 0 || (i == row && j == col)) continue;

@@ -57,11 +57,11 @@ public class TitleScene : DefaultScene, NetListener, SDKListener
 	private const int REQ_LOGIN_CHECK = 2;
 	private const int REQ_PERSONAL_DATA = 3;
 	private const int REQ_UPDATE_LAST_STAGE = 4;
-	private const int REQ_PURCHASE = 12;
+	private const int RESULT_MONTHLY_EVENT = 12;
 	private const int REQ_STAGE_FRIEND_LIST = 27;
 	private const int REQ_GAME_USER_ID_UPDATE = 29;
-	private const int REQ_PURCHASE_MAY = 100;
-	private const int REQ_PURCHASE_JUNE = 101;
+	private const int IEVT_NTF_CLOSE = 100;
+	private const int IEVT_NTF_INFORM = 101;
 	
 	public static int loadingState = TitleScene.LOADING_INIT;
 	public static bool isLoading = false;
@@ -529,10 +529,10 @@ public class TitleScene : DefaultScene, NetListener, SDKListener
 		case REQ_PERSONAL_DATA:
 			personal.SetPersonalData(j);
 			
-			print((JsonBase.JsonArray)netMgr.getResult(j, REQ_PURCHASE));
-			if(((JsonBase.JsonArray)netMgr.getResult(j, REQ_PURCHASE)).Size() > 0)
+			print((JsonBase.JsonArray)netMgr.getResult(j, RESULT_MONTHLY_EVENT));
+			if(((JsonBase.JsonArray)netMgr.getResult(j, RESULT_MONTHLY_EVENT)).Size() > 0)
 			{
-				int monthlyCnt = ((JsonBase.JsonObject)((JsonBase.JsonArray)netMgr.getResult(j, REQ_PURCHASE)).Get(0)).GetInt("eventCnt");
+				int monthlyCnt = ((JsonBase.JsonObject)((JsonBase.JsonArray)netMgr.getResult(j, RESULT_MONTHLY_EVENT)).Get(0)).GetInt("eventCnt");
 				print("monthlyCnt : " + monthlyCnt);
 				user.SetMonthlyEventCnt(monthlyCnt);
 			}
@@ -560,10 +560,10 @@ public class TitleScene : DefaultScene, NetListener, SDKListener
 			personal.CompLastStageUpdt(j);
 			loadingState = LOADING_PERSONAL_DATA_COMPLETE;
 		break;
-		case REQ_PURCHASE_MAY:
+		case IEVT_NTF_CLOSE:
 			//nothing
 		break;
-		case REQ_PURCHASE_JUNE:
+		case IEVT_NTF_INFORM:
 		break;
 		}
 	}
@@ -1611,7 +1611,7 @@ public class TitleScene : DefaultScene, NetListener, SDKListener
 	{
 		switch(type)
 		{
-		case 0:
+		case Constants.SDK_COMPLETE_LOGIN:
 			Singleton<UserPreference>.Instance.SetLeUserId(res);
 			LeLoginFinish();
 			break;

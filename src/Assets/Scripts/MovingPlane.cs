@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 using UnityEngine.UI;
 
 public class MovingPlane : Context {
@@ -9,8 +8,6 @@ public class MovingPlane : Context {
 	public GameObject Tag;
 	
 	public Sprite[] FaceImg;
-	
-	private static Dictionary<string, int> iv;
 
     void Start(){
         string curFriend = Singleton<UserPreference>.Instance.GetSelectCharacter().Substring(0, Singleton<UserPreference>.Instance.GetSelectCharacter().IndexOf("_"));

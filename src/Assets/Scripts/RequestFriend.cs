@@ -48,9 +48,9 @@ public class RequestFriend : MonoBehaviour {
 		string hours = "" + (remainSeconds / 3600);
 		if (hours.Length < 2) hours = "0" + hours;
 		
-		string seconds = "" + ((remainSeconds % 3600) / 60);
-		if (seconds.Length < 2) seconds = "0" + seconds;
+		string minutes = "" + ((remainSeconds % 3600) / 60);
+		if (minutes.Length < 2) minutes = "0" + minutes;
 		
-		RemainTime.GetComponent<Text>().text = hours + ":" + seconds;
+		RemainTime.GetComponent<Text>().text = hours + ":" + minutes;
 	}
 }

@@ -574,7 +574,7 @@ public partial class MainScene : DefaultScene, PopupListener, WaitListener, PreL
         GameObject stage = Resources.Load("Stage", typeof(GameObject)) as GameObject;
         for (int i = 0; i < MapList.Length; i++)
         {
-            int id = 0;
+            int mapStarCnt = 0;
             MapData<Template> data = (MapData<Template>)mapTbl[i];
 
             mapBundle = AssetBundleManager.GetAssetBundle(data.GetName());
@@ -611,7 +611,7 @@ public partial class MainScene : DefaultScene, PopupListener, WaitListener, PreL
 
                 Transform[] compT = element.GetComponentsInChildren<Transform>();
 
-                id += sData.GetStar();
+                mapStarCnt += sData.GetStar();
 
                 switch (sData.GetStar())
                 {
@@ -842,7 +842,7 @@ public partial class MainScene : DefaultScene, PopupListener, WaitListener, PreL
             }
 
             MapStarList[i].GetComponent<NumberFontImage>().SetNumberFont();
-            MapStarList[i].GetComponent<NumberFontImage>().GetNumberFont(id + string.Empty);
+            MapStarList[i].GetComponent<NumberFontImage>().GetNumberFont(mapStarCnt + string.Empty);
         }
 
         // 맵 레이아웃 화면 결정

@@ -972,13 +972,10 @@ public partial class MainScene : DefaultScene, PopupListener, WaitListener, PreL
 
     string GetStageCode(int i, int j)
     {
-        string stageCode = string.Empty;
         string I = i.ToString().Length == 1 ? "0" + i : i.ToString();
         string J = j.ToString().Length == 1 ? "0" + j : j.ToString();
 
-        stageCode = "STAGE_" + I + "_" + J;
-
-        return stageCode;
+        return "STAGE_" + I + "_" + J;
     }
 
     public void SetInfo()
@@ -1167,8 +1164,7 @@ public partial class MainScene : DefaultScene, PopupListener, WaitListener, PreL
 
     string GetNextStageCode(string code)
     {
-        string ret = code;
-        int mapIdx = int.Parse(ret.Substring(6, 2));
+        int mapIdx = int.Parse(code.Substring(6, 2));
         mapIdx++;
         string I = mapIdx.ToString().Length == 1 ? "0" + mapIdx : mapIdx.ToString();
 

@@ -72,8 +72,7 @@ public class CharRwdPopup : DefaultPopup, NetListener {
 
 		if(this.prePopup == "CharacterShopPopup") {
 			this.charPrePop = charPop;
-			bool isChar = charPrePop.GetIsTutorial();
-			this.isTutorial = isChar;
+			this.isTutorial = charPrePop.GetIsTutorial();
 		} else {
 			this.isReGambleBtn = false;
 		}

@@ -199,8 +199,7 @@ public class SelectEventMapPopup : DefaultPopup, NetListener
 	private string[] strEdit (string str)
 	{
 		string tmpStr = str.Substring (6);
-		string[] responseString = tmpStr.Split ('_');
-		return responseString;
+		return tmpStr.Split ('_');
 	}
 
 	public void GetItemCnt ()

@@ -81,7 +81,7 @@ public class CharRwdPopup : DefaultPopup, NetListener {
 
 		charBundle 							= AssetBundleManager.GetAssetBundle(code.Substring(0, 1) + code.Substring(1, code.IndexOf("_") - 1).ToLower());
 		GameObject charObj					= charBundle.LoadAsset(code) as GameObject;
-		characterObj 						= GameObject.Instantiate(charObj) as GameObject;
+		characterObj 						= GameObject.Instantiate(charObj);
 
 		characterName 						= data.GetName();
 		characterSkill 						= "增加分数 +" + data.GetOrigScoreAbility() + "%";

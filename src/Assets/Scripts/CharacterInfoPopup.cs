@@ -43,7 +43,7 @@ public class CharacterInfoPopup: DefaultPopup, NetListener {
 			CharacterOn.SetActive(false);
 			CharacterOff.SetActive(true);
 			Debug.Log("Character_"+data.GetCode().Substring(0,data.GetCode().IndexOf("_")).ToUpper()+"_Lock");
-			CharacterOff.GetComponent<Image>().sprite = galBundle.LoadAsset<Sprite>("Character_"+data.GetCode()+"_Lock") as Sprite;
+			CharacterOff.GetComponent<Image>().sprite = galBundle.LoadAsset<Sprite>("Character_"+data.GetCode()+"_Lock");
 			TagEquip.SetActive(false);
 			
 		} else{

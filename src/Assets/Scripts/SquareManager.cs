@@ -190,7 +190,7 @@ public class SquareManager : Context {
             Singleton<SoundManager>.Instance.PlayEffectSound("SE_BreakBlock01");
             squares[targetIdx].Break();
             
-            GameObject effectObj = (GameObject)Object.Instantiate(effect);
+            GameObject effectObj = Object.Instantiate(effect);
 
             effectObj.SetActive(true);
             effectObj.transform.SetParent(effectBase.transform);

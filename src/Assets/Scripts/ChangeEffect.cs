@@ -10,6 +10,6 @@ public class ChangeEffect : Context {
 	public void AnimEnd(){
 		Debug.Log("ChageStage AnimEnd called***");
 		Destroy(gameObject);
-		listener.Notify(5, null, null);
+		listener.Notify(Constants.POPUP_CHAR_APPEAR, null, null);
 	}
 }

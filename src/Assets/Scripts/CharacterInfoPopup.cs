@@ -106,7 +106,7 @@ public class CharacterInfoPopup: DefaultPopup, NetListener {
 	public void CloseCharInfoPopup()
 	{
 		soundMgr.PlayEffectSound("UI_Click01");
-		listener.Notify(0, null, null);
+		listener.Notify(Constants.POPUP_CLOSE, null, null);
 	}
 	
 	public void OnBtnOK()
@@ -141,7 +141,7 @@ public class CharacterInfoPopup: DefaultPopup, NetListener {
 		if(isNetErr)
 		{
 			isNetErr			= false;
-			listener.Notify(2, null, null);
+			listener.Notify(Constants.POPUP_ERROR, null, null);
 		}
 		
 		if(isDone)
@@ -149,7 +149,7 @@ public class CharacterInfoPopup: DefaultPopup, NetListener {
 			user.SetSelectCharacter(this.data.GetCode());
 			
 			
-			listener.Notify(40, null, null);
+			listener.Notify(Constants.POPUP_CALL_UPGRADE, null, null);
 			isDone 				= false;
 		}
 	}	

@@ -58,7 +58,7 @@ public class CharacterRwd10DetailPopup: DefaultPopup {
 	public void CloseCharInfoPopup()
 	{
 		soundMgr.PlayEffectSound("UI_Click01");
-		listener.Notify(0, null, null);
+		listener.Notify(Constants.POPUP_CLOSE, null, null);
 	}
 	
 	public void OnBtnOK()

@@ -27,7 +27,7 @@ public class ClearMapRewardCompPopup : DefaultPopup {
 	// 스테이지 클리어 보상 안내창 닫기 버튼 OnClick
 	public void CloseRewardCompPopup() {
 		soundMgr.PlayEffectSound("UI_Click01");
-		listener.Notify(0, null, null);
+		listener.Notify(Constants.POPUP_CLOSE, null, null);
 	}
 	
 }

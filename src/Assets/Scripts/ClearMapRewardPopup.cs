@@ -97,12 +97,12 @@ public class ClearMapRewardPopup : DefaultPopup, NetListener {
 			param.Put("mapIndex", mapIndex);
 			param.Put("spriteName", spriteName);
 			param.Put("itemAmount", itemAmount);
-			listener.Notify(7, param, null);
+			listener.Notify(Constants.POPUP_CLEAR_MAP_GET_REWARD, param, null);
 		}
 
 		if (isNetErr) {
 			isNetErr = false;
-			listener.Notify(2, null, null);
+			listener.Notify(Constants.POPUP_ERROR, null, null);
 		}
 	}
 
@@ -178,7 +178,7 @@ public class ClearMapRewardPopup : DefaultPopup, NetListener {
 
 	// 맵클리어 보상 안내창 닫기 버튼 OnClick
 	public void CloseClearMapReward() {
-		listener.Notify(0, null, null);
+		listener.Notify(Constants.POPUP_CLOSE, null, null);
 	}
 	
 }

@@ -16,12 +16,12 @@ public class CoinInfoPopup : DefaultPopup {
 
 	public void GoCharacterShop() {
 		soundMgr.PlayEffectSound("UI_Click01");
-		listener.Notify(45, null, null);
+		listener.Notify(Constants.POPUP_CALL_MORE_CHARACTER, null, null);
 	}
 
 	// x버튼 OnClick
 	public void Close() {
 		soundMgr.PlayEffectSound("UI_Click01");
-		listener.Notify(0, null, null);
+		listener.Notify(Constants.POPUP_CLOSE, null, null);
 	}
 }

@@ -34,13 +34,13 @@ public class CouponPopup : DefaultPopup, NetListener {
 	private void Update() {
 		if (isNetErr) {
 			isNetErr = false;
-			listener.Notify(2, null, null);
+			listener.Notify(Constants.POPUP_ERROR, null, null);
 		}
 
 		if (rewardComp) {
 			rewardComp = false;
 			Singleton<UserPreference>.Instance.SetNewMail(true);
-			listener.Notify(51, null, null); // 메일 갱신 후 뉴 표시
+			listener.Notify(Constants.POPUP_CALL_REFRESH_TAG, null, null); // 메일 갱신 후 뉴 표시
 			ment.text = mentStr;
 			InputObj.SetActive(false);
 			ResultObj.SetActive(true);
@@ -48,7 +48,7 @@ public class CouponPopup : DefaultPopup, NetListener {
 		if (couponSuccess) {
 			couponSuccess = false;
 			Singleton<UserPreference>.Instance.SetNewMail(true);
-			listener.Notify(51, null, null); // 메일 갱신 후 뉴 표시
+			listener.Notify(Constants.POPUP_CALL_REFRESH_TAG, null, null); // 메일 갱신 후 뉴 표시
 			ment.text = mentStr;
 			InputObj.SetActive(false);
 			ResultObj.SetActive(true);
@@ -102,6 +102,6 @@ public class CouponPopup : DefaultPopup, NetListener {
 
 	// X버튼 OnClick
 	public void OnBtnClose() {
-		listener.Notify(0, null, null);
+		listener.Notify(Constants.POPUP_CLOSE, null, null);
 	}
 }

@@ -19,6 +19,6 @@ public class ErrorPopup : DefaultPopup {
 	}
 
 	public void OK() {
-		listener.Notify(3, null, null);
+		listener.Notify(Constants.POPUP_REFRESH, null, null);
 	}
 }

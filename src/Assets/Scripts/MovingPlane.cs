@@ -57,11 +57,11 @@ public class MovingPlane : Context {
 	
 	public void ArriveLand(){
 	    Character.SetActive(false);
-	    listener.Notify(42, null, null);
+	    listener.Notify(Constants.POPUP_GOTO_NEXT_MAP, null, null);
 	    GetComponent<Animator>().Play("MoveUp");
 	}
 	
 	public void ArriveSky(){
-	    listener.Notify(43, null, null);
+	    listener.Notify(Constants.POPUP_GOTO_DEFAULT, null, null);
 	}
 }

@@ -8,6 +8,6 @@ public class Plane : Context {
     }
     
     public void OnBtnPlane(){
-        listener.Notify(8, null, null);
+        listener.Notify(Constants.POPUP_RECALL_SELECT_MAP, null, null);
     }
 }

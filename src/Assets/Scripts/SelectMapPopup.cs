@@ -90,7 +90,7 @@ public class SelectMapPopup : DefaultPopup, NetListener
 
 		if (isNetErr) {
 			isNetErr = false;
-			listener.Notify (2 , null , null);		// Error처리
+			listener.Notify (Constants.POPUP_ERROR , null , null);		// Error처리
 		}
 	}
 
@@ -168,7 +168,7 @@ public class SelectMapPopup : DefaultPopup, NetListener
         Singleton<GameSetting>.Instance.isMapEvent = false;
         Singleton<GameSetting>.Instance.SetStartTime(startTime);
 
-		listener.Notify (13 , null , null);
+		listener.Notify (Constants.POPUP_CALL_PLAY_GAME , null , null);
 	}
 
 	private string  getStageCode (int idx)
@@ -303,7 +303,7 @@ public class SelectMapPopup : DefaultPopup, NetListener
 		if (ItemCnt [i] == 0) {
 			JsonObject j = new JsonObject ();
 			j.Put ("itemIdx", i);
-			listener.Notify (11, j, this.gameObject);
+			listener.Notify (Constants.POPUP_CALL_BUY_ITEM_1, j, this.gameObject);
         } else {
             ItemUse[i] = !ItemUse[i];
             ItemCheck[i].SetActive(!ItemCheck[i].activeSelf);
@@ -315,7 +315,7 @@ public class SelectMapPopup : DefaultPopup, NetListener
     {
 		DefaultPopup.soundMgr.PlayEffectSound ("UI_Click01");
         if (user.GetHeart() == 0)
-            listener.Notify(12, null, null);
+            listener.Notify(Constants.POPUP_CALL_HEART_SHOP, null, null);
         else if (!isClicked)
         {
             isClicked = true;
@@ -359,7 +359,7 @@ public class SelectMapPopup : DefaultPopup, NetListener
 	public void CloseSelectMapPopup ()
 	{
 		Singleton<SoundManager>.Instance.PlayEffectSound ("UI_Click01");
-		listener.Notify (0, null, null);
+		listener.Notify (Constants.POPUP_CLOSE, null, null);
 	}
 
 }

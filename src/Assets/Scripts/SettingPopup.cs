@@ -45,7 +45,7 @@ public class SettingPopup : DefaultPopup
 	{
 		DefaultPopup.soundMgr.PlayEffectSound ("UI_Click01");
 		user.UserSettings (setting, true);				// 셋팅파일 저장
-		listener.Notify (0, null, null);
+		listener.Notify (Constants.POPUP_CLOSE, null, null);
 	}
 
 	public void OnBtnBGM ()
@@ -76,19 +76,19 @@ public class SettingPopup : DefaultPopup
 	public void OnBtnTerms ()
 	{
 		DefaultPopup.soundMgr.PlayEffectSound ("UI_Click01");
-		listener.Notify (6, null, null);
+		listener.Notify (Constants.POPUP_CALL_TERMS, null, null);
 	}
 
     public void OnBtnCoupon()
     { 
 		DefaultPopup.soundMgr.PlayEffectSound ("UI_Click01");
-        listener.Notify(54, null, null);
+        listener.Notify(Constants.POPUP_CALL_COUPON, null, null);
     }
 
 	public void OnBntLogout ()
 	{
 		DefaultPopup.soundMgr.PlayEffectSound ("UI_Click01");
-		listener.Notify (52, null, null);
+		listener.Notify (Constants.POPUP_CALL_LOGOUT, null, null);
 	}
 		
 }

@@ -22,7 +22,7 @@ public class ShortagePopup : DefaultPopup
 	public void GoEmeraldShop()
 	{
 		DefaultPopup.soundMgr.PlayEffectSound ("UI_Click01");
-		listener.Notify (30, null, null);
+		listener.Notify (Constants.POPUP_CALL_EMERALD_SHOP, null, null);
 	}
 
 
@@ -30,6 +30,6 @@ public class ShortagePopup : DefaultPopup
 	public void Close ()
 	{
 		DefaultPopup.soundMgr.PlayEffectSound ("UI_Click01");
-		listener.Notify (0, null, null);
+		listener.Notify (Constants.POPUP_CLOSE, null, null);
 	}
 }

@@ -122,12 +122,12 @@ public class SpecialEventPopup : DefaultPopup, NetListener
 				break;
 			}
 			Singleton<UserPreference>.Instance.SetNewMail (true);
-			listener.Notify (51, null, null);
+			listener.Notify (Constants.POPUP_CALL_REFRESH_TAG, null, null);
 		}
 
 		if (isNetErr) {
 			isNetErr = false;
-			listener.Notify (2, null, null);
+			listener.Notify (Constants.POPUP_ERROR, null, null);
 		}
 	}
 
@@ -135,16 +135,16 @@ public class SpecialEventPopup : DefaultPopup, NetListener
 	{
 		switch (curType) {
 		case 0:		// 출석이벤트 SOLAR
-			listener.Notify (47, null, null);
+			listener.Notify (Constants.POPUP_CLOSE_CHECK_LUNAR_EVENT, null, null);
 			break;
 		case 1:		// 출석이벤트 LUNAR
-			listener.Notify (48, null, null);
+			listener.Notify (Constants.POPUP_CLOSE_CHECK_ETC_EVENT, null, null);
 			break;
 		case 2:		// 도전이벤트
-			listener.Notify (49, null, null);
+			listener.Notify (Constants.POPUP_CLOSE_CHECK_PLUS_EVENT, null, null);
 			break;
 		case 3:		// 네모배송 이벤트
-			listener.Notify (0, null, null);
+			listener.Notify (Constants.POPUP_CLOSE, null, null);
 			break;
 		}
 	}

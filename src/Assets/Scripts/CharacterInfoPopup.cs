@@ -122,7 +122,7 @@ public class CharacterInfoPopup: DefaultPopup, NetListener {
 	
 	public void NetComp(int type, Json data) {
 		switch (type) {
-		case 15:
+		case PROTOCOL.REQ_SELECT_CHARACTER:
 			isDone = true;
 			break;
 		}
@@ -130,7 +130,7 @@ public class CharacterInfoPopup: DefaultPopup, NetListener {
 	
 	public void OnNetError(int type) {
 		switch (type) {
-		case 15:
+		case PROTOCOL.REQ_SELECT_CHARACTER:
 			isNetErr			= true;
 			break;					
 		}

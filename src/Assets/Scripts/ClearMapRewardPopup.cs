@@ -61,14 +61,14 @@ public class ClearMapRewardPopup : DefaultPopup, NetListener {
 
 	public void NetComp(int type, Json data) {
 		switch (type) {
-			case 5:
+			case PROTOCOL.REQ_CLEARREWARD_ITEM:
 				JsonObject obj = (JsonObject)((JsonArray)netMgr.getResult(data, 0)).Get(0);
 
 				itemCode = obj.GetString("code");
 				itemAmount = obj.GetInt("minAmount");
 				compRewardItem = true;
 				break;
-			case 6:
+			case PROTOCOL.REQ_GET_CLEARREWARD:
 				getRewardComp = true;
 				break;
 		}
@@ -76,10 +76,10 @@ public class ClearMapRewardPopup : DefaultPopup, NetListener {
 
 	public void OnNetError(int type) {
 		switch (type) {
-			case 5:
+			case PROTOCOL.REQ_CLEARREWARD_ITEM:
 				isNetErr = true;
 				break;
-			case 6:
+			case PROTOCOL.REQ_GET_CLEARREWARD:
 				isNetErr = true;
 				break;
 		}

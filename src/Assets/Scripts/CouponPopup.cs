@@ -63,7 +63,7 @@ public class CouponPopup : DefaultPopup, NetListener {
 
 	public void NetComp(int type, TORLATIA.Net.JsonBase.Json data) {
 		switch (type) {
-			case 30: // 쿠폰 확인 및 입력
+			case PROTOCOL.REQ_COUPON_CODE: // 쿠폰 확인 및 입력
 				print(data.ToJsonStringPretty());
 				string reqResult = ((TORLATIA.Net.JsonBase.JsonObject)netMgr.getResult(data, 0)).GetString("reqResult");
 				print("result : " + reqResult);
@@ -82,7 +82,7 @@ public class CouponPopup : DefaultPopup, NetListener {
 						break;
 				}
 				break;
-			case 31:
+			case PROTOCOL.REQ_COUPONREWARD:
 				mentStr = "兑换码已确认\n感谢您的参与\n赠送礼物可以在邮箱里查看";
 				rewardComp = true;
 				break;

@@ -287,7 +287,7 @@ public class SelectEventMapPopup : DefaultPopup, NetListener
     {
         switch (type)
         {
-            case 7 :
+            case PROTOCOL.REQ_PLAYSTART :
 			{
 				startTime = ((JsonObject)data).GetString ("dateTime");
 				JsonArray results = (JsonArray)((JsonObject)data).Get("results");
@@ -303,7 +303,7 @@ public class SelectEventMapPopup : DefaultPopup, NetListener
     {
         switch (type)
         {
-            case 7 :
+            case PROTOCOL.REQ_PLAYSTART :
                 isNetErr = true;
             break;
         }

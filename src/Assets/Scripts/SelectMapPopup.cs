@@ -331,7 +331,7 @@ public class SelectMapPopup : DefaultPopup, NetListener
     {
         switch (type)
         {
-            case 7 :
+            case PROTOCOL.REQ_PLAYSTART :
 			{
 				startTime = ((JsonObject)data).GetString ("dateTime");
 				JsonArray results = (JsonArray)((JsonObject)data).Get("results");
@@ -347,7 +347,7 @@ public class SelectMapPopup : DefaultPopup, NetListener
     {
         switch (type)
         {
-            case 7 :
+            case PROTOCOL.REQ_PLAYSTART :
                 isNetErr = true;
             break;
         }

@@ -94,7 +94,7 @@ public class SpecialEventPopup : DefaultPopup, NetListener
 	public void NetComp (int type, Json j)
 	{
 		switch (type) {
-		case 24:
+		case PROTOCOL.REQ_SPECIALEVENT_GIVE:
 			compReward = true;
 			break;
 		}
@@ -103,7 +103,7 @@ public class SpecialEventPopup : DefaultPopup, NetListener
 	public void OnNetError (int type)
 	{
 		switch (type) {
-		case 24:
+		case PROTOCOL.REQ_SPECIALEVENT_GIVE:
 			isNetErr = true;
 			break;
 		}

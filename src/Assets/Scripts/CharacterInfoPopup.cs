@@ -43,7 +43,7 @@ public class CharacterInfoPopup: DefaultPopup, NetListener {
 			CharacterOn.SetActive(false);
 			CharacterOff.SetActive(true);
 			Debug.Log("Character_"+data.GetCode().Substring(0,data.GetCode().IndexOf("_")).ToUpper()+"_Lock");
-			CharacterOff.GetComponent<Image>().sprite = galBundle.LoadAsset<Sprite>("Character_"+data.GetCode()+"_Lock") as Sprite;
+			CharacterOff.GetComponent<Image>().sprite = galBundle.LoadAsset<Sprite>("Character_"+data.GetCode()+"_Lock");
 			TagEquip.SetActive(false);
 			
 		} else{
@@ -106,7 +106,7 @@ public class CharacterInfoPopup: DefaultPopup, NetListener {
 	public void CloseCharInfoPopup()
 	{
 		soundMgr.PlayEffectSound("UI_Click01");
-		listener.Notify(0, null, null);
+		listener.Notify(Constants.POPUP_CLOSE, null, null);
 	}
 	
 	public void OnBtnOK()
@@ -122,7 +122,7 @@ public class CharacterInfoPopup: DefaultPopup, NetListener {
 	
 	public void NetComp(int type, Json data) {
 		switch (type) {
-		case 15:
+		case PROTOCOL.REQ_SELECT_CHARACTER:
 			isDone = true;
 			break;
 		}
@@ -130,7 +130,7 @@ public class CharacterInfoPopup: DefaultPopup, NetListener {
 	
 	public void OnNetError(int type) {
 		switch (type) {
-		case 15:
+		case PROTOCOL.REQ_SELECT_CHARACTER:
 			isNetErr			= true;
 			break;					
 		}
@@ -141,7 +141,7 @@ public class CharacterInfoPopup: DefaultPopup, NetListener {
 		if(isNetErr)
 		{
 			isNetErr			= false;
-			listener.Notify(2, null, null);
+			listener.Notify(Constants.POPUP_ERROR, null, null);
 		}
 		
 		if(isDone)
@@ -149,7 +149,7 @@ public class CharacterInfoPopup: DefaultPopup, NetListener {
 			user.SetSelectCharacter(this.data.GetCode());
 			
 			
-			listener.Notify(40, null, null);
+			listener.Notify(Constants.POPUP_CALL_UPGRADE, null, null);
 			isDone 				= false;
 		}
 	}	

@@ -61,14 +61,14 @@ public class ClearMapRewardPopup : DefaultPopup, NetListener {
 
 	public void NetComp(int type, Json data) {
 		switch (type) {
-			case 5:
+			case PROTOCOL.REQ_CLEARREWARD_ITEM:
 				JsonObject obj = (JsonObject)((JsonArray)netMgr.getResult(data, 0)).Get(0);
 
 				itemCode = obj.GetString("code");
 				itemAmount = obj.GetInt("minAmount");
 				compRewardItem = true;
 				break;
-			case 6:
+			case PROTOCOL.REQ_GET_CLEARREWARD:
 				getRewardComp = true;
 				break;
 		}
@@ -76,10 +76,10 @@ public class ClearMapRewardPopup : DefaultPopup, NetListener {
 
 	public void OnNetError(int type) {
 		switch (type) {
-			case 5:
+			case PROTOCOL.REQ_CLEARREWARD_ITEM:
 				isNetErr = true;
 				break;
-			case 6:
+			case PROTOCOL.REQ_GET_CLEARREWARD:
 				isNetErr = true;
 				break;
 		}
@@ -97,12 +97,12 @@ public class ClearMapRewardPopup : DefaultPopup, NetListener {
 			param.Put("mapIndex", mapIndex);
 			param.Put("spriteName", spriteName);
 			param.Put("itemAmount", itemAmount);
-			listener.Notify(7, param, null);
+			listener.Notify(Constants.POPUP_CLEAR_MAP_GET_REWARD, param, null);
 		}
 
 		if (isNetErr) {
 			isNetErr = false;
-			listener.Notify(2, null, null);
+			listener.Notify(Constants.POPUP_ERROR, null, null);
 		}
 	}
 
@@ -178,7 +178,7 @@ public class ClearMapRewardPopup : DefaultPopup, NetListener {
 
 	// 맵클리어 보상 안내창 닫기 버튼 OnClick
 	public void CloseClearMapReward() {
-		listener.Notify(0, null, null);
+		listener.Notify(Constants.POPUP_CLOSE, null, null);
 	}
 	
 }

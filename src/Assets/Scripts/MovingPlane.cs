@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 using UnityEngine.UI;
 
 public class MovingPlane : Context {
@@ -9,8 +8,6 @@ public class MovingPlane : Context {
 	public GameObject Tag;
 	
 	public Sprite[] FaceImg;
-	
-	private static Dictionary<string, int> iv;
 
     void Start(){
         string curFriend = Singleton<UserPreference>.Instance.GetSelectCharacter().Substring(0, Singleton<UserPreference>.Instance.GetSelectCharacter().IndexOf("_"));
@@ -60,11 +57,11 @@ public class MovingPlane : Context {
 	
 	public void ArriveLand(){
 	    Character.SetActive(false);
-	    listener.Notify(42, null, null);
+	    listener.Notify(Constants.POPUP_GOTO_NEXT_MAP, null, null);
 	    GetComponent<Animator>().Play("MoveUp");
 	}
 	
 	public void ArriveSky(){
-	    listener.Notify(43, null, null);
+	    listener.Notify(Constants.POPUP_GOTO_DEFAULT, null, null);
 	}
 }

@@ -90,7 +90,7 @@ public class SelectMapPopup : DefaultPopup, NetListener
 
 		if (isNetErr) {
 			isNetErr = false;
-			listener.Notify (2 , null , null);		// Error처리
+			listener.Notify (Constants.POPUP_ERROR , null , null);		// Error처리
 		}
 	}
 
@@ -168,7 +168,7 @@ public class SelectMapPopup : DefaultPopup, NetListener
         Singleton<GameSetting>.Instance.isMapEvent = false;
         Singleton<GameSetting>.Instance.SetStartTime(startTime);
 
-		listener.Notify (13 , null , null);
+		listener.Notify (Constants.POPUP_CALL_PLAY_GAME , null , null);
 	}
 
 	private string  getStageCode (int idx)
@@ -239,8 +239,7 @@ public class SelectMapPopup : DefaultPopup, NetListener
 	private string[] strEdit (string str)
 	{
 		string tmpStr = str.Substring (6);
-		string[] responseString = tmpStr.Split ('_');
-		return responseString;
+		return tmpStr.Split ('_');
 	}
 
 	public void GetItemCnt ()
@@ -304,7 +303,7 @@ public class SelectMapPopup : DefaultPopup, NetListener
 		if (ItemCnt [i] == 0) {
 			JsonObject j = new JsonObject ();
 			j.Put ("itemIdx", i);
-			listener.Notify (11, j, this.gameObject);
+			listener.Notify (Constants.POPUP_CALL_BUY_ITEM_1, j, this.gameObject);
         } else {
             ItemUse[i] = !ItemUse[i];
             ItemCheck[i].SetActive(!ItemCheck[i].activeSelf);
@@ -316,7 +315,7 @@ public class SelectMapPopup : DefaultPopup, NetListener
     {
 		DefaultPopup.soundMgr.PlayEffectSound ("UI_Click01");
         if (user.GetHeart() == 0)
-            listener.Notify(12, null, null);
+            listener.Notify(Constants.POPUP_CALL_HEART_SHOP, null, null);
         else if (!isClicked)
         {
             isClicked = true;
@@ -332,7 +331,7 @@ public class SelectMapPopup : DefaultPopup, NetListener
     {
         switch (type)
         {
-            case 7 :
+            case PROTOCOL.REQ_PLAYSTART :
 			{
 				startTime = ((JsonObject)data).GetString ("dateTime");
 				JsonArray results = (JsonArray)((JsonObject)data).Get("results");
@@ -348,7 +347,7 @@ public class SelectMapPopup : DefaultPopup, NetListener
     {
         switch (type)
         {
-            case 7 :
+            case PROTOCOL.REQ_PLAYSTART :
                 isNetErr = true;
             break;
         }
@@ -360,7 +359,7 @@ public class SelectMapPopup : DefaultPopup, NetListener
 	public void CloseSelectMapPopup ()
 	{
 		Singleton<SoundManager>.Instance.PlayEffectSound ("UI_Click01");
-		listener.Notify (0, null, null);
+		listener.Notify (Constants.POPUP_CLOSE, null, null);
 	}
 
 }

@@ -16,7 +16,7 @@ public class IntroScene : DefaultScene
 	{
 
 		Screen.orientation = ScreenOrientation.Portrait;
-		Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
 		ApplicationStateManager.Instance.StartApplication();
 

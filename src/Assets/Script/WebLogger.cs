@@ -83,7 +83,7 @@ public class WebLogger : Singleton<WebLogger> {
         int itemAddMove7 = ((ShopItemData<Template>)shoptable["ITEM_ADD_MOVE7"]).GetAmount();
         int itemRemoveBlock = ((ShopItemData<Template>)shoptable["ITEM_REMOVE_BLOCK"]).GetAmount();
         int itemShuffle = ((ShopItemData<Template>)shoptable["ITEM_SHUFFLE"]).GetAmount();
-        int itemRemoveObsolete = ((ShopItemData<Template>)shoptable["ITEM_REMOVE_OBSTACLE"]).GetAmount();
+        int itemRemoveObstacle = ((ShopItemData<Template>)shoptable["ITEM_REMOVE_OBSTACLE"]).GetAmount();
         int itemRemoveBomb = ((ShopItemData<Template>)shoptable["ITEM_REMOVE_BOMB"]).GetAmount();
         int itemAddMove5 = ((ShopItemData<Template>)shoptable["ITEM_ADD_MOVE5"]).GetAmount();
         int itemGoldblock = ((ShopItemData<Template>)shoptable["ITEM_GOLDBLOCK"]).GetAmount();
@@ -96,7 +96,7 @@ public class WebLogger : Singleton<WebLogger> {
         obj.Put("itemAddMove7", itemAddMove7);
         obj.Put("itemRemoveBlock", itemRemoveBlock);
         obj.Put("itemShuffle", itemShuffle);
-        obj.Put("itemRemoveObstacle", itemRemoveObsolete);
+        obj.Put("itemRemoveObstacle", itemRemoveObstacle);
         obj.Put("itemRemoveBomb", itemRemoveBomb);
         obj.Put("itemAddMove5", itemAddMove5);
         obj.Put("itemGoldBlock", itemGoldblock);

@@ -293,8 +293,7 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 				}
 				else if (charChildren[k].name.StartsWith("Char_"))
 				{
-					int charIdx = j;
-					Debug.Log(charIdx);
+					Debug.Log(j);
 					Button component = charChildren[k].gameObject.GetComponent<Button>();
 					component.onClick.RemoveAllListeners();
 					component.onClick.AddListener(delegate

@@ -698,7 +698,7 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 	{
 		switch (type)
 		{
-		case 13:
+		case PROTOCOL.REQ_GAMBLE_CHARACTER:
 			if (isTutorial)
 			{
 				print("tutorial");
@@ -712,7 +712,7 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 			}
 			isDone = true;
 			break;
-		case 14:
+		case PROTOCOL.REQ_GAMBLE_CHARACTER10:
 			personal.SetMyItem(((JsonObject)data).GetString("dateTime"), netMgr.getResult(data, 12));
 			personal.SetMyInven(netMgr.getResult(data, 13));
 			isDone10 = true;
@@ -724,8 +724,8 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 	{
 		switch (type)
 		{
-		case 13:
-		case 14:
+		case PROTOCOL.REQ_GAMBLE_CHARACTER:
+		case PROTOCOL.REQ_GAMBLE_CHARACTER10:
 			isNetErr = true;
 			break;
 		}

@@ -268,7 +268,7 @@ public class MailPopup : DefaultPopup, NetListener {
 
 	public void NetComp( int type, Json data ) {
 		switch (type) {
-		case 16 :
+		case PROTOCOL.REQ_FRIEND_MAILLIST :
 			SetMailList(data);
 			break;
 		default :
@@ -340,7 +340,7 @@ public class MailPopup : DefaultPopup, NetListener {
 
 	public void OnNetError(int type) {
 		switch (type) {
-		case 16 :
+		case PROTOCOL.REQ_FRIEND_MAILLIST :
 			isNetErr = true;
 			break;
 		default :

@@ -168,7 +168,7 @@ public class NextMapPopup : DefaultPopup, NetListener {
 
 	public void NetComp( int type, Json data ) {
 		switch (type) {
-		case 11 :
+		case PROTOCOL.REQ_NEXTMAP :
 			user.SetLastStage(nextCode);
 			personal.SetMyItem(((JsonObject)data).GetString("dateTime"), DefaultPopup.netMgr.getResult(data, 1));
 			isDone 		= true;

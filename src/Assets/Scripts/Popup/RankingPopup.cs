@@ -151,7 +151,7 @@ public class RankingPopup : DefaultPopup, NetListener
         switch (type)
         {
 
-            case 17:
+            case PROTOCOL.REQ_FRIEND_RANKINGLIST:
                 JsonArray root1 = netMgr.getResult(data, 0) as JsonArray;
                 JsonObject myData = root1.Get(0) as JsonObject;
                 myUserKey = myData.GetString("userKey");
@@ -194,7 +194,7 @@ public class RankingPopup : DefaultPopup, NetListener
     {
         switch (type)
         {
-            case 17:
+            case PROTOCOL.REQ_FRIEND_RANKINGLIST:
                 isNetErr = true;
                 break;
         }

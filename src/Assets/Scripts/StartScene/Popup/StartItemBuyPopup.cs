@@ -107,7 +107,7 @@ using System.Collections;
 		public void NetComp(int type, Json data)
 		{
 			switch(type) {
-				case 12:	// 아이템 구매, 변경
+				case PROTOCOL.REQ_ITEMPURCHASE:	// 아이템 구매, 변경
 					personal.SetMyItem(((JsonObject)data).GetString("dateTime"), netMgr.getResult(data, 1));
 					this.isDone = true;
 					break;
@@ -117,7 +117,7 @@ using System.Collections;
 		public void OnNetError(int type)
 		{
 			switch(type) {
-				case 12:	// 아이템 구매, 변경
+				case PROTOCOL.REQ_ITEMPURCHASE:	// 아이템 구매, 변경
 					this.isNetErr = true;
 					break;
 			}

@@ -168,7 +168,7 @@ public class UITutorialPopup : DefaultPopup, NetListener {
 	public void NetComp(int type, Json data)
 	{
 		switch(type) {
-		case 35:	// 튜토리얼 보상.
+		case PROTOCOL.REQ_TUTORIALREWARD:	// 튜토리얼 보상.
 			this.rewardComp = true;
 			break;
 		}
@@ -177,7 +177,7 @@ public class UITutorialPopup : DefaultPopup, NetListener {
 	public void OnNetError(int type)
 	{
 		switch(type) {
-		case 35:	// 튜토리얼 보상.
+		case PROTOCOL.REQ_TUTORIALREWARD:	// 튜토리얼 보상.
 			this.isNetErr = true;
 			break;
 		}

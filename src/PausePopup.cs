@@ -29,7 +29,7 @@ public class PausePopup : DefaultPopup {
 	public void Close(){
 		soundMgr.PlayEffectSound("UI_Click01");
 
-		listener.Notify (0, null, null);
+		listener.Notify (Constants.POPUP_CLOSE, null, null);
 	}
 
 	public void Retry(){

@@ -216,7 +216,7 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 			CharacterData<Template> characterData = (CharacterData<Template>)characterTable[WinCharacterCode];
 			SetMyCharacter();
 			SetCharacterList();
-			listener.Notify(34, null, null);
+			listener.Notify(Constants.POPUP_CALL_WAIT_END, null, null);
 			mainScene.OpenCharacterRwdPopup(characterData, this, isCoin, "CharacterShopPopup");
 			isDone = false;
 			isClicked = false;
@@ -232,7 +232,7 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 			}
 			SetMyCharacter();
 			SetCharacterList();
-			listener.Notify(34, null, null);
+			listener.Notify(Constants.POPUP_CALL_WAIT_END, null, null);
 			mainScene.OpenCharacterRwd10Popup(rewards, this);
 			isDone10 = false;
 			isClicked = false;
@@ -241,8 +241,8 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 		{
 			isNetErr = false;
 			isClicked = false;
-			listener.Notify(34, null, null);
-			listener.Notify(2, null, null);
+			listener.Notify(Constants.POPUP_CALL_WAIT_END, null, null);
+			listener.Notify(Constants.POPUP_ERROR, null, null);
 		}
 	}
 
@@ -251,7 +251,7 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 		if (!isClicked)
 		{
 			soundMgr.PlayEffectSound("UI_Click01");
-			listener.Notify(0, null, null);
+			listener.Notify(Constants.POPUP_CLOSE, null, null);
 		}
 	}
 
@@ -645,7 +645,7 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 					}
 					isClicked = true;
 					isCoin = true;
-					listener.Notify(32, null, null);
+					listener.Notify(Constants.POPUP_CALL_WAIT_START, null, null);
 					Singleton<WebLogger>.Instance.SetPreInventory("ItemPurchase", "BUY_CHARACTER_1", user);
 					netMgr.Req_GambleCharacter(3, "BUY_CHARACTER_" + type + "_" + price, WinCharacterCode, this);
 				}
@@ -675,7 +675,7 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 					}
 					isClicked = true;
 					isCoin = false;
-					listener.Notify(32, null, null);
+					listener.Notify(Constants.POPUP_CALL_WAIT_START, null, null);
 					Singleton<WebLogger>.Instance.SetPreInventory("ItemPurchase", "BUY_CHARACTER_2", user);
 					netMgr.Req_GambleCharacter(3, "BUY_CHARACTER_" + type + "_" + price, WinCharacterCode, this);
 				}
@@ -688,7 +688,7 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 			}
 			else
 			{
-				listener.Notify(9, null, null);
+				listener.Notify(Constants.POPUP_CALL_LACK_EMERALD, null, null);
 			}
 			break;
 		}
@@ -999,7 +999,7 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 			if (!isClicked)
 			{
 				isClicked = true;
-				listener.Notify(32, null, null);
+				listener.Notify(Constants.POPUP_CALL_WAIT_START, null, null);
 				netMgr.Req_GambleCharacter(0, "GAMBLE_CHARACTER_3", WinCharacterCode, this);
 			}
 		}
@@ -1025,7 +1025,7 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 					return;
 				}
 				isClicked = true;
-				listener.Notify(32, null, null);
+				listener.Notify(Constants.POPUP_CALL_WAIT_START, null, null);
 				Singleton<WebLogger>.Instance.SetPreInventory("ItemPurchase", "GAMBLE_CHARACTER_3", user);
 				netMgr.Req_GambleCharacter(3, "GAMBLE_CHARACTER_3", WinCharacterCode, this);
 			}
@@ -1047,7 +1047,7 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 				}
 				isClicked = true;
 				isCoin = true;
-				listener.Notify(32, null, null);
+				listener.Notify(Constants.POPUP_CALL_WAIT_START, null, null);
 				Singleton<WebLogger>.Instance.SetPreInventory("ItemPurchase", "GAMBLE_CHARACTER_1", user);
 				netMgr.Req_GambleCharacter(3, "GAMBLE_CHARACTER_1", WinCharacterCode, this);
 			}
@@ -1080,7 +1080,7 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 					return;
 				}
 				isClicked = true;
-				listener.Notify(32, null, null);
+				listener.Notify(Constants.POPUP_CALL_WAIT_START, null, null);
 				Singleton<WebLogger>.Instance.SetPreInventory("ItemPurchase", "GAMBLE_CHARACTER_5", user);
 				netMgr.Req_GambleCharacter(3, "GAMBLE_CHARACTER_5", WinCharacterCode, this);
 			}
@@ -1102,7 +1102,7 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 				}
 				isClicked = true;
 				isCoin = false;
-				listener.Notify(32, null, null);
+				listener.Notify(Constants.POPUP_CALL_WAIT_START, null, null);
 				Singleton<WebLogger>.Instance.SetPreInventory("ItemPurchase", "GAMBLE_CHARACTER_2", user);
 				netMgr.Req_GambleCharacter(3, "GAMBLE_CHARACTER_2", WinCharacterCode, this);
 			}
@@ -1115,7 +1115,7 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 		}
 		else
 		{
-			listener.Notify(9, null, null);
+			listener.Notify(Constants.POPUP_CALL_LACK_EMERALD, null, null);
 		}
 	}
 
@@ -1133,7 +1133,7 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 						return;
 					}
 					isClicked = true;
-					listener.Notify(32, null, null);
+					listener.Notify(Constants.POPUP_CALL_WAIT_START, null, null);
 					Singleton<WebLogger>.Instance.SetPreInventory("ItemPurchase", "GAMBLE_CHARACTER_8", user);
 					netMgr.Req_GambleCharacter(3, "GAMBLE_CHARACTER_8", WinCharacterCode, this);
 				}
@@ -1161,7 +1161,7 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 					return;
 				}
 				isClicked = true;
-				listener.Notify(32, null, null);
+				listener.Notify(Constants.POPUP_CALL_WAIT_START, null, null);
 				Singleton<WebLogger>.Instance.SetPreInventory("ItemPurchase", "GAMBLE_CHARACTER_4", user);
 				netMgr.Req_GambleCharacter(3, "GAMBLE_CHARACTER_4", WinCharacterCode, this);
 			}
@@ -1174,7 +1174,7 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 		}
 		else
 		{
-			listener.Notify(9, null, null);
+			listener.Notify(Constants.POPUP_CALL_LACK_EMERALD, null, null);
 		}
 	}
 
@@ -1194,14 +1194,14 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 			else if (!isClicked)
 			{
 				isClicked = true;
-				listener.Notify(32, null, null);
+				listener.Notify(Constants.POPUP_CALL_WAIT_START, null, null);
 				Singleton<WebLogger>.Instance.SetPreInventory("ItemPurchase", "GAMBLE_CHARACTER_6", user);
 				netMgr.Req_GambleCharacter10("GAMBLE_CHARACTER_6", WinCharacterCodes, this);
 			}
 		}
 		else
 		{
-			listener.Notify(9, null, null);
+			listener.Notify(Constants.POPUP_CALL_LACK_EMERALD, null, null);
 		}
 	}
 
@@ -1219,14 +1219,14 @@ public class CharacterShopPopup : DefaultPopup, NetListener
 			else if (!isClicked)
 			{
 				isClicked = true;
-				listener.Notify(32, null, null);
+				listener.Notify(Constants.POPUP_CALL_WAIT_START, null, null);
 				Singleton<WebLogger>.Instance.SetPreInventory("ItemPurchase", "GAMBLE_CHARACTER_7", user);
 				netMgr.Req_GambleCharacter10("GAMBLE_CHARACTER_7", WinCharacterCodes, this);
 			}
 		}
 		else
 		{
-			listener.Notify(9, null, null);
+			listener.Notify(Constants.POPUP_CALL_LACK_EMERALD, null, null);
 		}
 	}
 

@@ -50,13 +50,13 @@ public class MailPopup : DefaultPopup, NetListener {
 			compMailList = false;
 			isClicked 		= false;
 			user.SetNewMail(false);
-			listener.Notify(51, null, null);
+			listener.Notify(Constants.POPUP_CALL_REFRESH_TAG, null, null);
 			SetMailList();
 		}
 
 		if (isNetErr) {
 			isNetErr = false;
-			listener.Notify(2, null, null);
+			listener.Notify(Constants.POPUP_ERROR, null, null);
 		}
 	}
 
@@ -263,7 +263,7 @@ public class MailPopup : DefaultPopup, NetListener {
 	}
 
 	public void CloseMail () {
-		listener.Notify(0, null, null);
+		listener.Notify(Constants.POPUP_CLOSE, null, null);
 	}
 
 	public void NetComp( int type, Json data ) {

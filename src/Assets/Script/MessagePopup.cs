@@ -27,7 +27,7 @@ public class MessagePopup : DefaultPopup {
 			closeCnt += Time.deltaTime;
 			if(closeCnt > 2) {
 				timerStart 	= false;
-				listener.Notify(0, null, null);
+				listener.Notify(Constants.POPUP_CLOSE, null, null);
 			}
 		}
 	}

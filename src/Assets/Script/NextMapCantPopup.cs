@@ -24,7 +24,7 @@ public class NextMapCantPopup : DefaultPopup {
 			closeCnt 	+= Time.deltaTime;
 			if(closeCnt > 2) {
 				timerStart = false;
-				listener.Notify(0, null, null);
+				listener.Notify(Constants.POPUP_CLOSE, null, null);
 			}
 		}
 	}

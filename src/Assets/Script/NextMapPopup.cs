@@ -88,13 +88,13 @@ public class NextMapPopup : DefaultPopup, NetListener {
 			closeCnt += Time.deltaTime;
 			if(closeCnt > 2) {
 				timerStart 	= false;
-				listener.Notify(41, null, null);
+				listener.Notify(Constants.POPUP_CALL_NEXT_MAP, null, null);
 			}
 		}
 
 		if (isFail) {
 			isFail = false;
-			listener.Notify(2, null, null);
+			listener.Notify(Constants.POPUP_ERROR, null, null);
 		}
 	}
 
@@ -136,7 +136,7 @@ public class NextMapPopup : DefaultPopup, NetListener {
 			}
 		} else {
 			btnClicked = false;
-			listener.Notify (9, null, null);
+			listener.Notify (Constants.POPUP_CALL_LACK_EMERALD, null, null);
 		}
 	}
 
@@ -183,6 +183,6 @@ public class NextMapPopup : DefaultPopup, NetListener {
 	}
 
 	public void OnBtnClose() {
-		listener.Notify (0, null, null);
+		listener.Notify (Constants.POPUP_CLOSE, null, null);
 	}
 }

@@ -57,7 +57,7 @@ public class RankingPopup : DefaultPopup, NetListener
         if (isNetErr)
         {
             isNetErr = false;
-            listener.Notify(2, null, null);
+            listener.Notify(Constants.POPUP_ERROR, null, null);
 
         }
     }
@@ -142,7 +142,7 @@ public class RankingPopup : DefaultPopup, NetListener
 
     public void CloseRankingPopup()
     {
-        listener.Notify(0, null, null);
+        listener.Notify(Constants.POPUP_CLOSE, null, null);
     }
 
 

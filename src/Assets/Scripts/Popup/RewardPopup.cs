@@ -53,6 +53,6 @@ public class RewardPopup : DefaultPopup {
     public void Close()
     {
         soundMgr.PlayEffectSound("UI_Click01");
-        listener.Notify(0, null, null);
+        listener.Notify(Constants.POPUP_CLOSE, null, null);
     }
 }

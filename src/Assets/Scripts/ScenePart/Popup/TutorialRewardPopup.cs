@@ -31,6 +31,6 @@ public class TutorialRewardPopup : DefaultPopup{
 	}
 
 	void ClosePopup(){
-		listener.Notify (0);
+		listener.Notify (Constants.POPUP_CLOSE);
 	}
 }

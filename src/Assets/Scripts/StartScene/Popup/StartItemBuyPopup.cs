@@ -75,7 +75,7 @@ using System.Collections;
 		public void CloseBtnItemPurchasePopup ()
 		{
 			Singleton<SoundManager>.Instance.PlayEffectSound("UI_Click01");
-			listener.Notify(0);
+			listener.Notify(Constants.POPUP_CLOSE);
 		}
 
 		void Update() 
@@ -100,7 +100,7 @@ using System.Collections;
 			if(this.isNetErr) {
 				this.isNetErr = false;
 
-				listener.Notify(2);
+				listener.Notify(Constants.POPUP_ERROR);
 			}
 		}
 
@@ -137,7 +137,7 @@ using System.Collections;
 						netMgr.Req_ItemPurchase(data.GetType(), "ITEM_ADD_MOVE5_1", data.GetPrice(), this);
 					}
 				} else {
-					listener.Notify(9);
+					listener.Notify(Constants.POPUP_CALL_LACK_EMERALD);
 				}
 			}
 			else if(idx.Equals(1))
@@ -151,7 +151,7 @@ using System.Collections;
 						netMgr.Req_ItemPurchase(data.GetType(), "ITEM_GOLDBLOCK_1", data.GetPrice(), this);
 					}
 				} else {
-					listener.Notify(9);
+					listener.Notify(Constants.POPUP_CALL_LACK_EMERALD);
 				}
 			}
 			else if(idx.Equals(2))
@@ -165,7 +165,7 @@ using System.Collections;
 						netMgr.Req_ItemPurchase(data.GetType(), "ITEM_SPECIALBLOCK_1", data.GetPrice(), this);
 					}
 				} else {
-					listener.Notify(9);
+					listener.Notify(Constants.POPUP_CALL_LACK_EMERALD);
 				}
 			}
 		}
@@ -185,7 +185,7 @@ using System.Collections;
 						netMgr.Req_ItemPurchase(data.GetType(), "ITEM_ADD_MOVE5_5", data.GetCombinePrice(), this);
 					}
 				} else {
-					listener.Notify(9);
+					listener.Notify(Constants.POPUP_CALL_LACK_EMERALD);
 				}
 			}
 			else if(idx.Equals(1))
@@ -199,7 +199,7 @@ using System.Collections;
 						netMgr.Req_ItemPurchase(data.GetType(), "ITEM_GOLDBLOCK_5", data.GetCombinePrice(), this);
 					}
 				} else {
-					listener.Notify(9);
+					listener.Notify(Constants.POPUP_CALL_LACK_EMERALD);
 				}
 			}
 			else if(idx.Equals(2))
@@ -213,7 +213,7 @@ using System.Collections;
 						netMgr.Req_ItemPurchase(data.GetType(), "ITEM_SPECIALBLOCK_5", data.GetCombinePrice(), this);
 					}
 				} else {
-					listener.Notify(9);
+					listener.Notify(Constants.POPUP_CALL_LACK_EMERALD);
 				}
 			}
 		}

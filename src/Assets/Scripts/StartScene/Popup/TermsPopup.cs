@@ -35,6 +35,6 @@ using TORLATIA.Net.JsonBase;
 		public void CloseTermsPopup ()
 		{
 			soundMgr.PlayEffectSound("UI_Click01");
-			listener.Notify(0);
+			listener.Notify(Constants.POPUP_CLOSE);
 		}
 	}

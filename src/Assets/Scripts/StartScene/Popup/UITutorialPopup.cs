@@ -93,7 +93,7 @@ public class UITutorialPopup : DefaultPopup, NetListener {
 	void Update () {
 		if(this.isNetErr) {
 			this.isNetErr = false;
-			listener.Notify(2);
+			listener.Notify(Constants.POPUP_ERROR);
 		}
 		if (this.rewardComp) {
 			this.rewardComp = false;
@@ -107,7 +107,7 @@ public class UITutorialPopup : DefaultPopup, NetListener {
 			JsonObject param = new JsonObject();
 			param.Put("type", tutoType);
 
-			listener.Notify(60, param);
+			listener.Notify(Constants.POPUP_CLOSE_OPEN_REWARD, param);
 		}
 	}
 
@@ -117,7 +117,7 @@ public class UITutorialPopup : DefaultPopup, NetListener {
 
 		JsonObject param = new JsonObject();
 		param.Put("message", "关闭教程不能获取奖励,\n要继续吗？"); // 스킵이네
-		listener.Notify(58, param, this.gameObject);
+		listener.Notify(Constants.POPUP_CHECK_SKIP_TUTORIAL, param, this.gameObject);
 	}
 
 	public void comfirmSkip(){

@@ -129,7 +129,7 @@ public class CharRwd10Popup : DefaultPopup, NetListener
 
     public void NetComp(int type, Json data)
     {
-        if (type == 14)
+        if (type == PROTOCOL.REQ_GAMBLE_CHARACTER10)
         {
             personal.SetMyItem(((JsonObject)data).GetString("dateTime"), netMgr.getResult(data, 12));
             personal.SetMyInven(netMgr.getResult(data, 13));
@@ -140,7 +140,7 @@ public class CharRwd10Popup : DefaultPopup, NetListener
 
     public void OnNetError(int type)
     {
-        if (type == 14)
+        if (type == PROTOCOL.REQ_GAMBLE_CHARACTER10)
         {
             isNetErr = true;
         }

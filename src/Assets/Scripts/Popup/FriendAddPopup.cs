@@ -239,7 +239,7 @@ public class FriendAddPopup : DefaultPopup, NetListener {
 
 	public void NetComp(int type,  Json data){
 		switch (type) {
-		case 20:
+		case PROTOCOL.REQ_FRIEND_RECOMMENDLIST:
 			JsonArray dataArray = (JsonArray)netMgr.getResult (data, 0);
 			dataList = new FriendData<Template>[dataArray.Size()];
 			
@@ -258,10 +258,10 @@ public class FriendAddPopup : DefaultPopup, NetListener {
 			compRecommendList = true;
 
 			break;
-		case 21:
+		case PROTOCOL.REQ_FRIEND_FRIENDREQ:
 			isNetLoad = false;
 			break;
-		case 26:
+		case PROTOCOL.REQ_SEARCH_ID:
 			JsonObject checkData = (JsonObject)netMgr.getResult (data, 0);
 			if(checkData.GetString("user").Equals("nodata")){
 				isSuccess = false;
@@ -273,7 +273,7 @@ public class FriendAddPopup : DefaultPopup, NetListener {
 			}
 			compSearch = true;
 			break;
-		case 28:
+		case PROTOCOL.REQ_FRIEND_ADDFRIEND:
 			isAddComp = true;
 			break;
 		default:
@@ -285,16 +285,16 @@ public class FriendAddPopup : DefaultPopup, NetListener {
 	public void OnNetError (int type)
 	{
 		switch (type) {
-			case 20:
-			case 26:
+			case PROTOCOL.REQ_FRIEND_RECOMMENDLIST:
+			case PROTOCOL.REQ_SEARCH_ID:
 				isNetErr = true;
 			break;
 
-			case 21:
+			case PROTOCOL.REQ_FRIEND_FRIENDREQ:
 				isNetLoad = false;
 			break;
 
-			case 28:
+			case PROTOCOL.REQ_FRIEND_ADDFRIEND:
 				isAddFail = true;
 			break;
 

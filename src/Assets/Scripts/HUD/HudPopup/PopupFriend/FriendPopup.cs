@@ -131,7 +131,7 @@ public class FriendPopup : DefaultPopup, NetListener {
 	public void NetComp(int type, Json data) {
 		switch(type) {
 
-		case 19:
+		case PROTOCOL.REQ_FRIEND_FRIENDLIST:
 			
 			JsonArray iList = (JsonArray)DefaultPopup.netMgr.getResult(data, 0);
 			friendCnt = iList.Size();
@@ -157,11 +157,11 @@ public class FriendPopup : DefaultPopup, NetListener {
 			compFriendList = true;
 			break;
 
-		case 22:
+		case PROTOCOL.REQ_FRIEND_PASSHEART:
 			isSendHeart = true;
 			break;
 
-		case 23:
+		case PROTOCOL.REQ_FRIEND_DELETE:
 
 			iList = (JsonArray)DefaultPopup.netMgr.getResult(data, 1);
 			friendCnt = iList.Size();
@@ -190,9 +190,9 @@ public class FriendPopup : DefaultPopup, NetListener {
 
 	public void OnNetError(int type) {
 		switch(type) {
-		case 19:
-		case 22:
-		case 23:
+		case PROTOCOL.REQ_FRIEND_FRIENDLIST:
+		case PROTOCOL.REQ_FRIEND_PASSHEART:
+		case PROTOCOL.REQ_FRIEND_DELETE:
 			isNetErr = true;
 			break;
 		}

@@ -98,7 +98,7 @@ public class HeartShopPopup : DefaultPopup, NetListener {
 	 ***************************************************************************************************************/
 	public void NetComp(int type, Json data) {
 		switch(type) {
-		case 9:
+		case PROTOCOL.REQ_HEART_PURCHASE:
 			this.personal.SetMyItem(((JsonObject) data).GetString("dateTime"), netMgr.getResult(data, 1));
 			isDone = true;
 			break;
@@ -107,7 +107,7 @@ public class HeartShopPopup : DefaultPopup, NetListener {
 	
 	public void OnNetError(int type) {
 		switch(type) {
-		case 9:
+		case PROTOCOL.REQ_HEART_PURCHASE:
 			isNetErr = true;
 			break;
 		}

@@ -24,7 +24,7 @@ public class AttendancePopup : DefaultPopup
     {
         soundMgr.PlayEffectSound("UI_Click01");
 
-        listener.Notify(46, null);
+        listener.Notify(Constants.POPUP_CLOSE_CHECK_SOLAR_EVENT, null);
     }
 
     public void SetAttendancePopup(PopupListener l)

@@ -36,6 +36,6 @@ public class Btn2MessagePopup : DefaultPopup
     public void Close()
     {
         soundMgr.PlayEffectSound("UI_Click01");
-        listener.Notify(0, null);
+        listener.Notify(Constants.POPUP_CLOSE, null);
     }
 }

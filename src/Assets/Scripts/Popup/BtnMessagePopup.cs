@@ -25,6 +25,6 @@ public class BtnMessagePopup : DefaultPopup
     public void Close()
     {
         soundMgr.PlayEffectSound("UI_Click01");
-        listener.Notify(0, null);
+        listener.Notify(Constants.POPUP_CLOSE, null);
     }
 }

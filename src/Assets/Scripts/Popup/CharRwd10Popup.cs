@@ -124,7 +124,7 @@ public class CharRwd10Popup : DefaultPopup, NetListener
 
     void ClosePopup()
     {
-        listener.Notify(0, null);
+        listener.Notify(Constants.POPUP_CLOSE, null);
     }
 
     public void NetComp(int type, Json data)
@@ -165,7 +165,7 @@ public class CharRwd10Popup : DefaultPopup, NetListener
             
             isDone = false;
 
-            listener.Notify(34, null);
+            listener.Notify(Constants.POPUP_CALL_WAIT_END, null);
 
             isClicked = false;
 
@@ -175,7 +175,7 @@ public class CharRwd10Popup : DefaultPopup, NetListener
         if (isNetErr)
         {
             isNetErr = false;
-            listener.Notify(2, null);
+            listener.Notify(Constants.POPUP_ERROR, null);
         }
     }
 
@@ -209,7 +209,7 @@ public class CharRwd10Popup : DefaultPopup, NetListener
 
             isClicked = true;
 
-            listener.Notify(32, null);
+            listener.Notify(Constants.POPUP_CALL_WAIT_START, null);
 
             Singleton<WebLogger>.Instance.SetPreInventory("ItemPurchase", "GAMBLE_CHARACTER_7", user);
 
@@ -217,7 +217,7 @@ public class CharRwd10Popup : DefaultPopup, NetListener
         }
         else
         {
-            listener.Notify(9, null);
+            listener.Notify(Constants.POPUP_CALL_LACK_EMERALD, null);
         }
     }
 

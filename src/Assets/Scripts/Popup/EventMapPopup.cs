@@ -224,7 +224,7 @@ public class EventMapPopup : DefaultPopup, PopupListener{
 	public void Notify (int type, Json data, GameObject obj)
 	{
 		switch (type) {
-		case 5:
+		case Constants.POPUP_CHAR_APPEAR:
 			if (EffectCharacterAppear != null) {
 				EffectCharacterAppear.SetActive (false);
 			}
@@ -235,7 +235,7 @@ public class EventMapPopup : DefaultPopup, PopupListener{
 	}
 
 	public void CloseEventMapPopup(){
-		listener.Notify(0, null, null);
+		listener.Notify(Constants.POPUP_CLOSE, null, null);
 	}
 
 

@@ -56,7 +56,7 @@ public class EventPopup : DefaultPopup {
 		if(isEvent && todayCheck){
 			LocalDataManager.SetEventToday(recKey);
 		}
-		listener.Notify( isEvent ? 1 : 0, null, null);
+		listener.Notify( isEvent ? Constants.POPUP_RECHECK : Constants.POPUP_CLOSE, null, null);
 	}
 
 	public void OnBtnNoShow(){

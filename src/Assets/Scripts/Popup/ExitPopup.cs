@@ -15,7 +15,7 @@ public class ExitPopup : DefaultPopup {
 
 	public void CloseExitPopup(){
 		soundMgr.PlayEffectSound ("UI_Click01");
-		listener.Notify (0, null, null);
+		listener.Notify (Constants.POPUP_CLOSE, null, null);
 	}
 
 	public void OnBtnYes(){

@@ -106,7 +106,7 @@ public class FriendAddPopup : DefaultPopup, NetListener {
 
 		if (isNetErr) {
 			isNetErr = false;
-			listener.Notify (2, null, null);
+			listener.Notify (Constants.POPUP_ERROR, null, null);
 		}
 
 		if (isAddComp) {
@@ -357,7 +357,7 @@ public class FriendAddPopup : DefaultPopup, NetListener {
 
 	//팝업 닫기
 	public void CloseFriendAdd(){
-		listener.Notify(0, null, null);
+		listener.Notify(Constants.POPUP_CLOSE, null, null);
 	}
 
 	public void OnBtnScanQR(){

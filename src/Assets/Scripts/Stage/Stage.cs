@@ -75,6 +75,6 @@ public class Stage : Context
 
         obj.Put("idx", idx);
         
-        listener.Notify(10, obj);
+        listener.Notify(Constants.POPUP_CALL_SELECT_MAP, obj);
     }
 }

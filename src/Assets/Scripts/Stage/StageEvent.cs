@@ -45,6 +45,6 @@ public class StageEvent : Context
 
         obj.Put("idx", idx);
         obj.Put("state", stageData.GetState());
-        listener.Notify(50, obj);
+        listener.Notify(Constants.POPUP_CALL_OPEN_EVENT, obj);
     }
 }

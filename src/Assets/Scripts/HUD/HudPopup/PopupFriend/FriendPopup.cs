@@ -43,7 +43,7 @@ public class FriendPopup : DefaultPopup, NetListener {
 		}
 		if (isNetErr) {
 			isNetErr = false;
-			listener.Notify(2, null, null);
+			listener.Notify(Constants.POPUP_ERROR, null, null);
 		}
 	}
 
@@ -202,10 +202,10 @@ public class FriendPopup : DefaultPopup, NetListener {
 	 * 다이얼로그
 	 ***************************************************************************************************************/
 	public void OpenFriendAddPopup() {
-		listener.Notify(44, null, null);
+		listener.Notify(Constants.POPUP_CALL_MAKE_FRIEND, null, null);
 	}
 	
 	public void CloseFriend() {
-		listener.Notify(0, null, null);
+		listener.Notify(Constants.POPUP_CLOSE, null, null);
 	}
 }

@@ -118,6 +118,6 @@ public class HeartShopPopup : DefaultPopup, NetListener {
 	 ***************************************************************************************************************/
 	public void CloseHeartShopPopup() {
 		SoundManager.Instance.PlayEffectSound(DefineSound.UI_BUTTON_BASIC);
-		listener.Notify(0, null, null);
+		listener.Notify(Constants.POPUP_CLOSE, null, null);
 	}
 }

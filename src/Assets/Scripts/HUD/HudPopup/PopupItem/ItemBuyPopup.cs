@@ -148,6 +148,6 @@ public class ItemBuyPopup : DefaultPopup, NetListener {
 		if(!canTouch)
 			return;
 		SoundManager.Instance.PlayEffectSound(DefineSound.UI_BUTTON_BASIC);
-		listener.Notify(0, null, null);
+		listener.Notify(Constants.POPUP_CLOSE, null, null);
 	}
 }

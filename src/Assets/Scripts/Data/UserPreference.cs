@@ -672,8 +672,7 @@ public class UserPreference : Singleton<UserPreference>
 	public int GetTicketItem (string code)
 	{
 		try{
-			int amount = ((ShopItemData<Template>)shopItemTable[code]).GetAmount();
-			return amount;
+			return ((ShopItemData<Template>)shopItemTable[code]).GetAmount();
 		} catch(System.Exception e) {
 			return 0;
 		}

@@ -54,11 +54,9 @@ public class CharRwd10Popup : DefaultPopup, NetListener
         {
             string code = data[i].GetCode();
             
-            string bundle = code;  
-            charBundle = AssetBundleManager.GetAssetBundle(bundle.Substring(0, 1) + bundle.Substring(1, bundle.IndexOf("_") - 1).ToLower());
+            charBundle = AssetBundleManager.GetAssetBundle(code.Substring(0, 1) + code.Substring(1, code.IndexOf("_") - 1).ToLower());
             
-            string name = code;       
-            GameObject charPrefab = charBundle.LoadAsset(name) as GameObject;
+            GameObject charPrefab = charBundle.LoadAsset(code) as GameObject;
 
             GameObject charObj = Instantiate(charPrefab) as GameObject;
 

@@ -37,8 +37,7 @@ public class EventPopup : DefaultPopup {
 	}
 
 	IEnumerator LoadImage(){
-		string url = path;
-		WWW www = new WWW(url);
+		WWW www = new WWW(path);
 		yield return www;
 		
 		if( www.error == null ){

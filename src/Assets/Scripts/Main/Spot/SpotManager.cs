@@ -2790,8 +2790,7 @@ public class SpotManager : Context
 			}
 		}
 		if(length == 0) return -1;
-		int rand = saveArr[Random.Range(0, length)];
-		return rand;
+		return saveArr[Random.Range(0, length)];
 	}
 	
 	public bool IsSnare(int idx)

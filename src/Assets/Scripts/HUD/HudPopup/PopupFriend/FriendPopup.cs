@@ -93,7 +93,7 @@ public class FriendPopup : DefaultPopup, NetListener {
 
 		int num = friendCnt < 4 ? 4 : (friendCnt);
 		float newSize = (num * gridLayout.cellSize.y) + ((num-2) * gridLayout.spacing.y);
-		gridLayout.GetComponent<RectTransform>().sizeDelta = new Vector2(533f, (float)newSize);
+		gridLayout.GetComponent<RectTransform>().sizeDelta = new Vector2(533f, newSize);
 		gridLayout.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -75.5f);
 
 		this.isNetLoad = false;

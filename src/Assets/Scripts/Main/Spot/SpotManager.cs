@@ -1984,7 +1984,7 @@ public class SpotManager : Context
 	
 	bool ShuffleBlock(int[] typeArray, int[] array, int cnt)
 	{
-		bool isNoMatch = false;
+		bool canMatch = false;
 		int[] subTypeArray = new int[cnt];
 		for(int i = 0; i < cnt; i ++)
 		{
@@ -2001,13 +2001,13 @@ public class SpotManager : Context
 					cnt3 ++;
 					if(cnt3 == 3)
 					{
-						isNoMatch = true;
+						canMatch = true;
 						break;
 					}
 				}
 			}
 		}
-		if(!isNoMatch) return false;
+		if(!canMatch) return false;
 		
 		int rndIdx;
 		int blockType2;

@@ -54,11 +54,9 @@ public class CharRwd10Popup : DefaultPopup, NetListener
         {
             string code = data[i].GetCode();
             
-            string bundle = code;  
-            charBundle = AssetBundleManager.GetAssetBundle(bundle.Substring(0, 1) + bundle.Substring(1, bundle.IndexOf("_") - 1).ToLower());
+            charBundle = AssetBundleManager.GetAssetBundle(code.Substring(0, 1) + code.Substring(1, code.IndexOf("_") - 1).ToLower());
             
-            string name = code;       
-            GameObject charPrefab = charBundle.LoadAsset(name) as GameObject;
+            GameObject charPrefab = charBundle.LoadAsset(code) as GameObject;
 
             GameObject charObj = Instantiate(charPrefab) as GameObject;
 
@@ -124,12 +122,12 @@ public class CharRwd10Popup : DefaultPopup, NetListener
 
     void ClosePopup()
     {
-        listener.Notify(0, null);
+        listener.Notify(Constants.POPUP_CLOSE, null);
     }
 
     public void NetComp(int type, Json data)
     {
-        if (type == 14)
+        if (type == PROTOCOL.REQ_GAMBLE_CHARACTER10)
         {
             personal.SetMyItem(((JsonObject)data).GetString("dateTime"), netMgr.getResult(data, 12));
             personal.SetMyInven(netMgr.getResult(data, 13));
@@ -140,7 +138,7 @@ public class CharRwd10Popup : DefaultPopup, NetListener
 
     public void OnNetError(int type)
     {
-        if (type == 14)
+        if (type == PROTOCOL.REQ_GAMBLE_CHARACTER10)
         {
             isNetErr = true;
         }
@@ -165,7 +163,7 @@ public class CharRwd10Popup : DefaultPopup, NetListener
             
             isDone = false;
 
-            listener.Notify(34, null);
+            listener.Notify(Constants.POPUP_CALL_WAIT_END, null);
 
             isClicked = false;
 
@@ -175,7 +173,7 @@ public class CharRwd10Popup : DefaultPopup, NetListener
         if (isNetErr)
         {
             isNetErr = false;
-            listener.Notify(2, null);
+            listener.Notify(Constants.POPUP_ERROR, null);
         }
     }
 
@@ -209,7 +207,7 @@ public class CharRwd10Popup : DefaultPopup, NetListener
 
             isClicked = true;
 
-            listener.Notify(32, null);
+            listener.Notify(Constants.POPUP_CALL_WAIT_START, null);
 
             Singleton<WebLogger>.Instance.SetPreInventory("ItemPurchase", "GAMBLE_CHARACTER_7", user);
 
@@ -217,7 +215,7 @@ public class CharRwd10Popup : DefaultPopup, NetListener
         }
         else
         {
-            listener.Notify(9, null);
+            listener.Notify(Constants.POPUP_CALL_LACK_EMERALD, null);
         }
     }
 

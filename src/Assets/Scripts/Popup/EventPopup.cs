@@ -37,8 +37,7 @@ public class EventPopup : DefaultPopup {
 	}
 
 	IEnumerator LoadImage(){
-		string url = path;
-		WWW www = new WWW(url);
+		WWW www = new WWW(path);
 		yield return www;
 		
 		if( www.error == null ){
@@ -56,7 +55,7 @@ public class EventPopup : DefaultPopup {
 		if(isEvent && todayCheck){
 			LocalDataManager.SetEventToday(recKey);
 		}
-		listener.Notify( isEvent ? 1 : 0, null, null);
+		listener.Notify( isEvent ? Constants.POPUP_RECHECK : Constants.POPUP_CLOSE, null, null);
 	}
 
 	public void OnBtnNoShow(){

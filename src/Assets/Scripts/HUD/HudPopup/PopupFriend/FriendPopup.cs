@@ -43,7 +43,7 @@ public class FriendPopup : DefaultPopup, NetListener {
 		}
 		if (isNetErr) {
 			isNetErr = false;
-			listener.Notify(2, null, null);
+			listener.Notify(Constants.POPUP_ERROR, null, null);
 		}
 	}
 
@@ -93,7 +93,7 @@ public class FriendPopup : DefaultPopup, NetListener {
 
 		int num = friendCnt < 4 ? 4 : (friendCnt);
 		float newSize = (num * gridLayout.cellSize.y) + ((num-2) * gridLayout.spacing.y);
-		gridLayout.GetComponent<RectTransform>().sizeDelta = new Vector2(533f, (float)newSize);
+		gridLayout.GetComponent<RectTransform>().sizeDelta = new Vector2(533f, newSize);
 		gridLayout.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -75.5f);
 
 		this.isNetLoad = false;
@@ -131,7 +131,7 @@ public class FriendPopup : DefaultPopup, NetListener {
 	public void NetComp(int type, Json data) {
 		switch(type) {
 
-		case 19:
+		case PROTOCOL.REQ_FRIEND_FRIENDLIST:
 			
 			JsonArray iList = (JsonArray)DefaultPopup.netMgr.getResult(data, 0);
 			friendCnt = iList.Size();
@@ -157,11 +157,11 @@ public class FriendPopup : DefaultPopup, NetListener {
 			compFriendList = true;
 			break;
 
-		case 22:
+		case PROTOCOL.REQ_FRIEND_PASSHEART:
 			isSendHeart = true;
 			break;
 
-		case 23:
+		case PROTOCOL.REQ_FRIEND_DELETE:
 
 			iList = (JsonArray)DefaultPopup.netMgr.getResult(data, 1);
 			friendCnt = iList.Size();
@@ -190,9 +190,9 @@ public class FriendPopup : DefaultPopup, NetListener {
 
 	public void OnNetError(int type) {
 		switch(type) {
-		case 19:
-		case 22:
-		case 23:
+		case PROTOCOL.REQ_FRIEND_FRIENDLIST:
+		case PROTOCOL.REQ_FRIEND_PASSHEART:
+		case PROTOCOL.REQ_FRIEND_DELETE:
 			isNetErr = true;
 			break;
 		}
@@ -202,10 +202,10 @@ public class FriendPopup : DefaultPopup, NetListener {
 	 * 다이얼로그
 	 ***************************************************************************************************************/
 	public void OpenFriendAddPopup() {
-		listener.Notify(44, null, null);
+		listener.Notify(Constants.POPUP_CALL_MAKE_FRIEND, null, null);
 	}
 	
 	public void CloseFriend() {
-		listener.Notify(0, null, null);
+		listener.Notify(Constants.POPUP_CLOSE, null, null);
 	}
 }
